@@ -224,7 +224,7 @@ namespace BriroNix
 
 namespace ExtensionMethods
 {
-    public static class MyExtensions
+    public static partial class MyExtensions
     {
         /// <summary>
         /// Returns the last length characters, for example "ABCDEF".Right(3) gives "DEF". A shorter

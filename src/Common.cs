@@ -12,7 +12,7 @@ using System.Security.Cryptography.X509Certificates;
 using Newtonsoft.Json;
 using System.IO;
 using System.Threading;
-using BriroNix.ExtensionMethods;
+using ExtensionMethods;
 using System.Text;
 using System.Diagnostics;
 using System.Security.Cryptography;

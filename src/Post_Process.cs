@@ -156,7 +156,7 @@ namespace BriroNix
         /// <summary>
         /// NCS gives the string count next to this array, with no check that the two agree.
         /// </summary>
-        public PR_CharString[] CS { get; set; }
+        public PR_CharString[] CS;
 
         // 비트맵 개수
         public ushort NBM { get; set; }
@@ -256,7 +256,7 @@ namespace BriroNix
         /// <summary>
         /// An array of string pairs that make up the bitmap data.
         /// </summary>
-        public PR_BitMapData[] BXD { get; set; }
+        public PR_BitMapData[] BXD;
     }
 
     public class PR_BitMapData

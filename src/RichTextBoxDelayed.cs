@@ -10,6 +10,7 @@ namespace BriroNix
     public class RichTextBoxDelayed : System.Windows.Forms.RichTextBox
     {
         public bool bEnableShowText = true;
+        public event EventHandler TextChangedDelayed;
        protected override void OnTextChanged(System.EventArgs e)
         {
 
@@ -17,6 +18,7 @@ namespace BriroNix
             if (bEnableShowText)
             {
                 base.OnTextChanged(e);
+                TextChangedDelayed?.Invoke(this, e);
             }
 
            

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 
 using System.IO;
 using System.IO.Ports;
-using BriroNix.Properties;
 using System.Threading;
 using Newtonsoft.Json;
 using ExtensionMethods;

@@ -11,7 +11,7 @@ using Newtonsoft.Json.Linq; // My.Settings
 using MySql.Data;
 using MySql.Data.MySqlClient;
 
-using BriroNix.ExtensionMethods;
+using ExtensionMethods;
 
 using System.Data;       //To use C# Datatype system.data.datatable
 using System.Drawing;    //To use C# Datatype System.Drawing.Bitmap

@@ -124,7 +124,7 @@ namespace BriroNix
 			}
 			case 1:
 			{
-				this.SaveLastRUNFile(true);
+				SaveLastRUNFile(true);
 				new frm_Setup
 				{
 					TopMost = this.bTopMost,
@@ -139,13 +139,13 @@ namespace BriroNix
 				}
 				this.b_btn_op[0].Enabled = this.bPrintBtnEnable();
 				this.b_btn_in[0].Visible = !this.b_btn_op[0].Enabled;
-				this.Set_t_Input_Text();
+				Set_t_Input_Text();
 				break;
 			}
 			case 2:
 			{
 				frm_Main.sLoadFileJson = "";
-				this.SaveLastRUNFile(true);
+				SaveLastRUNFile(true);
 				new frm_Files
 				{
 					TopMost = this.bTopMost,
@@ -198,8 +198,8 @@ namespace BriroNix
 				// set length: iSegLength * iDPI / 254 with integer division. For example, 500 at
 				// 300 DPI gives 150000 / 254 = 590 pixels.
 				frm_Main.stSeg[i].iCalc_ActualPrintLength_pixel = Convert.ToUInt16((int)frm_Main.stSeg[i].iSegLength * Common.iDPI / 254);
-				this.p_Seg_ReLength(i);
-				frm_Main.stSeg[i].bmp = this.BitmapfromFileStream(frm_Main.sImagePath + "Violation.png");
+				p_Seg_ReLength(i);
+				frm_Main.stSeg[i].bmp = BitmapfromFileStream(frm_Main.sImagePath + "Violation.png");
 			}
 			else
 			{
@@ -226,7 +226,7 @@ namespace BriroNix
 				frm_Main.stSet.iPrintType = Convert.ToUInt16(index);
 				this.SetDefaultSegmentData(0);
 				this.EditMode_StartButtonOffInputOn();
-				this.Set_t_Input_Text();
+				Set_t_Input_Text();
 			}
 			// Index 4 opens the manual for the current language, and only if the file exists.
 			if (index == 4 && File.Exists(frm_Main.sAppDataPath + "\\Manual" + Common.iLanguage + ".pdf"))
@@ -288,7 +288,7 @@ namespace BriroNix
 						frm_Main.p_Seg[k].Seg.Visible = true;
 					}
 				}
-				this.Set_t_Input_Text();
+				Set_t_Input_Text();
 				break;
 			}
 			case 1:
@@ -348,7 +348,7 @@ namespace BriroNix
 				{
 					frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr].Line[0] = frm_Main.stSeg[(int)(frm_Main.iCurrentSegPtr - 1)].Line[0];
 				}
-				this.p_Seg_Add((int)frm_Main.iCurrentSegPtr);
+				p_Seg_Add((int)frm_Main.iCurrentSegPtr);
 				if (flag)
 				{
 					frm_Main.p_Seg[frm_Main.iCurrentSegPtr + 1].p_Bgd.Image = (Image)frm_Main.bmp_Material_icon[0];
@@ -458,7 +458,7 @@ namespace BriroNix
 			{
 			case 0:
 				this.b_btn_op[0].Enabled = false;
-				this.SaveLastRUNFile(true);
+				SaveLastRUNFile(true);
 				this.F_Print = new frm_Print();
 				this.F_Print.StartPosition = FormStartPosition.Manual;
 				this.F_Print.Size = new Size((int)Convert.ToUInt16((double)this.Width * 0.96), (int)Convert.ToUInt16((double)this.Height * 0.96));
@@ -577,7 +577,7 @@ namespace BriroNix
 					frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr].sContStart = frm_Main.Seq_sContStart;
 					frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr].sContStop = frm_Main.Seq_sContStop;
 					frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr].iContStep = frm_Main.Seq_iContStep;
-					frm_Main.p_Seg[(int)frm_Main.iCurrentSegPtr].l_Seq.Text = this.sGenSeqString(frm_Main.iCurrentSegPtr);
+					frm_Main.p_Seg[(int)frm_Main.iCurrentSegPtr].l_Seq.Text = sGenSeqString(frm_Main.iCurrentSegPtr);
 					frm_Main.iCalc_Cont_MUL_MAXDigit(ref frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr]);
 					this.ReCheckOneSeg(frm_Main.iCurrentSegPtr);
 					this.b_btn_op[0].Enabled = this.bPrintBtnEnable();
@@ -611,7 +611,7 @@ namespace BriroNix
 						frm_Main.p_Seg[(int)frm_Main.iCurrentSegPtr].p_Bgd.Image = (Image)frm_Main.bmp_Material_icon[0];
 						frm_Main.iCurrentSegPtr = Convert.ToUInt16(num3);
 						frm_Main.p_Seg[(int)frm_Main.iCurrentSegPtr].p_Bgd.Image = (Image)frm_Main.bmp_Material_icon[1];
-						this.Set_t_Input_Text();
+						Set_t_Input_Text();
 						frm_Main.t_Input.Focus();
 					}
 				}

@@ -99,17 +99,17 @@ namespace BriroNix
         //===============Font_File_Information==========
         public static FontFileInfo
             Font_File_Information;
-        public static byte[] bUniCode_Exist; //==記錄每個字存在那些字型
+        public static byte[] bUniCode_Exist = new byte[0x2000]; //==記錄每個字存在那些字型
         //==================================================
         public static string Font_File_Information_FullFileName;
-        public static Bitmap[] bmp_Material_icon;
+        public static Bitmap[] bmp_Material_icon = new Bitmap[2];
 
         //=================================
         public static bool bF2Cont;
         public static bool bShowViolationOnly;
-        public static Color cForceColor;
-        public static Color cBackColor;
-        public static Color cInputHintGray;
+        public static Color cForceColor = Color.Orange;
+        public static Color cBackColor = Color.White;
+        public static Color cInputHintGray = Color.Gray;
         public static Font t_InputFont;
 
         //設定全域變數----------起始
@@ -126,7 +126,7 @@ namespace BriroNix
 
         public static string sFullPathPrintSize;
 
-        public static struct_SpecChar[] stSpecChar = new struct_SpecChar[20];
+        public static struct_SpecChar[] stSpecChar = new struct_SpecChar[0];
 
         public static FontFamily[] fontFamilyArray;
 
@@ -145,7 +145,7 @@ namespace BriroNix
 
         //========================編輯------------
         public static struct_Set stSet;
-        public static struct_Seg[] stSeg;
+        public static struct_Seg[] stSeg = new struct_Seg[0];
         public static struct_Seg stSegSetupBackup;
         public static ushort iCurrentSegPtr;
 
@@ -169,25 +169,25 @@ namespace BriroNix
         public static struct_SetupItem stPrintType;
         public static struct_SetupItem stSegLength; //2014-06-29 電子長度
 
-        public static struct_SetupItem[] stPrintSize; //各內部字型文字訊號表
+        public static struct_SetupItem[] stPrintSize = new struct_SetupItem[4]; //各內部字型文字訊號表
         
         
         //---設定---
         public static struct_Material_Statistics[][]
-            stMatStatistic; //記錄材料統計
+            stMatStatistic = new struct_Material_Statistics[4][]; //記錄材料統計
 
         //--- 字型---
-        public static int N_FONTS;
-        public static int STARTTESTINDEX;
+        public static int N_FONTS = 9;
+        public static int STARTTESTINDEX = 2;
         public static struct_SetupItem stFontHeight;
-        public static ushort[] iSubFont_Number = {12, 16, 16};
+        public static ushort[] iSubFont_Number = new ushort[N_FONTS + 1];
 
         public static struct_SetupItem stFontWidth;
 
         //--- 切深----
         public static struct_SetupItem stHCutdepth;
 
-        public static struct_SetupItem[] stHCutMethod;
+        public static struct_SetupItem[] stHCutMethod = new struct_SetupItem[4];
 
         //--- 字距---
         public static struct_SetupItem stCharHSpace;
@@ -301,7 +301,7 @@ namespace BriroNix
         public static Label l_InputHint;
         public static FlowLayoutPanel flp_Edit;
         public string[] sDayofWeek = new string[7];
-        public static p_Seg[] p_Seg;
+        public static p_Seg[] p_Seg = new p_Seg[0];
         public int iFontHeightSizeFactorSelectedIndex = -1;
         public static Graphics gMeasure;
 
@@ -759,14 +759,14 @@ namespace BriroNix
         /// Splits an executable path into base, directory and file name. For
         /// "C:\A\TubePrinter\x.exe" it gives sExe "x.exe", sDir "TubePrinter" and sBase "C:\A".
         /// With only one backslash, as in "C:\x.exe", sDir is "" and sBase is "C:". The path must
-        /// contain at least one backslash, or Substring receives -1 and throws.
+        /// contain at least one backslash or slash, or Substring receives -1 and throws.
         /// </summary>
         private static void PartitionPath(string sFullPath, ref string sBase, ref string sDir, ref string sExe)
         {
             int i;
-            i = sFullPath.LastIndexOf("\\");
+            i = sFullPath.LastIndexOfAny(new char[] { '\\', '/' });
             sExe = sFullPath.Substring(i + 1);
-            int j = sFullPath.Substring(0, i).LastIndexOf("\\");
+            int j = sFullPath.Substring(0, i).LastIndexOfAny(new char[] { '\\', '/' });
             if (j == -1)
             {
                 sDir = "";

@@ -23,13 +23,13 @@ namespace BriroNix
 
             timer1.Enabled = false;
 
-            if (MCU.sComPortName != "")
+            if (Common.MCU.sComPortName != "")
             {
-                if (!MCU.COMport.IsOpen)
+                if (!Common.MCU.COMport.IsOpen)
                 {
                     try
                     {
-                        MCU.COMport.Open();
+                        Common.MCU.COMport.Open();
                     }
                     catch (Exception ex)
                     {
@@ -76,12 +76,12 @@ namespace BriroNix
                 }
             }
 
-            if (MCU.sComPortName != "")
+            if (Common.MCU.sComPortName != "")
             {
-                MCU.COMport.Close();
+                Common.MCU.COMport.Close();
             }
 
-            if (PCID.bSetCORESNEnable)
+            if (Common.PCID.bSetCORESNEnable)
             {
                 DEBUG_LENU_LENUM_Diff();
             }
@@ -136,15 +136,15 @@ namespace BriroNix
 
         private void btn_Print_Click(object sender, EventArgs e)
         {
-            if (PCID.sPCIDSN_TEST != null)
+            if (Common.PCID.sPCIDSN_TEST != null)
             {
-                if (PCID.sPCIDSN_TEST.Contains(PCID.lPCIDSN.ToString()) && MCU.bMCUOnline)
+                if (Common.PCID.sPCIDSN_TEST.Contains(Common.PCID.lPCIDSN.ToString()) && Common.MCU.bMCUOnline)
                 {
-                    PCID.bTemp_Log_Test = true;
+                    Common.PCID.bTemp_Log_Test = true;
                 }
                 else
                 {
-                    PCID.bTemp_Log_Test = false;
+                    Common.PCID.bTemp_Log_Test = false;
                 }
             }
 
@@ -164,7 +164,7 @@ namespace BriroNix
                 // restored from bDarkness_Backup after printing. The restore runs even when a
                 // sensor check refused the print.
                 bDarkcompensate = ra_DarkTestOn.Checked;
-                if (!cb_NoFCBetweenSet.Visible && MCU.bMCUOnline)
+                if (!cb_NoFCBetweenSet.Visible && Common.MCU.bMCUOnline)
                 {
                     //==============================================
                     if (ra_DarkTestOn.Checked)
@@ -219,7 +219,7 @@ namespace BriroNix
 
                     // Printing goes ahead if the MCU accepts connection request 1, or without an
                     // MCU for the group flag. Request 0 after the job releases it.
-                    if ((Common.MCU.bMCUOnline && Set_Connection_Request((byte)1)) || PCID.bZenvorixGroup)
+                    if ((Common.MCU.bMCUOnline && Set_Connection_Request((byte)1)) || Common.PCID.bZenvorixGroup)
                     {
                         if (t_InputNum.Visible)
                         {
@@ -261,7 +261,7 @@ namespace BriroNix
                                     // 根據在本次正式列印完成的段數(bMCUReportPrintErrorStop_and_Contflag == true), 
                                     // 再次調整開始列印的段數 iPRSkipSeg.
                                     iPRSkipSeg = Convert.ToInt16(iMCUPRSegCtrFinish);
-                                    int iCD = MCU.iCD;
+                                    int iCD = Common.MCU.iCD;
 
                                     while (iCD > 0 && iPRSkipSeg > 0)
                                     {
@@ -305,7 +305,7 @@ namespace BriroNix
                     iTimer1Ctr = 0;
                 }
 
-                if (!cb_NoFCBetweenSet.Visible && MCU.bMCUOnline)
+                if (!cb_NoFCBetweenSet.Visible && Common.MCU.bMCUOnline)
                 {
                     if (ra_DarkTestOn.Checked)
                     {
@@ -329,10 +329,10 @@ namespace BriroNix
 
             l_Progress2.Text = "重複:";
 
-            Log.WriteFtp("Print, MCU:" + MCU.lMCUIDSN.ToString() + ", RSN:" + RFID.lRSN.ToString() + ", MTMS:" + frm_Main.stSet.iPrintType.ToString() + frm_Main.stSet.MS.ToString() + ", SET:" + l_lbl_val[2].Text + ", SEG:" + iPR_OneSet_Seg + ", SETLEN:" + l_lbl_val[6].Text);
+            Log.WriteFtp("Print, MCU:" + Common.MCU.lMCUIDSN.ToString() + ", RSN:" + RFID.lRSN.ToString() + ", MTMS:" + frm_Main.stSet.iPrintType.ToString() + frm_Main.stSet.MS.ToString() + ", SET:" + l_lbl_val[2].Text + ", SEG:" + iPR_OneSet_Seg + ", SETLEN:" + l_lbl_val[6].Text);
 
             //系統 --> PCID
-            if (SQL.bConn_OK)
+            if (Common.SQL.bConn_OK)
             {
                 // The job log row is inserted on a background thread, which is joined at the end
                 // before the serial-number log update starts.
@@ -361,9 +361,9 @@ namespace BriroNix
             PRSeg.MT = frm_Main.stSet.iPrintType;
             PRSeg.MS = frm_Main.stSet.MS;
 
-            if (MCU.sComPortName != "")
+            if (Common.MCU.sComPortName != "")
             {
-                if (!MCU.COMport.IsOpen)
+                if (!Common.MCU.COMport.IsOpen)
                 {
                     if (!RetryMCUCOMportOpen())
                     {
@@ -373,10 +373,10 @@ namespace BriroNix
 
                 if (cb_Space.Checked)
                 {
-                    MCU.iCD = Convert.ToUInt16(t_CD.Text);
+                    Common.MCU.iCD = Convert.ToUInt16(t_CD.Text);
                 }
 
-                MCU.iPS = Convert.ToByte(frm_Main.stSet.iPrintSpeed);
+                Common.MCU.iPS = Convert.ToByte(frm_Main.stSet.iPrintSpeed);
 
                 if (l_TPHTemperature.Visible)
                 {
@@ -386,9 +386,9 @@ namespace BriroNix
                 }
 
                 // Clear serial port buffer
-                while (MCU.COMport.BytesToRead != 0)
+                while (Common.MCU.COMport.BytesToRead != 0)
                 {
-                    MCU.COMport.Read(tmpByte, 0, tmpByte.Length);
+                    Common.MCU.COMport.Read(tmpByte, 0, tmpByte.Length);
                 }
             }
 
@@ -439,7 +439,7 @@ namespace BriroNix
                 // cut. Otherwise every set may.
                 bool bNoFCBetweenSet_and_LastSegment = cb_NoFCBetweenSet.Checked ? (iSetPRing == Convert.ToInt16(l_lbl_val[2].Text) ? true : false) : true;
 
-                if ((MCU.bMCUOnline) && !cb_NoFCBetweenSet.Checked)
+                if ((Common.MCU.bMCUOnline) && !cb_NoFCBetweenSet.Checked)
                 {
                     PrintActionContrl((byte)7);
                 }
@@ -653,12 +653,12 @@ namespace BriroNix
 
             btn_Print.Focus();
 
-            if (MCU.sComPortName != "")
+            if (Common.MCU.sComPortName != "")
             {
-                MCU.COMport.Close();
+                Common.MCU.COMport.Close();
             }
 
-            if (Common.SQL.lPRSN != 0 && SQL.bConn_OK)
+            if (Common.SQL.lPRSN != 0 && Common.SQL.bConn_OK)
             {
                 thr_PRLOG_Ins.Join();
                 Thread thr_PRSLLOG_Upd = new Thread(SQLPRSLLOG);

@@ -10,9 +10,6 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows.Forms;
 
-using IS.NativeMethods;
-using IS.Util;
-using IS.Util.SerialPorts.SerialPortStream;
 using MySql.Data.MySqlClient;
 using Newtonsoft.Json;
 using ZXing;

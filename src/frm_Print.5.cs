@@ -17,7 +17,7 @@ namespace BriroNix
         /// </summary>
         /// <param name="PR_Segment"></param>
         /// <param name="sText"></param>
-        public static void MakeTestPtn7(frm_Print.PR_Segment PR_Segment, String sText)
+        public static void MakeTestPtn7(PR_Segment PR_Segment, String sText)
         {
             // Zero right and left segment margins, so the pattern starts and ends right at the
             // edges of the segment.
@@ -103,15 +103,15 @@ namespace BriroNix
             PR_Segment.BK[0].CS[0].CSCD = sData;
 
             PR_Segment.BK[0].NBM = 1;  //Bitmap 數量(0~2)
-            PR_Segment.BK[0].BM = new frm_Print.PR_BitMap[1];
-            PR_Segment.BK[0].BM[0] = new frm_Print.PR_BitMap();
+            PR_Segment.BK[0].BM = new PR_BitMap[1];
+            PR_Segment.BK[0].BM[0] = new PR_BitMap();
             PR_Segment.BK[0].BM[0].BOX = 0;
             PR_Segment.BK[0].BM[0].BOY = 0;
             PR_Segment.BK[0].BM[0].BSX = PR_Segment.BK[0].BP;
             PR_Segment.BK[0].BM[0].BSY = 128;
             PR_Segment.BK[0].BM[0].BEF = 0;   //邊框設定(0 : 無邊框，1 : 實線，2 : 分隔線)
-            PR_Segment.BK[0].BM[0].BXD = new frm_Print.PR_BitMapData[1];
-            PR_Segment.BK[0].BM[0].BXD[0] = new frm_Print.PR_BitMapData();
+            PR_Segment.BK[0].BM[0].BXD = new PR_BitMapData[1];
+            PR_Segment.BK[0].BM[0].BXD[0] = new PR_BitMapData();
             ClassResize<PR_BitMapData>(ref PR_Segment.BK[0].BM[0].BXD, PR_Segment.BK[0].BM[0].BSX);
 
             // Odd widths start each diagonal at the left end and even widths start at the right
@@ -180,7 +180,7 @@ namespace BriroNix
         /// </summary>
         /// <param name="PR_Segment"></param>
         /// <param name="sText"></param>
-        public static void MakeTestPtn8(frm_Print.PR_Segment PR_Segment, String sText)
+        public static void MakeTestPtn8(PR_Segment PR_Segment, String sText)
         {
             PR_Segment.SR = 0;    //無邊
             PR_Segment.SO = 0;    //無邊
@@ -290,15 +290,15 @@ namespace BriroNix
             PR_Segment.BK[0].CS[0].CSCD = sData;
 
             PR_Segment.BK[0].NBM = 1;  //Bitmap 數量(0~2)
-            PR_Segment.BK[0].BM = new frm_Print.PR_BitMap[1];
-            PR_Segment.BK[0].BM[0] = new frm_Print.PR_BitMap();
+            PR_Segment.BK[0].BM = new PR_BitMap[1];
+            PR_Segment.BK[0].BM[0] = new PR_BitMap();
             PR_Segment.BK[0].BM[0].BOX = 0;
             PR_Segment.BK[0].BM[0].BOY = 0;
             PR_Segment.BK[0].BM[0].BSX = PR_Segment.BK[0].BP;
             PR_Segment.BK[0].BM[0].BSY = 128;
             PR_Segment.BK[0].BM[0].BEF = 0;   //邊框設定(0 : 無邊框，1 : 實線，2 : 分隔線)
-            PR_Segment.BK[0].BM[0].BXD = new frm_Print.PR_BitMapData[1];
-            PR_Segment.BK[0].BM[0].BXD[0] = new frm_Print.PR_BitMapData();
+            PR_Segment.BK[0].BM[0].BXD = new PR_BitMapData[1];
+            PR_Segment.BK[0].BM[0].BXD[0] = new PR_BitMapData();
             ClassResize<PR_BitMapData>(ref PR_Segment.BK[0].BM[0].BXD, PR_Segment.BK[0].BM[0].BSX);
             //下載點陣圖格式(每個元素為一列需倒置,即第0列為最下方那列,再此只取0~127)
             for (int i = 0; i < PR_Segment.BK[0].BM[0].BSX; i++)
@@ -317,7 +317,7 @@ namespace BriroNix
         /// </summary>
         /// <param name="PR_Segment"></param>
         /// <param name="sText"></param>
-        public static void MakeTestPtn9(frm_Print.PR_Segment PR_Segment, String sText)
+        public static void MakeTestPtn9(PR_Segment PR_Segment, String sText)
         {
             // This segment is flagged as part of a multi-segment print (offset 1, index 2), not as
             // a single segment.
@@ -435,8 +435,8 @@ namespace BriroNix
                 PR_Segment.BK[0].CS[i].CSCD = sData;
             }
             PR_Segment.BK[0].NBM = 1;
-            PR_Segment.BK[0].BM = new frm_Print.PR_BitMap[1];
-            PR_Segment.BK[0].BM[0] = new frm_Print.PR_BitMap();
+            PR_Segment.BK[0].BM = new PR_BitMap[1];
+            PR_Segment.BK[0].BM[0] = new PR_BitMap();
             PR_Segment.BK[0].BM[0].BOX = 0;
             PR_Segment.BK[0].BM[0].BOY = 0;
             PR_Segment.BK[0].BM[0].BSX = PR_Segment.BK[0].BP;
@@ -444,8 +444,8 @@ namespace BriroNix
             // The frame setting here is 3, which lies outside the 0..2 range listed in the
             // comments above.
             PR_Segment.BK[0].BM[0].BEF = 3;
-            PR_Segment.BK[0].BM[0].BXD = new frm_Print.PR_BitMapData[1];
-            PR_Segment.BK[0].BM[0].BXD[0] = new frm_Print.PR_BitMapData();
+            PR_Segment.BK[0].BM[0].BXD = new PR_BitMapData[1];
+            PR_Segment.BK[0].BM[0].BXD[0] = new PR_BitMapData();
             ClassResize<PR_BitMapData>(ref PR_Segment.BK[0].BM[0].BXD, PR_Segment.BK[0].BM[0].BSX);
             //下載點陣圖格式(每個元素為一列需倒置,即第0列為最下方那列,再此只取0~127)
             for (int i = 0; i < PR_Segment.BK[0].BM[0].BSX; i++)
@@ -475,7 +475,7 @@ namespace BriroNix
         /// </summary>
         /// <param name="PR_Segment"></param>
         /// <param name="sQRText"></param>
-        public static void MakeQRCode(frm_Print.PR_Segment PR_Segment, String sQRText)
+        public static void MakeQRCode(PR_Segment PR_Segment, String sQRText)
         {
             // Rows trimmed from the top so the QR code fits the print height, with bias
             // iYBias_Offset. For example, print height 96 and bias 0 give 64 - 48 = 16 rows
@@ -489,8 +489,8 @@ namespace BriroNix
             PR_Segment.BK[0].NCS = 0;  //文字排列表數量(0~2)
             PR_Segment.BK[0].CS = null;
             PR_Segment.BK[0].NBM = 1;  //Bitmap 數量(0~2)
-            PR_Segment.BK[0].BM = new frm_Print.PR_BitMap[1];
-            PR_Segment.BK[0].BM[0] = new frm_Print.PR_BitMap();
+            PR_Segment.BK[0].BM = new PR_BitMap[1];
+            PR_Segment.BK[0].BM[0] = new PR_BitMap();
             PR_Segment.BK[0].BM[0].BOX = 0;    //印完 8Dot 沒碰觸到頭時才印 8Dot
             PR_Segment.BK[0].BM[0].BOY = 0;
             PR_Segment.BK[0].BM[0].BSX = 128;  //Bitmap X軸大小(1~75)
@@ -502,8 +502,8 @@ namespace BriroNix
             }
 
             PR_Segment.BK[0].BM[0].BEF = 0;    //邊框設定(0 : 無邊框，1 : 實線，2 : 分隔線)
-            PR_Segment.BK[0].BM[0].BXD = new frm_Print.PR_BitMapData[1];
-            PR_Segment.BK[0].BM[0].BXD[0] = new frm_Print.PR_BitMapData();
+            PR_Segment.BK[0].BM[0].BXD = new PR_BitMapData[1];
+            PR_Segment.BK[0].BM[0].BXD[0] = new PR_BitMapData();
             ClassResize<PR_BitMapData>(ref PR_Segment.BK[0].BM[0].BXD, PR_Segment.BK[0].BM[0].BSX);
 
             ZXing.BarcodeWriter BW = new ZXing.BarcodeWriter { Format = ZXing.BarcodeFormat.QR_CODE, Options = new ZXing.QrCode.QrCodeEncodingOptions { Height = 128, Width = 128, CharacterSet = "UTF-8" } };
@@ -651,7 +651,7 @@ namespace BriroNix
         /// <param name="l_TPHTemperature"></param>
         /// <param name="l_Printer_Error_Status"></param>
         /// <param name="OneSeg"></param>
-        public static void MakePRBitMap_and_SendMCU(frm_Print.PR_Segment PR_Segment, StreamWriter sw, bool bLog, double dTimeOut, Label l_Timer, Label l_TPHTemperature, Label l_Printer_Error_Status, bool bFullCut, struct_Seg OneSeg)
+        public static void MakePRBitMap_and_SendMCU(PR_Segment PR_Segment, StreamWriter sw, bool bLog, double dTimeOut, Label l_Timer, Label l_TPHTemperature, Label l_Printer_Error_Status, bool bFullCut, struct_Seg OneSeg)
         {
             // Variable substitution must run before the bitmap is rendered, so the printed image
             // holds the substituted text.
@@ -660,7 +660,7 @@ namespace BriroNix
             BitMap_and_SendMCU(PR_Segment, sw, bLog, dTimeOut, l_Timer, l_TPHTemperature, l_Printer_Error_Status, bFullCut, OneSeg, true);
         }
 
-        public static void MakeBARCODEBitMap_and_SendMCU(frm_Print.PR_Segment PR_Segment, StreamWriter sw, bool bLog, double dTimeOut, Label l_Timer, Label l_TPHTemperature, Label l_Printer_Error_Status, bool bFullCut, struct_Seg OneSeg)
+        public static void MakeBARCODEBitMap_and_SendMCU(PR_Segment PR_Segment, StreamWriter sw, bool bLog, double dTimeOut, Label l_Timer, Label l_TPHTemperature, Label l_Printer_Error_Status, bool bFullCut, struct_Seg OneSeg)
         {
             OneSeg.bmp = frm_Main.GenBarCode1D_RUN(OneSeg);
             // Bar codes are passed with bCheckA false, so dots are picked from the red level
@@ -670,7 +670,7 @@ namespace BriroNix
 
 
 
-        public static void BitMap_and_SendMCU(frm_Print.PR_Segment PR_Segment, StreamWriter sw, bool bLog, double dTimeOut, Label l_Timer, Label l_TPHTemperature, Label l_Printer_Error_Status, bool bFullCut, struct_Seg OneSeg, bool bCheckA)
+        public static void BitMap_and_SendMCU(PR_Segment PR_Segment, StreamWriter sw, bool bLog, double dTimeOut, Label l_Timer, Label l_TPHTemperature, Label l_Printer_Error_Status, bool bFullCut, struct_Seg OneSeg, bool bCheckA)
         {
             // This is a culture-aware string comparison, not a numeric one. It orders versions
             // correctly only while they keep the same zero-padded "NN.NN" form.
@@ -695,7 +695,7 @@ namespace BriroNix
         /// <param name="l_TPHTemperature"></param>
         /// <param name="l_Printer_Error_Status"></param>
         /// <param name="OneSeg"></param>
-        public static void BitMap_and_SendMCU_BXBT(frm_Print.PR_Segment PR_Segment, StreamWriter sw, bool bLog, double dTimeOut, Label l_Timer, Label l_TPHTemperature, Label l_Printer_Error_Status, bool bFullCut, struct_Seg OneSeg, bool bCheckA)
+        public static void BitMap_and_SendMCU_BXBT(PR_Segment PR_Segment, StreamWriter sw, bool bLog, double dTimeOut, Label l_Timer, Label l_TPHTemperature, Label l_Printer_Error_Status, bool bFullCut, struct_Seg OneSeg, bool bCheckA)
         {
             PR_Segment.SP = 1;
             PR_Segment.NB = 1;
@@ -784,8 +784,8 @@ namespace BriroNix
             PR_Segment.BK[0].NCS = 0;    //文字排列表數量(0~2)
             PR_Segment.BK[0].CS = null;
             PR_Segment.BK[0].NBM = 1;  //Bitmap 數量(0~2)
-            PR_Segment.BK[0].BM = new frm_Print.PR_BitMap[1];
-            PR_Segment.BK[0].BM[0] = new frm_Print.PR_BitMap();
+            PR_Segment.BK[0].BM = new PR_BitMap[1];
+            PR_Segment.BK[0].BM[0] = new PR_BitMap();
             PR_Segment.BK[0].BM[0].BOX = 0;
             PR_Segment.BK[0].BM[0].BOY = Convert.ToUInt16(iOffset);
             ushort iHeight = Convert.ToUInt16(OneSeg.bmp.Height);
@@ -797,8 +797,8 @@ namespace BriroNix
             }
             PR_Segment.BK[0].BM[0].BSY = iHeight;   //不印總長
             PR_Segment.BK[0].BM[0].BEF = 0;   //邊框設定(0 : 無邊框，1 : 實線，2 : 分隔線)
-            PR_Segment.BK[0].BM[0].BXD = new frm_Print.PR_BitMapData[1];
-            PR_Segment.BK[0].BM[0].BXD[0] = new frm_Print.PR_BitMapData();
+            PR_Segment.BK[0].BM[0].BXD = new PR_BitMapData[1];
+            PR_Segment.BK[0].BM[0].BXD[0] = new PR_BitMapData();
 
 
 

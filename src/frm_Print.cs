@@ -48,13 +48,13 @@ namespace BriroNix
         private Label[] l_lbl_val = new Label[MAX_LABEL_ITEM];
 
         private string[] slbl_item = new string[] {
-            BriroNix.ExtensionMethods.MyExtensions.Lang("PR_StartSeg"),
-            BriroNix.ExtensionMethods.MyExtensions.Lang("PR_StopSeg"),
-            BriroNix.ExtensionMethods.MyExtensions.Lang("PR_#Set(1-99)"),
-            BriroNix.ExtensionMethods.MyExtensions.Lang("PR_LengthAdjust"),
-            BriroNix.ExtensionMethods.MyExtensions.Lang("PR_InkRibbonRemaining"),
-            BriroNix.ExtensionMethods.MyExtensions.Lang("PR_OneSetLength"),
-            BriroNix.ExtensionMethods.MyExtensions.Lang("PR_AllPRLength")
+            ExtensionMethods.MyExtensions.Lang("PR_StartSeg"),
+            ExtensionMethods.MyExtensions.Lang("PR_StopSeg"),
+            ExtensionMethods.MyExtensions.Lang("PR_#Set(1-99)"),
+            ExtensionMethods.MyExtensions.Lang("PR_LengthAdjust"),
+            ExtensionMethods.MyExtensions.Lang("PR_InkRibbonRemaining"),
+            ExtensionMethods.MyExtensions.Lang("PR_OneSetLength"),
+            ExtensionMethods.MyExtensions.Lang("PR_AllPRLength")
         };
 
         private int iEditItem = -1;
@@ -204,7 +204,7 @@ namespace BriroNix
             btn_Pause.Name = "btn_Pause";
             btn_Pause.Size = new Size(166, 35);
             btn_Pause.TabIndex = 1;
-            btn_Pause.Text = BriroNix.ExtensionMethods.MyExtensions.Lang("btn_Pause");
+            btn_Pause.Text = ExtensionMethods.MyExtensions.Lang("btn_Pause");
             btn_Pause.UseVisualStyleBackColor = true;
             btn_Pause.Click += new System.EventHandler(btn_Pause_Click);
             panel1.Controls.Add(btn_Pause);         //v2.2.4.5
@@ -215,7 +215,7 @@ namespace BriroNix
             btn_Stop.Name = "btn_Stop";
             btn_Stop.Size = new Size(166, 34);
             btn_Stop.TabIndex = 2;
-            btn_Stop.Text = BriroNix.ExtensionMethods.MyExtensions.Lang("btn_Stop");
+            btn_Stop.Text = ExtensionMethods.MyExtensions.Lang("btn_Stop");
             btn_Stop.UseVisualStyleBackColor = true;
             btn_Stop.Visible = false;    //v2.2.4.5    ++
             btn_Stop.Click += new System.EventHandler(btn_Stop_Click);
@@ -307,8 +307,8 @@ namespace BriroNix
             #endregion
 
             //v2.3.1.5  ++
-            btn_PreView.Text = BriroNix.ExtensionMethods.MyExtensions.Lang("btn_PR_Preview");
-            btn_Print.Text = BriroNix.ExtensionMethods.MyExtensions.Lang("btn_PR_Print");
+            btn_PreView.Text = ExtensionMethods.MyExtensions.Lang("btn_PR_Preview");
+            btn_Print.Text = ExtensionMethods.MyExtensions.Lang("btn_PR_Print");
             //v2.3.1.5  --
 
             Check_Ribbon(false);
@@ -325,7 +325,7 @@ namespace BriroNix
             frm_Main.stSet.iDensity = 0;
             
             #region v2.3.3.19
-            cb_NoFCBetweenSet.Text = BriroNix.ExtensionMethods.MyExtensions.Lang("cb_NoFCBetweenSet");
+            cb_NoFCBetweenSet.Text = ExtensionMethods.MyExtensions.Lang("cb_NoFCBetweenSet");
             // Any segment containing the density and temperature template marks this as a density
             // test job. That hides the no-cut-between-sets option and shows the test panel
             // instead, with all inputs disabled until test mode is turned on.
@@ -341,14 +341,14 @@ namespace BriroNix
             if (cb_NoFCBetweenSet.Visible == false)
             {
                 p_Darkness_Test.Visible = true;
-                ra_DarkTestOff.Text = BriroNix.ExtensionMethods.MyExtensions.Lang("DarkTest_ra_DarkTestOff");
-                ra_DarkTestOn.Text = BriroNix.ExtensionMethods.MyExtensions.Lang("DarkTest_ra_DarkTestOn");
-                cb_DarkTest_P1.Text = BriroNix.ExtensionMethods.MyExtensions.Lang("DarkTest_cb_DarkTest_P1");
-                cb_DarkTest_P2.Text = BriroNix.ExtensionMethods.MyExtensions.Lang("DarkTest_cb_DarkTest_P2");
-                cb_DarkTest_P3.Text = BriroNix.ExtensionMethods.MyExtensions.Lang("DarkTest_cb_DarkTest_P3");
-                cb_DarkTest_M1.Text = BriroNix.ExtensionMethods.MyExtensions.Lang("DarkTest_cb_DarkTest_M1");
-                cb_DarkTest_M2.Text = BriroNix.ExtensionMethods.MyExtensions.Lang("DarkTest_cb_DarkTest_M2");
-                cb_DarkTest_M3.Text = BriroNix.ExtensionMethods.MyExtensions.Lang("DarkTest_cb_DarkTest_M3");
+                ra_DarkTestOff.Text = ExtensionMethods.MyExtensions.Lang("DarkTest_ra_DarkTestOff");
+                ra_DarkTestOn.Text = ExtensionMethods.MyExtensions.Lang("DarkTest_ra_DarkTestOn");
+                cb_DarkTest_P1.Text = ExtensionMethods.MyExtensions.Lang("DarkTest_cb_DarkTest_P1");
+                cb_DarkTest_P2.Text = ExtensionMethods.MyExtensions.Lang("DarkTest_cb_DarkTest_P2");
+                cb_DarkTest_P3.Text = ExtensionMethods.MyExtensions.Lang("DarkTest_cb_DarkTest_P3");
+                cb_DarkTest_M1.Text = ExtensionMethods.MyExtensions.Lang("DarkTest_cb_DarkTest_M1");
+                cb_DarkTest_M2.Text = ExtensionMethods.MyExtensions.Lang("DarkTest_cb_DarkTest_M2");
+                cb_DarkTest_M3.Text = ExtensionMethods.MyExtensions.Lang("DarkTest_cb_DarkTest_M3");
                 DarkTest_cbEnable(false);
                 DarkTest_tEnable(false);
             }

@@ -97,7 +97,7 @@ namespace BriroNix
       // Reselectitem must run before SetLabelActive and before l_Range, b_Range and l_Line are
       // placed, because it decides which of those controls are visible for the selected item.
       this.Reselectitem();
-      this.SetLabelActive(this.stS[this.iSetupPage].iSelectIndex);
+      this.SetLabelActive(stS[iSetupPage].iSelectIndex);
       this.l_Range.Location = this.Point_Calc(750, 10 + this.iH_Offset_Right);
       this.l_Range.Size = this.Size_Calc(130, LBL_HEIGHT);
       this.l_Range.Font = fFontNormal;
@@ -262,7 +262,7 @@ namespace BriroNix
     /// </summary>
     private void Reselectitem()
     {
-      switch ((int) this.stS[this.iSetupPage].stIT[this.stS[this.iSetupPage].iSelectIndex].iEditLineType)
+      switch ((int) stS[iSetupPage].stIT[stS[iSetupPage].iSelectIndex].iEditLineType)
       {
         case 0:
           this.l_Range.Visible = false;
@@ -286,7 +286,7 @@ namespace BriroNix
             this.b_L[index].Visible = true;
           // Highlights the first line button when all lines hold the same data, and the second one
           // when they differ.
-          this.SetLineActive(!this.b_LineDataSame(this.iSetupPage, this.stS[this.iSetupPage].iSelectIndex) ? 1 : 0, this.iMax_LineBTN);
+          this.SetLineActive(!this.b_LineDataSame(iSetupPage, stS[iSetupPage].iSelectIndex) ? 1 : 0, this.iMax_LineBTN);
           break;
       }
       for (ushort index = 0; (int) index < 10; ++index)
@@ -296,7 +296,7 @@ namespace BriroNix
         this.l_lbl_selectitem[(int) index].Size = this.Size_Calc(350, LBL_HEIGHT);
       }
       for (int index = 0; index < MAX_ITEM_PANEL; ++index)
-        this.p_I[index].Location = this.Point_Calc(SETUP_PANEL_WIDTH, this.iselectitem_H_Offset[(int) this.stS[this.iSetupPage].stIT[this.stS[this.iSetupPage].iSelectIndex].iEditLineType] + this.iH_Offset_Right);
+        this.p_I[index].Location = this.Point_Calc(SETUP_PANEL_WIDTH, this.iselectitem_H_Offset[(int) stS[iSetupPage].stIT[stS[iSetupPage].iSelectIndex].iEditLineType] + this.iH_Offset_Right);
     }
 
     private Point Point_Calc(int X, int Y)

@@ -19,7 +19,7 @@ using System.IO.Compression;
 
 namespace ExtensionMethods
 {
-    public static class MyExtensions
+    public static partial class MyExtensions
     {
 
 
@@ -45,30 +45,6 @@ namespace ExtensionMethods
                     // Keys match after trimming and ignoring case; the value is returned
                     // untrimmed. The first matching line wins.
                     if (segments.Length == 2 && segments[0].Trim().Equals(idString, StringComparison.InvariantCultureIgnoreCase))
-                    {
-                        value = segments[1];
-                        break;
-                    }
-                }
-            }
-            return value;
-        }
-
-        /// <summary>
-        /// Same lookup as the Control overload, keyed by the string itself, so literals can be
-        /// translated directly.
-        /// </summary>
-        public static string Lang(this string l)
-        {
-            String value = string.Empty;
-            string s_RC = AppDomain.CurrentDomain.BaseDirectory + "lang.cs";
-            if (!string.IsNullOrEmpty(l) && File.Exists(s_RC))
-            {
-                string[] linesArray = File.ReadAllLines(s_RC);
-                foreach (var line in linesArray)
-                {
-                    string[] segments = line.Split('=');
-                    if (segments.Length == 2 && segments[0].Trim().Equals(l, StringComparison.InvariantCultureIgnoreCase))
                     {
                         value = segments[1];
                         break;
