@@ -1,0 +1,40 @@
+#!/bin/sh
+# Stand-in for the maker's web server: plain python3 http.server serving stubs/web/root/ on
+#   127.0.0.1:80   for http://www.vendor.example/service/...   (and www-cn.vendor.example)
+#   127.0.0.1:8295 for http://files.vendor.example:8295/PROG/... (the code's rewrite when the OS
+#                  version starts with "6."; root/PROG links to root/service)
+# Port 80 needs root. The host names are pointed at 127.0.0.1 in /etc/hosts if missing.
+# Usage: start.sh        start (safe to run again)
+#        start.sh stop   stop it
+set -e
+ROOT=$(cd "$(dirname "$0")" && pwd)/root
+RUN=${BRIRONIX_WEB_DIR:-/var/tmp/brironix-web}
+mkdir -p "$RUN"
+
+for port in 80 8295; do
+  PIDF=$RUN/http-$port.pid
+  if [ "$1" = stop ]; then
+    [ -f "$PIDF" ] && kill "$(cat "$PIDF")" 2>/dev/null || true
+    rm -f "$PIDF"
+    continue
+  fi
+  if [ -f "$PIDF" ] && kill -0 "$(cat "$PIDF")" 2>/dev/null; then continue; fi
+  setsid python3 -m http.server --bind 127.0.0.1 --directory "$ROOT" "$port" \
+    </dev/null >"$RUN/http-$port.log" 2>&1 &
+  echo $! >"$PIDF"
+  i=0
+  until python3 -c "import socket; socket.create_connection(('127.0.0.1', $port), 1)" 2>/dev/null; do
+    i=$((i + 1))
+    if [ $i -gt 20 ] || ! kill -0 "$(cat "$PIDF")" 2>/dev/null; then
+      echo "web stand-in on port $port did not start, see $RUN/http-$port.log" >&2; exit 1
+    fi
+    sleep 0.25
+  done
+done
+[ "$1" = stop ] && exit 0
+
+for h in www.vendor.example www-cn.vendor.example files.vendor.example; do
+  awk -v h="$h" '$1 == "127.0.0.1" { for (i = 2; i <= NF; i++) if ($i == h) f = 1 } END { exit !f }' /etc/hosts ||
+    echo "127.0.0.1 $h" >>/etc/hosts
+done
+echo "web stand-in on 127.0.0.1:80 and :8295 serving $ROOT"
