@@ -3,6 +3,11 @@
 #   127.0.0.1:80   for http://www.vendor.example/service/...   (and www-cn.vendor.example)
 #   127.0.0.1:8295 for http://files.vendor.example:8295/PROG/... (the code's rewrite when the OS
 #                  version starts with "6."; root/PROG links to root/service)
+# root/service holds what the code downloads: Manual<language>.pdf (Common.Check_and_DownloadManual;
+# sizes in the Variable rows MANUALSIZE<n>), and files an update row in PROG (shipped empty) may
+# name: Zenvorix-8295-010300.zip (a stand-in program archive, for the update check and download
+# only), Zenvorix-ET81-FW0137.bin and Zenvorix-ET81-BM0108.bin (stand-in firmware / bitmap images
+# with the 128-byte header frm_Setup.6.cs reads, for the printer stand-in's model ET81).
 # Port 80 needs root. The host names are pointed at 127.0.0.1 in /etc/hosts if missing.
 # Usage: start.sh        start (safe to run again)
 #        start.sh stop   stop it
