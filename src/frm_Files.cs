@@ -336,7 +336,7 @@ namespace BriroNix
 
                     // CR and LF each split separately, so CRLF, lone LF and lone CR all end a row.
                     // RemoveEmptyEntries drops blank rows.
-                    var sDatas = sData.Split(Environment.NewLine.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+                    var sDatas = sData.Split("\r\n".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
 
                     fiset = new FI_Set();
                     fiset.SG = new FI_Segment[sDatas.Length];
@@ -433,7 +433,7 @@ namespace BriroNix
                     }
                     else
                     {
-                        frm_Main.stSeg[iWhichStPtr].bmp = (Bitmap)Image.FromFile(frm_Main.sImagePath + "Violation.png");
+                        frm_Main.GenSegBitmap(iWhichStPtr);
                     }
 
                     frm_Main.p_Seg[iWhichStPtr].p_Bmp.Image = frm_Main.stSeg[iWhichStPtr].bmp;
@@ -543,7 +543,7 @@ namespace BriroNix
                     stream.Close();
                     sData = sData.Replace("\t", "");
 
-                    var sDatas = sData.Split(Environment.NewLine.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+                    var sDatas = sData.Split("\r\n".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
 
                     fiset = new FI_Set();
                     fiset.SG = new FI_Segment[sDatas.Length];

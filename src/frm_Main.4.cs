@@ -231,7 +231,7 @@ namespace BriroNix
 			// Index 4 opens the manual for the current language, and only if the file exists.
 			if (index == 4 && File.Exists(frm_Main.sAppDataPath + "\\Manual" + Common.iLanguage + ".pdf"))
 			{
-				Process.Start(frm_Main.sAppDataPath + "\\Manual" + Common.iLanguage + ".pdf");
+				Process.Start(Environment.OSVersion.Platform == PlatformID.Unix ? "xdg-open" : frm_Main.sAppDataPath + "\\Manual" + Common.iLanguage + ".pdf", Environment.OSVersion.Platform == PlatformID.Unix ? "\"" + (frm_Main.sAppDataPath + "\\Manual" + Common.iLanguage + ".pdf").Replace('\\', '/') + "\"" : "");
 			}
 		}
 

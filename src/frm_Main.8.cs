@@ -478,7 +478,7 @@ namespace BriroNix
 
 
             System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(128, 128);
-            bmp = barcodeWriter.Write(stSeg[iSeg].sText);
+            bmp = barcodeWriter.Write(stSeg[iSeg].sText.Substring(3));
             stSeg[iSeg].bmp = bmp;
 
         }

@@ -141,7 +141,7 @@ namespace BriroNix
 
         public static ushort iFrame_Width;
         public static ushort iMARGIN_PIXEL_LR = 15; //水平方向左右邊界 15 Pixel
-        public static ushort iMARGIN_PIXEL_TB = 25; //垂直方向上下邊界 25 Pixel
+        public static ushort iMARGIN_PIXEL_TB = 0; //垂直方向上下邊界 0 Pixel
 
         //========================編輯------------
         public static struct_Set stSet;

@@ -46,9 +46,34 @@ namespace BriroNix.Tests
             Assert.True(shown.WaitOne(TimeSpan.FromSeconds(180)), "frm_Main did not come up");
         }
 
-        /// <summary>Runs f on the UI thread.</summary>
-        public T Ui<T>(Func<T> f) => (T)Main.Invoke(f);
-        public void Ui(Action a) => Main.Invoke(a);
+        /// <summary>
+        /// Runs f on the UI thread. When message boxes hold it for 30 s, they are closed (so that
+        /// later tests are not held too) and the test fails with their text.
+        /// </summary>
+        public T Ui<T>(Func<T> f)
+        {
+            if (!Main.InvokeRequired)
+                return f();
+            IAsyncResult r = Main.BeginInvoke(f);
+            while (!r.AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(30)))
+            {
+                string sBoxes = "";
+                bool bLate = false;
+                IAsyncResult c = Main.BeginInvoke((Action)(() =>
+                {
+                    foreach (Form box in Application.OpenForms.Cast<Form>().Where(x => !bLate && x.GetType().Name == "MessageBoxForm").ToArray())
+                    {
+                        sBoxes += " \"" + box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box) + "\"";
+                        box.DialogResult = DialogResult.Cancel;
+                    }
+                }));
+                bLate = !c.AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(5));
+                if (sBoxes != "")
+                    throw new TimeoutException("the UI thread was held by message boxes:" + sBoxes);
+            }
+            return (T)Main.EndInvoke(r);
+        }
+        public void Ui(Action a) => Ui(() => { a(); return 0; });
 
         /// <summary>A private field of frm_Main.</summary>
         public T Get<T>(string sName) => (T)typeof(frm_Main).GetField(sName, BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).GetValue(Main);
@@ -76,17 +101,73 @@ namespace BriroNix.Tests
             Main.EndInvoke(r);
         }
 
-        public T WaitForm<T>() where T : Form
+        public T WaitForm<T>(Func<T, bool> which = null) where T : Form
         {
             for (int i = 0; i < 600; i++)
             {
-                T f = Ui(() => Application.OpenForms.OfType<T>().FirstOrDefault(x => x.Visible));
+                T f = Ui(() => Application.OpenForms.OfType<T>().FirstOrDefault(x => x.Visible && (which == null || which(x))));
                 if (f != null)
                     return f;
                 Thread.Sleep(100);
             }
             throw new TimeoutException(typeof(T).Name + " did not open");
         }
+
+        /// <summary>
+        /// Runs a on the UI thread without waiting for it, for steps that open modal windows or
+        /// message boxes one after another; End waits until it has returned.
+        /// </summary>
+        public IAsyncResult Begin(Action a) => Main.BeginInvoke(a);
+
+        public void End(IAsyncResult r)
+        {
+            Assert.True(r.AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(60)), "the call did not return");
+            Main.EndInvoke(r);
+        }
+
+        /// <summary>The control named sName inside parent (e.g. a private field of a window).</summary>
+        public static T Find<T>(Control parent, string sName) where T : Control => (T)parent.Controls.Find(sName, true).Single();
+
+        /// <summary>Waits for a message box, answers it with dr and returns its text.</summary>
+        public string AnswerMessageBox(DialogResult dr)
+        {
+            Form f = WaitForm<Form>(x => x.GetType().Name == "MessageBoxForm");
+            return Ui(() =>
+            {
+                string s = (string)f.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(f);
+                f.DialogResult = dr;
+                return s;
+            });
+        }
+
+        /// <summary>Waits for an open or save file dialog (Mono's), enters sPath and confirms it.</summary>
+        public void ChooseFile(string sPath)
+        {
+            Form f = WaitForm<Form>(x => x.GetType().Name == "DialogForm");
+            Ui(() =>
+            {
+                object dlg = f.GetType().GetField("owner", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(f);
+                FieldInfo Field(string s) => typeof(FileDialog).GetField(s, BindingFlags.Instance | BindingFlags.NonPublic);
+                ((ComboBox)Field("fileNameComboBox").GetValue(dlg)).Text = sPath;
+                ((Button)Field("openSaveButton").GetValue(dlg)).PerformClick();
+            });
+        }
+
+        /// <summary>
+        /// Starts a new label of material iType from the program's defaults (no TP20.ini), as the
+        /// New choice and a material picture on the start screen do (that screen has one segment).
+        /// </summary>
+        public void NewLabel(int iType)
+        {
+            File.Delete(Path.Combine(sAppData, "TP20.ini"));
+            if (frm_Main.stSeg.Length > 1)
+                Call("delete_All_Segment");
+            Call("p_Sel_New_Click", null, null);
+            Call("p_btn_type_Click", iType);
+        }
+
+        /// <summary>Puts s in the input box with the cursor at its end, as typing it leaves them.</summary>
+        public void Type(string s) => Ui(() => { frm_Main.t_Input.Text = s; frm_Main.t_Input.Select(s.Length, 0); });
 
         public void Dispose()
         {
