@@ -672,7 +672,8 @@ namespace BriroNix
                 sw.Close();
                 Tmpfs.Close();
                 Process Notepad = new Process();
-                Notepad.StartInfo.FileName = Environment.CurrentDirectory + @"\" + sFilename;
+                Notepad.StartInfo.FileName = "notepad.exe";
+                Notepad.StartInfo.Arguments = "\"" + Environment.CurrentDirectory + @"\" + sFilename + "\"";
                 Notepad.Start();
             }
         }

@@ -391,7 +391,7 @@ namespace BriroNix
         private void b_EditPrintSize_Click(object sender, EventArgs e)
         {
             new Process { 
-                StartInfo = { FileName = frm_Main.sFullPathPrintSize }
+                StartInfo = { FileName = "notepad.exe", Arguments = "\"" + frm_Main.sFullPathPrintSize + "\"" }
             }.Start();
         }
 

@@ -92,7 +92,7 @@ class Printer:
         self.material = {}       # (MT, MS) -> [H, V, half, full]
         self.cutter = {}         # (MT, MS) -> [half, full]
         self.motor = {}          # (MT, MS) -> [m1, m2, m3] (us, none 0)
-        self.printer_id, self.serial, self.name = 180000500, 'ET81A24000500', 'Stub Printer'
+        self.printer_id, self.serial, self.name = 180000500, 'ET81A24000500', ''   # name: no alias set yet
         self.sales_area, self.core_serial = bytes(8), 'CORE24000500'
         self.ble_enabled, self.ble_display = 0, 0
         # statistics (lengths in dots at 300 dpi)
