@@ -15,7 +15,7 @@ dev=/dev/ttyUSB$n
 run=${PRINTER_RUN_DIR:-/tmp}/printer-ttyUSB$n
 here=$(cd "$(dirname "$0")" && pwd)
 
-running() { [ -f "$run.pid" ] && kill -0 "$(cat "$run.pid")" 2>/dev/null; }
+running() { [ -f "$run.pid" ] && [ "$(cat "/proc/$(cat "$run.pid")/comm" 2>/dev/null)" = socat ] && [ -e "$dev" ]; }
 
 if [ "$cmd" = stop ]; then
     if running; then
@@ -29,7 +29,9 @@ if [ "$cmd" = stop ]; then
 fi
 
 if running; then echo "printer stand-in already running on $dev (pid $(cat "$run.pid"))"; exit 0; fi
-if [ -e "$dev" ] || [ -L "$dev" ]; then echo "$dev already exists; pass another number" >&2; exit 1; fi
+# A link left by a stand-in that was killed (socat had no time to remove it) is taken over.
+[ -L "$dev" ] && rm -f "$dev"
+if [ -e "$dev" ]; then echo "$dev already exists; pass another number" >&2; exit 1; fi
 command -v socat >/dev/null || { echo "socat is not installed (apt-get install socat)" >&2; exit 1; }
 
 rm -f "$run.error"

@@ -23,7 +23,7 @@ for port in 80 8295; do
     rm -f "$PIDF"
     continue
   fi
-  if [ -f "$PIDF" ] && kill -0 "$(cat "$PIDF")" 2>/dev/null; then continue; fi
+  if python3 -c "import socket; socket.create_connection(('127.0.0.1', $port), 1)" 2>/dev/null; then continue; fi
   setsid python3 -m http.server --bind 127.0.0.1 --directory "$ROOT" "$port" \
     </dev/null >"$RUN/http-$port.log" 2>&1 &
   echo $! >"$PIDF"
