@@ -116,7 +116,8 @@ namespace BriroNix
             int iPos = 0;
             for (int l = 0; l < nLines; l++)
             {
-                bmpLines[l] = GenLineBitmap(sLines[l].Replace("\r", ""), sAttrib.Substring(iPos, sLines[l].Replace("\r", "").Length), OneSeg.Line[l], OneSeg.iCharHV, bScreen);
+                string sLine = sLines[l].Replace("\r", "");
+                bmpLines[l] = GenLineBitmap(sLine, sAttrib.Substring(iPos, sLine.Length), OneSeg.Line[l], OneSeg.iCharHV, bScreen);
                 iPos += sLines[l].Length + 1;
                 iLineW[l] = bmpLines[l].Width;
                 iLineH[l] = bmpLines[l].Height;
@@ -178,7 +179,8 @@ namespace BriroNix
             int[] iCharH = new int[sLine.Length];
             int[] iCharW = new int[sLine.Length];
             Font[] fonts = new Font[sLine.Length];
-            using (Graphics gMeasureLine = Graphics.FromImage(new Bitmap(1, 1)))
+            using (Bitmap bmpMeasure = new Bitmap(1, 1))
+            using (Graphics gMeasureLine = Graphics.FromImage(bmpMeasure))
                 for (int i = 0; i < sLine.Length; i++)
                 {
                     int h = iH;
