@@ -19,7 +19,7 @@ namespace BriroNix.Tests
     public class AppFixture : IDisposable
     {
         public frm_Main Main;
-        public bool bPromptAtStart;
+        public bool bPromptAtStart, bTimerAtStart;
         public string sAppData;
         private readonly Thread ui;
 
@@ -37,7 +37,12 @@ namespace BriroNix.Tests
             ui = new Thread(() =>
             {
                 Main = new frm_Main();
-                Main.Shown += (s, e) => { bPromptAtStart = Get<PictureBox>("p_Prompt").Visible; shown.Set(); };
+                Main.Shown += (s, e) =>
+                {
+                    bPromptAtStart = Get<PictureBox>("p_Prompt").Visible;
+                    bTimerAtStart = Get<System.Windows.Forms.Timer>("timer1").Enabled;
+                    shown.Set();
+                };
                 Application.Run(Main);
             });
             ui.SetApartmentState(ApartmentState.STA);

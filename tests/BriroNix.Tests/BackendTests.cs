@@ -164,10 +164,6 @@ namespace BriroNix.Tests
             WaitRefusedPrinter();
             string sFW = WebFile("Zenvorix-ET81-FW0137.bin"), sBM = WebFile("Zenvorix-ET81-BM0108.bin");
             Assert.Equal(new[] { "ET81", "01.36", "0107" }, new[] { Common.MCU.sFWID, Common.MCU.sFirmwareVer, Common.MCU.sBMP_Version });
-            // frm_Setup, which takes over the update, works on the current segment: leave the
-            // continue / new prompt as a user does before the update is offered
-            if (app.Ui(() => app.Get<PictureBox>("p_Prompt").Visible))
-                app.Call("p_Sel_Cont_Click", null, EventArgs.Empty);
             try
             {
                 AddProg("ET81", "0137", Md5(sFW), sFW);
@@ -258,9 +254,15 @@ namespace BriroNix.Tests
 
         // ---- helpers --------------------------------------------------------------------------------
 
-        /// <summary>Waits until the start's SQL_INIT has registered and the first timer tick has checked for a program update.</summary>
+        /// <summary>
+        /// Leaves the continue / new prompt as a user does (the timer runs once a job is open), then
+        /// waits until the start's SQL_INIT has registered and the first timer tick has checked for
+        /// a program update.
+        /// </summary>
         private void WaitStarted()
         {
+            if (app.Ui(() => app.Get<PictureBox>("p_Prompt").Visible))
+                app.Call("p_Sel_Cont_Click", null, EventArgs.Empty);
             Assert.True(Until(() => Common.SQL != null && Common.SQL.bConn_OK && Common.CheckPROGNewVer.bNotAskProgUpdate, 90), "no registration at start");
             app.Ui(() => 0);
         }

@@ -15,6 +15,8 @@ namespace BriroNix.Tests
         public void StartShowsTheContinueOrNewPromptForTheLastJob()
         {
             Assert.True(app.bPromptAtStart);
+            // The timer (autosave, update offers) starts once a job is open, not at the prompt.
+            Assert.False(app.bTimerAtStart);
             Assert.Equal("frm_Main", app.Ui(() => Application.OpenForms["frm_Main"].Name));
             Assert.NotEmpty(Common.language);
         }

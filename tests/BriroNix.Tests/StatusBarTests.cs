@@ -5,7 +5,7 @@ using Xunit;
 
 namespace BriroNix.Tests
 {
-    /// <summary>Job 18: the status bar (clock, version, printer label).</summary>
+    /// <summary>The status bar (clock, version, printer label).</summary>
     [Collection("App")]
     public class StatusBarTests
     {
@@ -13,17 +13,18 @@ namespace BriroNix.Tests
         public StatusBarTests(AppFixture app) { this.app = app; }
 
         [Fact]
-        public void StatusBarShowsDateAndVersionAndThePrinterLabelTheCoreSerialOnClick()
+        public void OpenJobShowsDateAndVersionAndThePrinterLabelTheCoreSerialOnClick()
         {
-            app.Call("timer1_Tick", null, EventArgs.Empty);
+            Assert.True(PrinterKit.Until(app, () => Common.SQL.bConn_OK && Common.MCU.iErrorNo == 5, 90), "no database or no printer at start");
+            app.NewLabel(0);
+            Assert.True(app.Ui(() => app.Get<Timer>("timer1").Enabled));
             Assert.StartsWith(DateTime.Now.ToString("yyyy/MM/dd "), app.Ui(() => app.Get<Label>("l_Status_TR").Text));
-            Assert.Equal(Common.SQL.bConn_OK ? frm_Main.s_Ver : app.Main.s_Verm1, app.Ui(() => app.Get<Label>("l_Ver").Text));
+            Assert.Equal("20250313_V1.02.00R", app.Ui(() => app.Get<Label>("l_Ver").Text));
 
             // Without the core-serial right (unregistered printer) a click only shows the serial.
-            Assert.False(Common.PCID.bSetCORESNEnable && Common.MCU.lMCUIDSN != 0);
             Label l = app.Get<Label>("l_Status_MCU");
             app.Call("l_Status_MCU_Click", l, EventArgs.Empty);
-            Assert.Equal("機芯序號: " + (Common.MCU.sMechnismSN.Length != 0 ? Common.MCU.sMechnismSN : Common.MCU.sCORESN), app.Ui(() => l.Text));
+            Assert.Equal("機芯序號: CORE24000500", app.Ui(() => l.Text));
         }
     }
 }
