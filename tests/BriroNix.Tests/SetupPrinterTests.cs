@@ -8,7 +8,7 @@ using Xunit;
 namespace BriroNix.Tests
 {
     /// <summary>
-    /// Jobs 15–17: the Setup items that talk to the printer, through frm_Setup's own handlers
+    /// The Setup pages, through frm_Setup's own handlers. The items that talk to the printer run
     /// against an own printer stand-in held online (OnlinePrinter); what they change is read back
     /// from the printer with the program's Common.Get_* functions.
     /// </summary>
@@ -47,6 +47,48 @@ namespace BriroNix.Tests
             Device_Configuration d = new Device_Configuration();
             app.Ui(() => Assert.True(Common.Get_Read_Device_Configuration(ref d)));
             return d;
+        }
+
+        [Fact]
+        public void RangeAppliesTheSegmentLengthToTheChosenSegments_ARefusedRangeChangesNothing()
+        {
+            app.NewLabel(0);
+            foreach (string s in new[] { "R1", "R2" })
+            {
+                app.Type(s);
+                app.Call("b_btn_in_Click", 2);
+            }
+            app.Type("R3");
+            app.Ui(() => frm_Main.Set_p_Seg_CurrentPtr(frm_Main.p_Seg[0].p_Bmp, EventArgs.Empty));
+            string sFile = Path.Combine(Path.GetTempPath(), "brironix-" + Path.GetRandomFileName() + ".ETB");
+            string[] Saved()
+            {
+                app.Ui(() => frm_Main.FileWriteJson(sFile, frm_Main.stSeg.Length, true));
+                return System.Text.RegularExpressions.Regex.Matches(File.ReadAllText(sFile), "\"SL\": (\\d+)").Cast<System.Text.RegularExpressions.Match>().Select(m => m.Groups[1].Value).ToArray();
+            }
+
+            IAsyncResult menu = app.Begin(() => app.Call("b_btn_menu_Click", 1));
+            frm_Setup f = app.WaitForm<frm_Setup>();
+            Item(f, 0, 1);
+            app.Ui(() => { F<TextBox>(f, "t_SegLength").Text = "30"; PrinterKit.Call(f, "t_SegLength_Leave", f, EventArgs.Empty); });
+            IAsyncResult range = app.Begin(() => PrinterKit.Click(F<Button>(f, "b_Range")));
+            frm_SetupRange r = app.WaitForm<frm_SetupRange>();
+            void Ok(string sFrom, string sTo) => app.Ui(() =>
+            {
+                AppFixture.Find<TextBox>(r, "t_From").Text = sFrom;
+                AppFixture.Find<TextBox>(r, "t_To").Text = sTo;
+                app.Begin(() => AppFixture.Find<Button>(r, "b_OK").PerformClick());
+            });
+            Ok("3", "1");
+            Assert.Equal("請輸入介於 1 和 3 的值", app.AnswerMessageBox(DialogResult.OK));
+            Assert.Equal(new[] { "300", "200", "200" }, Saved());
+            Ok("1", "3");
+            app.End(range);
+            app.Ui(() => f.Close());
+            app.End(menu);
+
+            Assert.Equal(new[] { "300", "300", "300" }, Saved());
+            File.Delete(sFile);
         }
 
         [Fact]
