@@ -5,9 +5,10 @@
 #                  version starts with "6."; root/PROG links to root/service)
 # root/service holds what the code downloads: Manual<language>.pdf (Common.Check_and_DownloadManual;
 # sizes in the Variable rows MANUALSIZE<n>), and files an update row in PROG (shipped empty) may
-# name: Zenvorix-8295-010300.zip (a stand-in program archive, for the update check and download
-# only), Zenvorix-ET81-FW0137.bin and Zenvorix-ET81-BM0108.bin (stand-in firmware / bitmap images
-# with the 128-byte header frm_Setup.6.cs reads, for the printer stand-in's model ET81).
+# name: Zenvorix-8295-010300.zip (the program's own build, src/bin/Debug/net48 if built, zipped
+# here at each start under TubePrinter/ as the self-update unpacks it), Zenvorix-ET81-FW0137.bin
+# and Zenvorix-ET81-BM0108.bin (stand-in firmware / bitmap images with the 128-byte header
+# frm_Setup.6.cs reads, for the printer stand-in's model ET81).
 # Port 80 needs root. The host names are pointed at 127.0.0.1 in /etc/hosts if missing.
 # Usage: start.sh        start (safe to run again)
 #        start.sh stop   stop it
@@ -15,6 +16,19 @@ set -e
 ROOT=$(cd "$(dirname "$0")" && pwd)/root
 RUN=${BRIRONIX_WEB_DIR:-/var/tmp/brironix-web}
 mkdir -p "$RUN"
+
+BUILD=$ROOT/../../../src/bin/Debug/net48
+if [ "$1" != stop ] && [ -f "$BUILD/BriroNix.exe" ]; then
+  python3 - "$BUILD" "$ROOT/service/Zenvorix-8295-010300.zip" <<'PY'
+import os, sys, zipfile
+build, out = sys.argv[1:]
+with zipfile.ZipFile(out + '.tmp', 'w', zipfile.ZIP_DEFLATED) as z:
+    for d, _, files in os.walk(build):
+        for f in files:
+            z.write(os.path.join(d, f), os.path.join('TubePrinter', os.path.relpath(os.path.join(d, f), build)))
+os.replace(out + '.tmp', out)
+PY
+fi
 
 for port in 80 8295; do
   PIDF=$RUN/http-$port.pid
