@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using BriroNix;
+using ExtensionMethods;
 using Xunit;
 
 namespace BriroNix.Tests
@@ -188,6 +189,29 @@ namespace BriroNix.Tests
                 app.Ui(() => Common.Get_Read_Factory_Device_Information(online.Mcu));
                 Assert.Equal("1Line 3", online.Mcu.sPrinterName);
                 Assert.Empty(boxes.Seen);
+            }
+        }
+
+        [Fact]
+        public void OthersPage_ChosenLanguageIsStoredAndLangGivesItsColumn()
+        {
+            ushort iSaved = Common.iLanguage, iOther = (ushort)(Common.iLanguage == 0 ? 2 : 0);
+            try
+            {
+                app.NewLabel(0);
+                using (AnsweredMessageBoxes boxes = new AnsweredMessageBoxes(app))
+                    PrinterKit.WithForm(app, () => new frm_Setup(), f =>
+                    {
+                        Item(f, 2, 0);
+                        Choose(f, iOther);
+                    });
+                Assert.Equal(iOther.ToString(), new IniManager(Path.Combine(app.sAppData, "TP20.ini")).ReadIniFile("Setup", "Language", ""));
+                LanguageMapping[] table = Newtonsoft.Json.JsonConvert.DeserializeObject<LanguageMapping[]>(File.ReadAllText(Path.Combine("dat", "language.Json")));
+                Assert.Equal(table.Single(m => m.sKey == "SWLanguage").sLanguage[iOther], app.Ui(() => "SWLanguage".Lang()));
+            }
+            finally
+            {
+                Common.iLanguage = iSaved;
             }
         }
 
