@@ -1,17 +1,17 @@
 // Stand-in for Windows' System.Management (WMI), used on non-Windows builds only. Mono's own
 // assembly throws NotImplementedException in its constructors and a constructed
-// ManagementEventWatcher kills the process from its finalizer. This one answers the few WQL
-// queries the program makes from Linux's /proc, /sys and /dev:
-//   SELECT * FROM Win32_Processor      ProcessorId (from /proc/cpuinfo), Name
-//   SELECT * FROM Win32_PhysicalMedia  Tag "\\.\PHYSICALDRIVEn", SerialNumber (/sys/block, /dev/disk/by-id)
+// ManagementEventWatcher kills the process from its finalizer. This one holds only what the
+// program calls and answers its WQL queries from Linux's /proc, /sys and /dev:
+//   SELECT * FROM Win32_Processor      ProcessorId (from /proc/cpuinfo)
+//   SELECT * FROM Win32_PhysicalMedia  SerialNumber (/sys/block, /dev/disk/by-id); the object's
+//                                      ToString names the drive ("\\.\PHYSICALDRIVEn")
 //   SELECT * FROM Win32_BaseBoard      SerialNumber (board_serial, else product_uuid, else machine-id)
-//   SELECT * FROM Win32_PnPEntity / Win32_SerialPort / Win32_USBHub
-//                                      the serial devices /dev/ttyS*, /dev/ttyUSB*, /dev/ttyACM*
-//                                      (the last two count as USB): DeviceID, PNPDeviceID ("USB\..."
-//                                      for USB), Name and Caption ("... (/dev/ttyUSB0)"), Description
-// Event queries (__InstanceCreationEvent, __InstanceDeletionEvent, __InstanceOperationEvent,
-// Win32_DeviceChangeEvent) are answered by polling /dev for ttyUSB*/ttyACM* entries on a
-// background thread. WQL is read loosely: the class after FROM (and ISA), WITHIN; WHERE is ignored.
+//   SELECT * FROM Win32_PnPEntity      the serial devices /dev/ttyS*, /dev/ttyUSB*, /dev/ttyACM*
+//                                      (the last two count as USB): Name ("... (/dev/ttyUSB0)"),
+//                                      PNPDeviceID ("USB\..." for USB)
+// The watcher (the program asks for Win32_DeviceChangeEvent arrivals and removals) polls /dev for
+// ttyUSB*/ttyACM* entries every second on a background thread and raises EventArrived once for
+// each device that came or went. WQL is read loosely: only the class after FROM counts.
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
@@ -21,263 +21,94 @@ using System.Threading;
 
 namespace System.Management
 {
-    public class ManagementPath
-    {
-        public ManagementPath(string path) { Path = path ?? ""; }
-        public string Path { get; set; }
-        public string ClassName
-        {
-            get
-            {
-                int colon = Path.IndexOf(':');
-                if (colon < 0) return "";
-                string s = Path.Substring(colon + 1);
-                int dot = s.IndexOf('.');
-                return dot < 0 ? s : s.Substring(0, dot);
-            }
-        }
-        public override string ToString() { return Path; }
-    }
-
-    public class ManagementBaseObject : IDisposable
+    public class ManagementObject
     {
         readonly Dictionary<string, object> props = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
         readonly string path;
 
-        internal ManagementBaseObject(string className, string keyName, string keyValue, params object[] nameValues)
+        internal ManagementObject(string className, string keyName, string keyValue, params object[] nameValues)
         {
-            path = keyName == null ? "\\\\.\\root\\cimv2:" + className
-                : "\\\\.\\root\\cimv2:" + className + "." + keyName + "=\"" + (keyValue ?? "").Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
-            props["__CLASS"] = className;
+            path = "\\\\.\\root\\cimv2:" + className + "." + keyName + "=\"" + keyValue.Replace("\\", "\\\\") + "\"";
             for (int i = 0; i + 1 < nameValues.Length; i += 2)
                 props[(string)nameValues[i]] = nameValues[i + 1];
         }
 
         public object this[string propertyName]
         {
-            get { return GetPropertyValue(propertyName); }
-            set { props[propertyName] = value; }
+            get { object v; return props.TryGetValue(propertyName, out v) ? v : null; }
         }
-        public object GetPropertyValue(string propertyName)
-        {
-            object v;
-            return props.TryGetValue(propertyName, out v) ? v : null;
-        }
-        public ManagementPath ClassPath { get { return new ManagementPath(path); } }
         public override string ToString() { return path; }
-        public void Dispose() { }
     }
 
-    public class ManagementObject : ManagementBaseObject
-    {
-        internal ManagementObject(string className, string keyName, string keyValue, params object[] nameValues)
-            : base(className, keyName, keyValue, nameValues) { }
-    }
-
-    public class ManagementObjectCollection : IEnumerable, IDisposable
+    public class ManagementObjectCollection : IEnumerable
     {
         readonly List<ManagementObject> items;
         internal ManagementObjectCollection(List<ManagementObject> items) { this.items = items; }
-        public int Count { get { return items.Count; } }
         public IEnumerator GetEnumerator() { return items.GetEnumerator(); }
-        public void Dispose() { }
-    }
-
-    public class ConnectionOptions
-    {
-        public bool EnablePrivileges { get; set; }
     }
 
     public class ManagementScope
     {
-        public ManagementScope() : this("root\\cimv2") { }
-        public ManagementScope(string path) : this(path, new ConnectionOptions()) { }
-        public ManagementScope(string path, ConnectionOptions options)
-        {
-            Path = new ManagementPath(path);
-            Options = options ?? new ConnectionOptions();
-        }
-        public ManagementPath Path { get; set; }
-        public ConnectionOptions Options { get; set; }
-        public bool IsConnected { get; private set; }
-        public void Connect() { IsConnected = true; }
+        // Nothing to connect to: every query is answered from this machine.
+        public ManagementScope(string path) { }
     }
 
-    public class ManagementQuery
+    public class WqlEventQuery
     {
-        public virtual string QueryString { get; set; }
-        internal static string Word(string query, string keyword)
-        {
-            Match m = Regex.Match(query ?? "", "\\b" + keyword + "\\s+'?(\\w+)", RegexOptions.IgnoreCase);
-            return m.Success ? m.Groups[1].Value : "";
-        }
+        public WqlEventQuery(string query) { QueryString = query; }
+        public string QueryString { get; private set; }
     }
 
-    public class ObjectQuery : ManagementQuery
+    public class ManagementObjectSearcher
     {
-        public ObjectQuery() { }
-        public ObjectQuery(string query) { QueryString = query; }
-    }
-
-    public class EventQuery : ManagementQuery
-    {
-        public EventQuery() { }
-        public EventQuery(string query) { QueryString = query; }
-    }
-
-    public class WqlEventQuery : EventQuery
-    {
-        public WqlEventQuery() { }
-        public WqlEventQuery(string queryOrEventClassName)
-        {
-            if (queryOrEventClassName != null && queryOrEventClassName.TrimStart().StartsWith("select", StringComparison.OrdinalIgnoreCase))
-                QueryString = queryOrEventClassName;
-            else
-                EventClassName = queryOrEventClassName;
-        }
-        public WqlEventQuery(string eventClassName, string condition) : this(eventClassName, TimeSpan.Zero, condition) { }
-        public WqlEventQuery(string eventClassName, TimeSpan withinInterval) : this(eventClassName, withinInterval, null) { }
-        public WqlEventQuery(string eventClassName, TimeSpan withinInterval, string condition)
-        {
-            EventClassName = eventClassName;
-            WithinInterval = withinInterval;
-            Condition = condition;
-        }
-
-        public string EventClassName { get; set; }
-        public string Condition { get; set; }
-        public TimeSpan WithinInterval { get; set; }
-
-        public override string QueryString
-        {
-            get
-            {
-                return "select * from " + EventClassName
-                    + (WithinInterval > TimeSpan.Zero ? " within " + WithinInterval.TotalSeconds.ToString(Globalization.CultureInfo.InvariantCulture) : "")
-                    + (string.IsNullOrEmpty(Condition) ? "" : " where " + Condition);
-            }
-            set
-            {
-                string q = value ?? "";
-                EventClassName = Word(q, "from");
-                Match w = Regex.Match(q, "\\bwithin\\s+([\\d.]+)", RegexOptions.IgnoreCase);
-                WithinInterval = w.Success ? TimeSpan.FromSeconds(double.Parse(w.Groups[1].Value, Globalization.CultureInfo.InvariantCulture)) : TimeSpan.Zero;
-                Match c = Regex.Match(q, "\\bwhere\\s+(.*)$", RegexOptions.IgnoreCase);
-                Condition = c.Success ? c.Groups[1].Value : null;
-            }
-        }
-    }
-
-    public class ManagementObjectSearcher : IDisposable
-    {
-        public ManagementObjectSearcher() : this(new ManagementScope(), new ObjectQuery()) { }
-        public ManagementObjectSearcher(string queryString) : this(new ManagementScope(), new ObjectQuery(queryString)) { }
-        public ManagementObjectSearcher(ObjectQuery query) : this(new ManagementScope(), query) { }
-        public ManagementObjectSearcher(string scope, string queryString) : this(new ManagementScope(scope), new ObjectQuery(queryString)) { }
-        public ManagementObjectSearcher(ManagementScope scope, ObjectQuery query)
-        {
-            Scope = scope;
-            Query = query;
-        }
-        public ManagementScope Scope { get; set; }
-        public ObjectQuery Query { get; set; }
-        public ManagementObjectCollection Get()
-        {
-            return new ManagementObjectCollection(Host.Select(ManagementQuery.Word(Query == null ? "" : Query.QueryString, "from")));
-        }
-        public void Dispose() { }
+        readonly string query;
+        public ManagementObjectSearcher(string queryString) { query = queryString; }
+        public ManagementObjectSearcher(string scope, string queryString) : this(queryString) { }
+        public ManagementObjectCollection Get() { return new ManagementObjectCollection(Host.Select(Host.From(query))); }
     }
 
     public class EventArrivedEventArgs : EventArgs
     {
-        internal EventArrivedEventArgs(ManagementBaseObject newEvent) { NewEvent = newEvent; }
-        public ManagementBaseObject NewEvent { get; private set; }
     }
 
     public delegate void EventArrivedEventHandler(object sender, EventArrivedEventArgs e);
 
-    public class ManagementEventWatcher : IDisposable
+    public class ManagementEventWatcher
     {
+        readonly WqlEventQuery query;
         Thread thread;
-        volatile bool stop;
 
-        public ManagementEventWatcher() : this(new ManagementScope(), new EventQuery()) { }
-        public ManagementEventWatcher(string query) : this(new ManagementScope(), new EventQuery(query)) { }
-        public ManagementEventWatcher(EventQuery query) : this(new ManagementScope(), query) { }
-        public ManagementEventWatcher(string scope, string query) : this(new ManagementScope(scope), new EventQuery(query)) { }
-        public ManagementEventWatcher(ManagementScope scope, EventQuery query)
-        {
-            Scope = scope;
-            Query = query;
-        }
+        public ManagementEventWatcher(ManagementScope scope, WqlEventQuery query) { this.query = query; }
 
-        public ManagementScope Scope { get; set; }
-        public EventQuery Query { get; set; }
         public event EventArrivedEventHandler EventArrived;
 
         public void Start()
         {
-            if (thread != null) return;
-            stop = false;
-            string q = Query == null ? "" : Query.QueryString;
-            thread = new Thread(() => Poll(q)) { IsBackground = true, Name = "ManagementEventWatcher" };
+            if (thread != null || !Host.From(query.QueryString).Equals("Win32_DeviceChangeEvent", StringComparison.OrdinalIgnoreCase))
+                return;
+            thread = new Thread(Poll) { IsBackground = true, Name = "ManagementEventWatcher" };
             thread.Start();
         }
 
-        public void Stop()
+        void Poll()
         {
-            Thread t = thread;
-            thread = null;
-            stop = true;
-            if (t != null && t != Thread.CurrentThread) t.Join();
-        }
-
-        public void Dispose() { Stop(); }
-
-        // Compares the USB serial devices in /dev every WITHIN seconds (1 s if none given) and
-        // raises one event per device that came or went, as the query's event class asks.
-        void Poll(string query)
-        {
-            string eventClass = ManagementQuery.Word(query, "from");
-            string targetClass = ManagementQuery.Word(query, "isa");
-            if (targetClass == "") targetClass = "Win32_PnPEntity";
-            Match w = Regex.Match(query, "\\bwithin\\s+([\\d.]+)", RegexOptions.IgnoreCase);
-            int ms = w.Success ? (int)(1000 * double.Parse(w.Groups[1].Value, Globalization.CultureInfo.InvariantCulture)) : 1000;
-            if (ms <= 0) ms = 1000;
-            bool arrivals = !eventClass.Equals("__InstanceDeletionEvent", StringComparison.OrdinalIgnoreCase)
-                && !eventClass.Equals("__InstanceModificationEvent", StringComparison.OrdinalIgnoreCase);
-            bool removals = !eventClass.Equals("__InstanceCreationEvent", StringComparison.OrdinalIgnoreCase)
-                && !eventClass.Equals("__InstanceModificationEvent", StringComparison.OrdinalIgnoreCase);
-
             string[] before = Host.UsbSerialDevices();
-            while (!stop)
+            while (true)
             {
-                for (int i = 0; i < ms && !stop; i += 100) Thread.Sleep(100);
-                if (stop) break;
+                Thread.Sleep(1000);
                 string[] now = Host.UsbSerialDevices();
-                if (arrivals) foreach (string dev in now.Except(before)) Raise(eventClass, "__InstanceCreationEvent", 2, targetClass, dev);
-                if (removals) foreach (string dev in before.Except(now)) Raise(eventClass, "__InstanceDeletionEvent", 3, targetClass, dev);
+                foreach (string dev in now.Except(before).Concat(before.Except(now)))
+                {
+                    try
+                    {
+                        EventArrived?.Invoke(this, new EventArrivedEventArgs());
+                    }
+                    catch (Exception ex)
+                    {
+                        Console.Error.WriteLine("ManagementEventWatcher: EventArrived handler threw: " + ex);
+                    }
+                }
                 before = now;
-            }
-        }
-
-        void Raise(string eventClass, string instanceEvent, ushort eventType, string targetClass, string dev)
-        {
-            ManagementBaseObject ev;
-            if (eventClass.StartsWith("__Instance", StringComparison.OrdinalIgnoreCase))
-                ev = new ManagementBaseObject(instanceEvent, null, null,
-                    "TargetInstance", Host.Device(targetClass, dev), "TIME_CREATED", (ulong)DateTime.UtcNow.ToFileTimeUtc());
-            else
-                ev = new ManagementBaseObject(eventClass == "" ? "Win32_DeviceChangeEvent" : eventClass, null, null,
-                    "EventType", eventType, "TIME_CREATED", (ulong)DateTime.UtcNow.ToFileTimeUtc());
-            try
-            {
-                EventArrivedEventHandler h = EventArrived;
-                if (h != null) h(this, new EventArrivedEventArgs(ev));
-            }
-            catch (Exception ex)
-            {
-                Console.Error.WriteLine("ManagementEventWatcher: EventArrived handler threw: " + ex);
             }
         }
     }
@@ -285,14 +116,19 @@ namespace System.Management
     // Reads what the queries above report from Linux.
     static class Host
     {
+        internal static string From(string query)
+        {
+            Match m = Regex.Match(query ?? "", "\\bfrom\\s+(\\w+)", RegexOptions.IgnoreCase);
+            return m.Success ? m.Groups[1].Value : "";
+        }
+
         internal static List<ManagementObject> Select(string className)
         {
             var list = new List<ManagementObject>();
             switch (className.ToLowerInvariant())
             {
                 case "win32_processor":
-                    list.Add(new ManagementObject("Win32_Processor", "DeviceID", "CPU0",
-                        "DeviceID", "CPU0", "ProcessorId", ProcessorId(), "Name", CpuInfo("model name")));
+                    list.Add(new ManagementObject("Win32_Processor", "DeviceID", "CPU0", "ProcessorId", ProcessorId()));
                     break;
                 case "win32_physicalmedia":
                     string[] disks = Directory.Exists("/sys/block") ? Directory.GetDirectories("/sys/block")
@@ -300,22 +136,15 @@ namespace System.Management
                         .Where(n => Directory.Exists("/sys/block/" + n + "/device") && !n.StartsWith("sr") && !n.StartsWith("fd"))
                         .OrderBy(n => n, StringComparer.Ordinal).ToArray() : new string[0];
                     for (int i = 0; i < disks.Length; i++)
-                    {
-                        string tag = "\\\\.\\PHYSICALDRIVE" + i;
-                        list.Add(new ManagementObject("Win32_PhysicalMedia", "Tag", tag, "Tag", tag, "SerialNumber", DiskSerial(disks[i])));
-                    }
+                        list.Add(new ManagementObject("Win32_PhysicalMedia", "Tag", "\\\\.\\PHYSICALDRIVE" + i, "SerialNumber", DiskSerial(disks[i])));
                     break;
                 case "win32_baseboard":
                     string serial = FirstLine("/sys/class/dmi/id/board_serial") ?? FirstLine("/sys/class/dmi/id/product_uuid")
                         ?? FirstLine("/etc/machine-id") ?? FirstLine("/var/lib/dbus/machine-id");
-                    list.Add(new ManagementObject("Win32_BaseBoard", "Tag", "Base Board", "Tag", "Base Board", "SerialNumber", serial));
+                    list.Add(new ManagementObject("Win32_BaseBoard", "Tag", "Base Board", "SerialNumber", serial));
                     break;
                 case "win32_pnpentity":
-                case "win32_serialport":
-                    foreach (string dev in SerialDevices()) list.Add(Device(className, dev));
-                    break;
-                case "win32_usbhub":
-                    foreach (string dev in UsbSerialDevices()) list.Add(Device(className, dev));
+                    foreach (string dev in SerialDevices()) list.Add(Device(dev));
                     break;
             }
             return list;
@@ -341,16 +170,14 @@ namespace System.Management
 
         internal static string[] UsbSerialDevices() { return SerialDevices().Where(IsUsb).ToArray(); }
 
-        internal static ManagementObject Device(string className, string dev)
+        static ManagementObject Device(string dev)
         {
             string name = Path.GetFileName(dev);
             bool usb = IsUsb(dev);
             string pnp = usb ? "USB\\VID_" + UsbId(name, "idVendor") + "&PID_" + UsbId(name, "idProduct") + "\\" + name
                 : "ACPI\\PNP0501\\" + name;
             string desc = usb ? "USB Serial Device" : "Communications Port";
-            string id = className.Equals("Win32_SerialPort", StringComparison.OrdinalIgnoreCase) ? dev : pnp;
-            return new ManagementObject(className, "DeviceID", id, "DeviceID", id, "PNPDeviceID", pnp,
-                "Name", desc + " (" + dev + ")", "Caption", desc + " (" + dev + ")", "Description", desc);
+            return new ManagementObject("Win32_PnPEntity", "DeviceID", pnp, "PNPDeviceID", pnp, "Name", desc + " (" + dev + ")");
         }
 
         // idVendor / idProduct of the USB device above /sys/class/tty/<name>; "0000" when there is

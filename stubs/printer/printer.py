@@ -1,7 +1,7 @@
 #!/usr/bin/env python3
 # Stand-in for the tube & label marker printer, which cannot be had on this machine. It is not
-# the printer's firmware: it only answers the frame protocol the program's code speaks (see
-# shared/PROTOCOL.md; the code in src/ wins), on stdin/stdout as binary, so the program can run.
+# the printer's firmware: it only answers the frame protocol the program's code speaks (as the
+# code in src/ sends and reads it), on stdin/stdout as binary, so the program can run.
 # It keeps the state that set commands change, answers reads from it, and plays a print job back
 # the way frm_Print's print loop expects, growing the statistics and the ribbon usage.
 # start.sh puts it behind socat, which links the other end of a pseudo-terminal as /dev/ttyUSB<n>.

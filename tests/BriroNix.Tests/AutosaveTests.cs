@@ -6,7 +6,7 @@ using Xunit;
 
 namespace BriroNix.Tests
 {
-    /// <summary>Job 11: the job is saved to LastRUN.ETB as the timer ticks; continue the last job.</summary>
+    /// <summary>The job is saved to LastRUN.ETB as the timer ticks; continue the last job.</summary>
     [Collection("App")]
     public class AutosaveTests
     {

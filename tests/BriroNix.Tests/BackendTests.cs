@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -14,7 +13,7 @@ using Xunit;
 namespace BriroNix.Tests
 {
     /// <summary>
-    /// Jobs 20-23 against the database and web stand-ins (stubs/db, stubs/web), through the
+    /// The back-end jobs against the database and web stand-ins (stubs/db, stubs/web), through the
     /// program's own code as frm_Main's start, timer and update paths call it.
     /// </summary>
     [Collection("App")]
@@ -23,23 +22,23 @@ namespace BriroNix.Tests
         private readonly AppFixture app;
         public BackendTests(AppFixture app) { this.app = app; }
 
-        // ---- Job 20: back-end reporting ------------------------------------------------------
+        // ---- Back-end reporting ------------------------------------------------------
 
         [Fact]
         public void StartRegistersThePcAndTheTimerKeepsItAlive()
         {
             WaitStarted();
-            object[] pc = Row("SELECT PCIDSN, ID, SW, OS, EX FROM PC WHERE PCSN = " + Common.SQL.lPCSN);
+            object[] pc = Row("SELECT PCIDSN, ID, SW, OS, EX FROM PC WHERE PCSN = @p0", Common.SQL.lPCSN);
             Assert.Equal(new object[] { Common.PCID.lPCIDSN, Common.PCID.sPCID, "TP1.02.00R", Common.PCID.OS, DBNull.Value }, pc);
             Assert.Matches(@"^\d+\.\d+", Common.PCID.OS);
-            Assert.Equal(new object[] { Environment.MachineName, (byte)0 }, Row("SELECT NA, PRIV FROM PCID WHERE PCIDSN = " + Common.PCID.lPCIDSN));
-            Assert.NotNull(Row("SELECT IP FROM IP WHERE IP = " + Common.PCipInfo.iip));
+            Assert.Equal(new object[] { Environment.MachineName, (byte)0 }, Row("SELECT NA, PRIV FROM PCID WHERE PCIDSN = @p0", Common.PCID.lPCIDSN));
+            Assert.NotNull(Row("SELECT IP FROM IP WHERE IP = @p0", Common.PCipInfo.iip));
             Tick(0);
             Assert.Equal(frm_Main.s_Ver, app.Ui(() => app.Get<Label>("l_Ver").Text));
 
-            DateTime dtBefore = (DateTime)Row("SELECT TSL FROM PC WHERE PCSN = " + Common.SQL.lPCSN)[0];
+            DateTime dtBefore = (DateTime)Row("SELECT TSL FROM PC WHERE PCSN = @p0", Common.SQL.lPCSN)[0];
             Tick(Common.SQL.iPC_Update_Interval_Sec / 10);
-            Assert.True(Until(() => (DateTime)Row("SELECT TSL FROM PC WHERE PCSN = " + Common.SQL.lPCSN)[0] > dtBefore, 10), "no keep-alive");
+            Assert.True(Until(() => (DateTime)Row("SELECT TSL FROM PC WHERE PCSN = @p0", Common.SQL.lPCSN)[0] > dtBefore, 10), "no keep-alive");
         }
 
         [Fact]
@@ -58,7 +57,7 @@ namespace BriroNix.Tests
             Assert.Equal(app.Main.s_Verm1, app.Ui(() => app.Get<Label>("l_Ver").Text));
             Assert.True(Until(() => Common.SQL.bConn_OK, 60), "no reconnection");
             Assert.True(Common.SQL.lPCSN > lPCSN);
-            Assert.Equal(Common.PCID.lPCIDSN, Row("SELECT PCIDSN FROM PC WHERE PCSN = " + Common.SQL.lPCSN)[0]);
+            Assert.Equal(Common.PCID.lPCIDSN, Row("SELECT PCIDSN FROM PC WHERE PCSN = @p0", Common.SQL.lPCSN)[0]);
             Assert.Equal(Common.SQL.iPC_Update_Interval_Sec_ORG, Common.SQL.iPC_Update_Interval_Sec);
             Tick(0);
             Assert.Equal(frm_Main.s_Ver, app.Ui(() => app.Get<Label>("l_Ver").Text));
@@ -71,7 +70,7 @@ namespace BriroNix.Tests
             Common.SQLPRLOG(2.ToString("D10") + 3.ToString("D10") + 1524.ToString("D10"));
             uint lPRSN = Common.SQL.lPRSN;
             Assert.Equal(new object[] { Common.SQL.lPCSN, 2, 3, 1524, (ushort)frm_Main.stSet.iPrintType, (ushort)frm_Main.stSet.MS },
-                Row("SELECT PCSN, ST, SG, STLN, MT, MS FROM PR WHERE PRSN = " + lPRSN));
+                Row("SELECT PCSN, ST, SG, STLN, MT, MS FROM PR WHERE PRSN = @p0", lPRSN));
 
             // as frm_Print does per printed segment: 3 segments of 600 px (50.8 mm, bucket 9)
             frm_Print.iPTSG = 0;
@@ -79,8 +78,8 @@ namespace BriroNix.Tests
             Array.Clear(frm_Print.iSegLength, 0, frm_Print.iSegLength.Length);
             frm_Print.SegLengthClassificationAndIncrease(600, 3);
             Common.SQLPRSLLOG();
-            Assert.Equal(new object[] { (ushort)9, (ushort)3 }, Row("SELECT SL, CTR FROM PRSL WHERE PRSN = " + lPRSN));
-            Assert.Equal(new object[] { (ushort)3, 1524u }, Row("SELECT PTSG, PTLN FROM PR WHERE PRSN = " + lPRSN));
+            Assert.Equal(new object[] { (ushort)9, (ushort)3 }, Row("SELECT SL, CTR FROM PRSL WHERE PRSN = @p0", lPRSN));
+            Assert.Equal(new object[] { (ushort)3, 1524u }, Row("SELECT PTSG, PTLN FROM PR WHERE PRSN = @p0", lPRSN));
             Assert.False(File.Exists(frm_Print.sPR_PRSLFileName));
         }
 
@@ -99,13 +98,13 @@ namespace BriroNix.Tests
                 Common.RFID.Machine[0].lMCUIDSN = lPrinter;
                 Common.RFID.Machine[0].lLENU = 1234;
                 Common.SQL_UpdateRFIDUsage(false);
-                Assert.Equal(501234u, Row("SELECT LENU FROM RBLOG WHERE RSN = " + lRSN + " ORDER BY RBLOGSN DESC")[0]);
-                Assert.Equal(1234u, Row("SELECT LENU FROM RBMLOG WHERE RSN = " + lRSN + " AND MCUIDSN = " + lPrinter + " ORDER BY RBMLOGSN DESC")[0]);
+                Assert.Equal(501234u, Row("SELECT LENU FROM RBLOG WHERE RSN = @p0 ORDER BY RBLOGSN DESC", lRSN)[0]);
+                Assert.Equal(1234u, Row("SELECT LENU FROM RBMLOG WHERE RSN = @p0 AND MCUIDSN = @p1 ORDER BY RBMLOGSN DESC", lRSN, lPrinter)[0]);
             }
             finally
             {
                 Common.RFID = saved;
-                RootSql("DELETE FROM RBLOG WHERE RSN = " + lRSN + "; DELETE FROM RBMLOG WHERE RSN = " + lRSN);
+                RootSql("DELETE FROM RBLOG WHERE RSN = @p0; DELETE FROM RBMLOG WHERE RSN = @p0", lRSN);
             }
         }
 
@@ -124,11 +123,12 @@ namespace BriroNix.Tests
             Common.SQL_MCUID();
             Assert.False(Common.MCU.bMCUOnline);
             Assert.Equal(5, Common.MCU.iErrorNo);
-            Assert.Null(Row("SELECT PCBIDSN FROM PCBIDMCU WHERE MCUID = '" + Common.MCU.sMachine_Code + "'"));
-            Assert.NotNull(Row("SELECT MSGLOGID FROM MSGLOG WHERE MSGLOGID > " + lMsg + " AND PCIDSN = " + Common.PCID.lPCIDSN + " AND MSGLOG LIKE '%M0005, " + Common.MCU.lPrinterID + "%" + Common.MCU.sMachine_Code + "%'"));
+            Assert.Null(Row("SELECT PCBIDSN FROM PCBIDMCU WHERE MCUID = @p0", Common.MCU.sMachine_Code));
+            Assert.NotNull(Row("SELECT MSGLOGID FROM MSGLOG WHERE MSGLOGID > @p0 AND PCIDSN = @p1 AND MSGLOG LIKE @p2", lMsg, Common.PCID.lPCIDSN,
+                "%M0005, " + Common.MCU.lPrinterID + "%" + Common.MCU.sMachine_Code + "%"));
         }
 
-        // ---- Job 21: program self-update (check, offer, download; the restart is checked by hand)
+        // ---- Program self-update (check, offer, download; the restart is checked by hand)
 
         [Fact]
         public void NewerProgramIsOfferedAndDownloaded()
@@ -150,13 +150,13 @@ namespace BriroNix.Tests
             finally
             {
                 Common.CheckPROGNewVer.sShortPathWorking = sDir;
-                RootSql("DELETE FROM PROG WHERE PROGID = '8295'");
+                RootSql("DELETE FROM PROG WHERE PROGID = @p0", "8295");
                 if (!string.IsNullOrEmpty(Common.CheckPROGNewVer.sLocalFullName))
                     File.Delete(Common.CheckPROGNewVer.sLocalFullName.Replace('\\', '/'));
             }
         }
 
-        // ---- Job 22: firmware / bitmap update offer and download (flashing: frm_Setup) ----------
+        // ---- Firmware / bitmap update offer and download (flashing: frm_Setup) ----------
 
         [Fact]
         public void NewerFirmwareAndBitmapAreOfferedAndDownloaded()
@@ -189,7 +189,7 @@ namespace BriroNix.Tests
             }
             finally
             {
-                RootSql("DELETE FROM PROG WHERE PROGID IN ('ET81', 'EP81')");
+                RootSql("DELETE FROM PROG WHERE PROGID IN (@p0, @p1)", "ET81", "EP81");
                 Common.MCU.FWDB_sFirmwareVer = Common.MCU.BMPDB_sFirmwareVer = "";
                 frm_Main.stAutoUpdateFirmware.bActive = false;
                 string sDir = Path.Combine(app.sAppData, Common.MCU.sPrinterSN);
@@ -198,7 +198,7 @@ namespace BriroNix.Tests
             }
         }
 
-        // ---- Job 23: manual download ------------------------------------------------------------
+        // ---- Manual download ------------------------------------------------------------
 
         [Fact]
         public void StartDownloadsTheManualAndReplacesADamagedOne()
@@ -225,8 +225,8 @@ namespace BriroNix.Tests
             try
             {
                 AddProg("8295", "010300", "0123456789ABCDEF0123456789ABCDEF", sZip);
-                AddProg("8295", "010400", Md5(sZip), sZip, "BETA = 1");
-                AddProg("8295", "010500", Md5(sZip), sZip, "ACT = 0");
+                AddProg("8295", "010400", Md5(sZip), sZip, iBeta: 1);
+                AddProg("8295", "010500", Md5(sZip), sZip, iAct: 0);
                 // a copy outside a "TubePrinter" folder (here: the test's build folder) is not replaced
                 Assert.NotEqual("TubePrinter", sDir);
                 List<string> boxes = new List<string>();
@@ -241,12 +241,13 @@ namespace BriroNix.Tests
                 // a download whose checksum differs from the database's is refused and reported
                 uint lMsg = LastMsg();
                 Assert.False(OnUi(() => Common.SQL_CheckPROGNewVer_Download()));
-                Assert.NotNull(Row("SELECT MSGLOGID FROM MSGLOG WHERE MSGLOGID > " + lMsg + " AND PCIDSN = " + Common.PCID.lPCIDSN + " AND MSGLOG = 'PROG Download(MD5 Error): ID=8295-010200 => 010300'"));
+                Assert.NotNull(Row("SELECT MSGLOGID FROM MSGLOG WHERE MSGLOGID > @p0 AND PCIDSN = @p1 AND MSGLOG = @p2", lMsg, Common.PCID.lPCIDSN,
+                    "PROG Download(MD5 Error): ID=8295-010200 => 010300"));
             }
             finally
             {
                 Common.CheckPROGNewVer.sShortPathWorking = sDir;
-                RootSql("DELETE FROM PROG WHERE PROGID = '8295'");
+                RootSql("DELETE FROM PROG WHERE PROGID = @p0", "8295");
                 if (!string.IsNullOrEmpty(Common.CheckPROGNewVer.sLocalFullName))
                     File.Delete(Common.CheckPROGNewVer.sLocalFullName.Replace('\\', '/'));
             }
@@ -339,13 +340,22 @@ namespace BriroNix.Tests
             return true;
         }
 
+        /// <summary>A command on conn with the values as parameters @p0, @p1, ...</summary>
+        private static MySqlCommand Command(MySqlConnection conn, string sSQL, object[] values)
+        {
+            MySqlCommand cmd = new MySqlCommand(sSQL, conn);
+            for (int i = 0; i < values.Length; i++)
+                cmd.Parameters.AddWithValue("@p" + i, values[i]);
+            return cmd;
+        }
+
         /// <summary>The first row of a query, read as the program's database user; null when there is none.</summary>
-        private static object[] Row(string sSQL)
+        private static object[] Row(string sSQL, params object[] values)
         {
             using (MySqlConnection conn = new MySqlConnection(Common.SQL.connStr))
             {
                 conn.Open();
-                using (MySqlDataReader r = new MySqlCommand(sSQL, conn).ExecuteReader())
+                using (MySqlDataReader r = Command(conn, sSQL, values).ExecuteReader())
                 {
                     if (!r.Read())
                         return null;
@@ -357,39 +367,25 @@ namespace BriroNix.Tests
         }
 
         /// <summary>Offers a version as the update server's PROG table does, with the URL the file is served at.</summary>
-        private static void AddProg(string sID, string sVer, string sMD5, string sServedFile, string sSet = null)
+        private static void AddProg(string sID, string sVer, string sMD5, string sServedFile, int iBeta = 0, int iAct = 1)
         {
             string sURL = "http://www.vendor.example/service/" + Path.GetFileName(sServedFile);
             using (MySqlConnection conn = new MySqlConnection(Common.SQL.connStr))
             {
                 conn.Open();
-                MySqlCommand cmd = new MySqlCommand("INSERT INTO PROG (PROGID, PROGVER, MD5, URL, URLcn) VALUES (@ID, @VER, @MD5, @URL, @URLcn)", conn);
-                cmd.Parameters.AddWithValue("@ID", sID);
-                cmd.Parameters.AddWithValue("@VER", sVer);
-                cmd.Parameters.AddWithValue("@MD5", sMD5);
-                cmd.Parameters.AddWithValue("@URL", sURL);
-                cmd.Parameters.AddWithValue("@URLcn", sURL.Replace("www.", "www-cn."));
-                cmd.ExecuteNonQuery();
-                if (sSet != null)
-                    new MySqlCommand("UPDATE PROG SET " + sSet + " WHERE PROGID = '" + sID + "' AND PROGVER = '" + sVer + "'", conn).ExecuteNonQuery();
+                Command(conn, "INSERT INTO PROG (PROGID, PROGVER, MD5, URL, URLcn, BETA, ACT) VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6)",
+                    new object[] { sID, sVer, sMD5, sURL, sURL.Replace("www.", "www-cn."), iBeta, iAct }).ExecuteNonQuery();
             }
         }
 
         /// <summary>Clean-up the program's database user may not do (DELETE), as root through the socket.</summary>
-        private static void RootSql(string sSQL)
+        private static void RootSql(string sSQL, params object[] values)
         {
             string sDir = Environment.GetEnvironmentVariable("BRIRONIX_DB_DIR") ?? "/var/tmp/brironix-mariadb";
-            ProcessStartInfo psi = new ProcessStartInfo("mariadb", "--no-defaults --socket=" + sDir + "/mysqld.sock -uroot ETB")
+            using (MySqlConnection conn = new MySqlConnection("Server=" + sDir + "/mysqld.sock;Protocol=unix;Uid=root;Database=ETB"))
             {
-                UseShellExecute = false,
-                RedirectStandardInput = true
-            };
-            using (Process p = Process.Start(psi))
-            {
-                p.StandardInput.WriteLine(sSQL);
-                p.StandardInput.Close();
-                p.WaitForExit(30000);
-                Assert.Equal(0, p.ExitCode);
+                conn.Open();
+                Command(conn, sSQL, values).ExecuteNonQuery();
             }
         }
 

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace BriroNix.Tests
 {
-    /// <summary>Job 8: QR:, CODE128: and CODE39: segments, on a new tube (20 mm long).</summary>
+    /// <summary>QR:, CODE128: and CODE39: segments, on a new tube (20 mm long).</summary>
     [Collection("App")]
     public class BarcodeTests
     {

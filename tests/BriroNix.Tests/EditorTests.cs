@@ -8,7 +8,7 @@ using Xunit;
 namespace BriroNix.Tests
 {
     /// <summary>
-    /// Job 3: editing segments. Defaults of a new tube: 1.25 mm² (65 pixels high), 20 mm long,
+    /// Editing segments. Defaults of a new tube: 1.25 mm² (65 pixels high), 20 mm long,
     /// 48-pixel printer font; of a new label: 9 mm (104 pixels), 20 mm, 84-pixel font.
     /// </summary>
     [Collection("App")]

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace BriroNix.Tests
 {
-    /// <summary>Job 10: the File menu (frm_Files).</summary>
+    /// <summary>The File menu (frm_Files).</summary>
     [Collection("App")]
     public class FilesTests
     {

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace BriroNix.Tests
 {
-    /// <summary>Job 9: the Func menu (frm_Material) changes the material of the open job.</summary>
+    /// <summary>The Func menu (frm_Material) changes the material of the open job.</summary>
     [Collection("App")]
     public class MaterialTests
     {

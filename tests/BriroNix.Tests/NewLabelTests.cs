@@ -7,7 +7,7 @@ using Xunit;
 
 namespace BriroNix.Tests
 {
-    /// <summary>Job 2: a new label of a chosen material, and the manual button.</summary>
+    /// <summary>A new label of a chosen material, and the manual button.</summary>
     [Collection("App")]
     public class NewLabelTests
     {

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace BriroNix.Tests
 {
-    /// <summary>Job 14: the print preview that the print window's preview button opens.</summary>
+    /// <summary>The print preview that the print window's preview button opens.</summary>
     [Collection("App")]
     public class PreviewTests
     {

@@ -11,7 +11,7 @@ using Xunit;
 namespace BriroNix.Tests
 {
     /// <summary>
-    /// Job 13: print jobs through frm_Print against an own printer stand-in. The stand-in is not
+    /// Print jobs through frm_Print against an own printer stand-in. The stand-in is not
     /// registered, so the program holds it offline; these tests point Common.MCU at it online
     /// (OnlinePrinter) and drive frm_Print's own handlers.
     /// </summary>

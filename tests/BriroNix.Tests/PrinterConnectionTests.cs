@@ -10,7 +10,7 @@ using Xunit;
 namespace BriroNix.Tests
 {
     /// <summary>
-    /// Job 12 from the program's start: plugging a printer (a stand-in linked as /dev/ttyUSB7) makes
+    /// From the program's start: plugging a printer (a stand-in linked as /dev/ttyUSB7) makes
     /// the WMI watcher rescan (AddUsbDectionEvent → MCU_INIT); the printer is probed, read and named
     /// in the status label; the maker's database does not know it, so the program holds it offline
     /// (M0005). Unplugging it rescans again and drops it.

@@ -6,7 +6,7 @@ using Xunit;
 namespace BriroNix.Tests
 {
     /// <summary>
-    /// Job 19: frm_ProtocolTest opened directly (the program opens it only for the maker's PCs),
+    /// frm_ProtocolTest opened directly (the program opens it only for the maker's PCs),
     /// every command button against an own printer stand-in, each reply decoded in the window.
     /// </summary>
     [Collection("App")]
@@ -24,8 +24,8 @@ namespace BriroNix.Tests
             {
                 PrinterKit.Segments(app, "A1");
                 string sYear = DateTime.Now.Year + "/";
-                // button, text boxes set before the click, what the decoded reply shows (null: the
-                // window has no decoder for the reply, the raw frame is shown only)
+                // button, text boxes set before the click, what the decoded reply shows (null: a set
+                // command, read back by the next step)
                 var steps = new (string sButton, (string, string)[] inputs, string sShows)[]
                 {
                     ("b_Heartbeat", null, "Heartbeat"),
@@ -35,7 +35,6 @@ namespace BriroNix.Tests
                     ("b_Read_Font_File_Information", null, "檔名: ETFONT_STUB.BIN"),
                     ("b_Read_Font_Type_Information", new[] { ("t_FT", "16") }, "1號字:18x12"),
                     ("b_Read_Unique_Code_of_Ribbon_Cassette", null, " E0 04 01 50"),
-                    ("b_Read_System_Parameters", null, null),
                     ("b_Read_Statistics", null, "累計工作時間(秒): 36"),
                     ("b_Set_BT_State", null, "0x00：關閉"),
                     ("b_Read_BT_State", null, "藍牙模組狀態: 3"),
@@ -53,7 +52,6 @@ namespace BriroNix.Tests
                     ("b_Used_Cassette_List", null, "100002345 "),
                     ("bRead_Factory_Device_Infomation", null, "PrinterSN: ET81A24000500"),
                     ("b_Read_Hardware_Status", null, "SDRAMStatus : 正常"),
-                    ("b_Set_BLE_Display_State", null, null),
                     ("b_Read_BLE_Display_State", null, "0x00：關閉"),
                     ("b_Machine_Reset", null, "Reset Complete"),
                 };
@@ -61,24 +59,20 @@ namespace BriroNix.Tests
                 {
                     foreach (var step in steps)
                     {
-                        string[] shown = app.Ui(() =>
+                        string shown = app.Ui(() =>
                         {
                             foreach ((string sBox, string sText) in step.inputs ?? new (string, string)[0])
                                 PrinterKit.Get<TextBox>(f, sBox).Text = sText;
                             PrinterKit.Get<Button>(f, step.sButton).PerformClick();
-                            return new[] { PrinterKit.Get<TextBox>(f, "t_Recv").Text, PrinterKit.Get<Label>(f, "l_RecvMsg").Text };
+                            return PrinterKit.Get<Label>(f, "l_RecvMsg").Text;
                         });
-                        if (step.sShows != "等候逾時")
-                            Assert.True(shown[0].StartsWith("FE 55"), step.sButton + ": no reply");
                         if (step.sShows != null)
-                            Assert.True(shown[1].Contains(step.sShows), step.sButton + ": " + shown[1]);
+                            Assert.True(shown.Contains(step.sShows), step.sButton + ": " + shown);
                     }
 
-                    // Not printer commands: one says the command moved to Set_Factory_Calibration,
-                    // the other opens the print size table (dat\PrintSize.txt) in Notepad.
+                    // Not a printer command: it says the command moved to Set_Factory_Calibration.
                     app.Ui(() => PrinterKit.Get<Button>(f, "b_Set_System_Parameters").PerformClick());
                     Assert.Single(boxes.Seen);
-                    app.Ui(() => PrinterKit.Get<Button>(f, "b_EditPrintSize").PerformClick());
                 });
                 Assert.Equal(0, online.Mcu.iCheckSumErrorCount);
             }

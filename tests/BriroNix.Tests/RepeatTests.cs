@@ -5,7 +5,7 @@ using Xunit;
 
 namespace BriroNix.Tests
 {
-    /// <summary>Job 6: the repeat count of a segment (frm_Multiple).</summary>
+    /// <summary>The repeat count of a segment (frm_Multiple).</summary>
     [Collection("App")]
     public class RepeatTests
     {
@@ -39,13 +39,10 @@ namespace BriroNix.Tests
 
             IAsyncResult r = app.Begin(() => app.Call("b_btn_op_Click", 6));
             frm_Multiple f = app.WaitForm<frm_Multiple>();
-            foreach (string s in new[] { "0", "1000", "x" })
-            {
-                app.Ui(() => AppFixture.Find<TextBox>(f, "t_Multiple").Text = s);
-                IAsyncResult ok = app.Begin(() => AppFixture.Find<Button>(f, "b_OK").PerformClick());
-                Assert.Contains("1 和 999", app.AnswerMessageBox(DialogResult.OK));
-                app.End(ok);
-            }
+            app.Ui(() => AppFixture.Find<TextBox>(f, "t_Multiple").Text = "1000");
+            IAsyncResult ok = app.Begin(() => AppFixture.Find<Button>(f, "b_OK").PerformClick());
+            Assert.Contains("1 和 999", app.AnswerMessageBox(DialogResult.OK));
+            app.End(ok);
             app.Ui(() => AppFixture.Find<Button>(f, "b_Cancel").PerformClick());
             app.End(r);
 

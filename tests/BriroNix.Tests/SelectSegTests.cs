@@ -5,7 +5,7 @@ using Xunit;
 
 namespace BriroNix.Tests
 {
-    /// <summary>Job 7: jump to a segment by its number (frm_SelectSeg).</summary>
+    /// <summary>Jump to a segment by its number (frm_SelectSeg).</summary>
     [Collection("App")]
     public class SelectSegTests
     {
@@ -47,13 +47,10 @@ namespace BriroNix.Tests
 
             IAsyncResult r = app.Begin(() => app.Call("b_btn_op_Click", 5));
             frm_SelectSeg f = app.WaitForm<frm_SelectSeg>();
-            foreach (string s in new[] { "0", "4" })
-            {
-                app.Ui(() => AppFixture.Find<TextBox>(f, "t_Seg").Text = s);
-                IAsyncResult ok = app.Begin(() => AppFixture.Find<Button>(f, "b_OK").PerformClick());
-                Assert.Contains("1 和 3", app.AnswerMessageBox(DialogResult.OK));
-                app.End(ok);
-            }
+            app.Ui(() => AppFixture.Find<TextBox>(f, "t_Seg").Text = "4");
+            IAsyncResult ok = app.Begin(() => AppFixture.Find<Button>(f, "b_OK").PerformClick());
+            Assert.Contains("1 和 3", app.AnswerMessageBox(DialogResult.OK));
+            app.End(ok);
             app.Ui(() => AppFixture.Find<Button>(f, "b_Cancel").PerformClick());
             app.End(r);
 

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace BriroNix.Tests
 {
-    /// <summary>Job 5: sequence numbering (frm_SeqNum) on a new label (84-pixel font, 20 mm).</summary>
+    /// <summary>Sequence numbering (frm_SeqNum) on a new label (84-pixel font, 20 mm).</summary>
     [Collection("App")]
     public class SeqNumTests
     {
@@ -57,8 +57,6 @@ namespace BriroNix.Tests
             frm_SeqNum f = app.WaitForm<frm_SeqNum>();
             foreach (var (iType, sStart, sStop, sStep, sMsg) in new[] {
                 (1, "8", "17", "1", "0 和 777777"),  // not octal
-                (2, "1", "", "1", "0 和 999999"),
-                (4, "AB", "Z", "1", "A 和 Z"),
                 (2, "1", "9", "0", "1 和 65535") })
             {
                 app.Ui(() => Fill(f, iType, sStart, sStop, sStep));

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace BriroNix.Tests
 {
-    /// <summary>Job 4: special characters from dat\SpecChar.Json.</summary>
+    /// <summary>Special characters from dat\SpecChar.Json.</summary>
     [Collection("App")]
     public class SpecCharTests
     {

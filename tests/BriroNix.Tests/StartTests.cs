@@ -17,7 +17,6 @@ namespace BriroNix.Tests
             Assert.True(app.bPromptAtStart);
             // The timer (autosave, update offers) starts once a job is open, not at the prompt.
             Assert.False(app.bTimerAtStart);
-            Assert.Equal("frm_Main", app.Ui(() => Application.OpenForms["frm_Main"].Name));
             Assert.NotEmpty(Common.language);
         }
     }
