@@ -171,6 +171,21 @@ namespace BriroNix.Tests
             Call("p_btn_type_Click", iType);
         }
 
+        /// <summary>
+        /// A new label of material iType with one segment per text, each typed and the next one
+        /// inserted after it as the editor's insert button does; the last segment is current.
+        /// </summary>
+        public void NewLabelWithSegments(int iType, params string[] sTexts)
+        {
+            NewLabel(iType);
+            for (int i = 0; i < sTexts.Length; i++)
+            {
+                if (i > 0)
+                    Call("b_btn_in_Click", 2);
+                Type(sTexts[i]);
+            }
+        }
+
         /// <summary>Puts s in the input box with the cursor at its end, as typing it leaves them.</summary>
         public void Type(string s) => Ui(() => { frm_Main.t_Input.Text = s; frm_Main.t_Input.Select(s.Length, 0); });
 

@@ -12,16 +12,7 @@ namespace BriroNix.Tests
         private readonly AppFixture app;
         public SelectSegTests(AppFixture app) { this.app = app; }
 
-        private void ThreeSegments()
-        {
-            app.NewLabel(0);
-            foreach (string s in new[] { "J1", "J2" })
-            {
-                app.Type(s);
-                app.Call("b_btn_in_Click", 2);
-            }
-            app.Type("J3");
-        }
+        private void ThreeSegments() => app.NewLabelWithSegments(0, "J1", "J2", "J3");
 
         [Fact]
         public void JumpMakesTheNumberedSegmentCurrent()

@@ -53,13 +53,7 @@ namespace BriroNix.Tests
         [Fact]
         public void RangeAppliesTheSegmentLengthToTheChosenSegments_ARefusedRangeChangesNothing()
         {
-            app.NewLabel(0);
-            foreach (string s in new[] { "R1", "R2" })
-            {
-                app.Type(s);
-                app.Call("b_btn_in_Click", 2);
-            }
-            app.Type("R3");
+            app.NewLabelWithSegments(0, "R1", "R2", "R3");
             app.Ui(() => frm_Main.Set_p_Seg_CurrentPtr(frm_Main.p_Seg[0].p_Bmp, EventArgs.Empty));
             string sFile = Path.Combine(Path.GetTempPath(), "brironix-" + Path.GetRandomFileName() + ".ETB");
             string[] Saved()
