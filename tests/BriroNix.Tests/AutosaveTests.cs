@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Windows.Forms;
 using BriroNix;
+using ExtensionMethods;
 using Xunit;
 
 namespace BriroNix.Tests
@@ -46,7 +47,7 @@ namespace BriroNix.Tests
             File.WriteAllText(LastRun, "{ not a job");
 
             IAsyncResult r = app.Begin(() => app.Call("p_Sel_Cont_Click", null, EventArgs.Empty));
-            Assert.Contains("ReadFileError", app.AnswerMessageBox(DialogResult.OK));
+            Assert.StartsWith("ReadFileError".Lang(), app.AnswerMessageBox(DialogResult.OK));
             app.End(r);
 
             Assert.False(app.Ui(() => app.Get<PictureBox>("p_Prompt").Visible));

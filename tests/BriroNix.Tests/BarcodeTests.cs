@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using BriroNix;
+using ExtensionMethods;
 using Xunit;
 
 namespace BriroNix.Tests
@@ -34,7 +35,7 @@ namespace BriroNix.Tests
             app.Type("CODE128:AB");
 
             IAsyncResult r = app.Begin(() => frm_Main.t_Input.Text = "CODE128:ABCDEFGH");
-            Assert.EndsWith("OverLength", app.AnswerMessageBox(DialogResult.OK));
+            Assert.EndsWith("OverLength".Lang(), app.AnswerMessageBox(DialogResult.OK));
             app.End(r);
             Assert.Equal("CODE128:AB", frm_Main.stSeg[0].sText);
         }

@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using BriroNix;
+using ExtensionMethods;
 using Xunit;
 
 namespace BriroNix.Tests
@@ -65,9 +66,9 @@ namespace BriroNix.Tests
             app.NewLabel(0);
             app.Type("AB");
 
-            Assert.EndsWith("MAX.Line1", TypeRefused("AB\nCD"));
+            Assert.EndsWith("MAX.Line".Lang() + "1", TypeRefused("AB\nCD"));
             Assert.Equal("AB", frm_Main.stSeg[0].sText);
-            Assert.EndsWith("OverLength", TypeRefused("ABCDEFG"));
+            Assert.EndsWith("OverLength".Lang(), TypeRefused("ABCDEFG"));
             Assert.Equal("AB", app.Ui(() => frm_Main.t_Input.Text));
             Assert.Equal("AB", frm_Main.stSeg[0].sText);
             Assert.False(frm_Main.stSeg[0].bViolation);

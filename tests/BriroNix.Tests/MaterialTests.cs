@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Windows.Forms;
 using BriroNix;
+using ExtensionMethods;
 using Xunit;
 
 namespace BriroNix.Tests
@@ -27,7 +28,7 @@ namespace BriroNix.Tests
             Assert.Equal("AB", frm_Main.stSeg[0].sText);
             // The label's 84-pixel letters do not fit on a 65-pixel tube.
             Assert.True(frm_Main.stSeg[0].bViolation);
-            Assert.EndsWith("MAX.Line0", app.Ui(() => app.Get<Label>("l_InputErrorMsg").Text));
+            Assert.EndsWith("MAX.Line".Lang() + "0", app.Ui(() => app.Get<Label>("l_InputErrorMsg").Text));
             Assert.Same(frm_Main.bmp_Material_icon[1], frm_Main.p_Seg[0].p_Bgd.Image);
         }
     }

@@ -242,16 +242,6 @@ namespace BriroNix.Tests
             }
         }
 
-        /// <summary>
-        /// The text Common.sLang gives for sKey from now on (a key missing from the language table
-        /// comes back bare the first time and is added, with a language prefix, for later calls).
-        /// </summary>
-        public static string Lang(string sKey)
-        {
-            Common.sLang(sKey);
-            return Common.sLang(sKey);
-        }
-
         /// <summary>Clicks a control as a mouse click does (its Click handlers run).</summary>
         public static void Click(Control c)
         {

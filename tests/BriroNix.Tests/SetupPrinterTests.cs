@@ -87,6 +87,27 @@ namespace BriroNix.Tests
         }
 
         [Fact]
+        public void AutomaticLength_ThenATypedLengthInTheBox_GivesThatLength()
+        {
+            app.NewLabel(0);
+            PrinterKit.WithForm(app, () => new frm_Setup(), f =>
+            {
+                Item(f, 0, 1);
+                Press(f, "b_SegLengthAuto");
+                Assert.Equal(0, frm_Main.stSeg[frm_Main.iCurrentSegPtr].iSegLength);
+                app.Ui(() =>
+                {
+                    TextBox t = F<TextBox>(f, "t_SegLength");
+                    PrinterKit.Call(f, "t_SegLength_MouseClick", t, new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0));
+                    t.Text += "3";
+                    t.Text += "5";
+                    PrinterKit.Call(f, "t_SegLength_Leave", t, EventArgs.Empty);
+                });
+                Assert.Equal(350, frm_Main.stSeg[frm_Main.iCurrentSegPtr].iSegLength);
+            });
+        }
+
+        [Fact]
         public void BasicPage_PrintSizeReadsItsCalibration_HalfCutDepthIsWrittenForEverySize()
         {
             using (PrinterStandIn printer = new PrinterStandIn())
@@ -161,8 +182,8 @@ namespace BriroNix.Tests
                 PrinterKit.Segments(app, "A1");
                 string[] expected = app.Ui(() => new[]
                 {
-                    PrinterKit.Lang("TPI_Model") + PrinterKit.Lang("Model_0x81"), PrinterKit.Lang("TPI_SN") + "ET81A24000500",
-                    PrinterKit.Lang("TPI_FW") + "01.36/01.07", PrinterKit.Lang("TPI_HOUR") + "10.0" + PrinterKit.Lang("TPI_Unit_H")
+                    "TPI_Model".Lang() + "Model_0x81".Lang(), "TPI_SN".Lang() + "ET81A24000500",
+                    "TPI_FW".Lang() + "01.36/01.07", "TPI_HOUR".Lang() + "10.0" + "TPI_Unit_H".Lang()
                 });
                 PrinterKit.WithForm(app, () => new frm_Setup(), f =>
                 {
@@ -200,8 +221,7 @@ namespace BriroNix.Tests
                         Choose(f, iOther);
                     });
                 Assert.Equal(iOther.ToString(), new IniManager(Path.Combine(app.sAppData, "TP20.ini")).ReadIniFile("Setup", "Language", ""));
-                LanguageMapping[] table = Newtonsoft.Json.JsonConvert.DeserializeObject<LanguageMapping[]>(File.ReadAllText(Path.Combine("dat", "language.Json")));
-                Assert.Equal(table.Single(m => m.sKey == "SWLanguage").sLanguage[iOther], app.Ui(() => "SWLanguage".Lang()));
+                Assert.Equal(iOther == 0 ? "軟體語言" : "Language", app.Ui(() => "SWLanguage".Lang()));
             }
             finally
             {
@@ -240,7 +260,7 @@ namespace BriroNix.Tests
                 using (AnsweredMessageBoxes boxes = new AnsweredMessageBoxes(app))
                 {
                     PrinterKit.Segments(app, "A1");
-                    string sDone = app.Ui(() => PrinterKit.Lang("FWUpdateOKTPRestart"));
+                    string sDone = app.Ui(() => "FWUpdateOKTPRestart".Lang());
                     foreach (string sFile in new[] { UpdateFile(sDir, "Zenvorix_ME1UpdateV0137.me1", 4), UpdateFile(sDir, "Zenvorix_BMPListV0108.mebl", 3) })
                     {
                         bool bBitmap = sFile.EndsWith(".mebl");
