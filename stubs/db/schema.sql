@@ -1,6 +1,6 @@
--- Stand-in schema for the maker's database ETB: only the tables and columns src/Common.cs uses; no printer registration, no PC privileges.
+-- Stand-in schema for the maker's databases ETB and etb (the China server's): only the tables and columns src/Common.cs uses; no printer registration, no PC privileges.
 -- Loaded by stubs/db/start.sh on every start: nothing here drops or overwrites data.
--- Serial keys (xxxSN) are made by Common.lNewSN: highest key in (lSNBase, lSNBase + lSNRange) plus 1, so the first is 100000001.
+-- Serial keys (xxxSN) are made by Common.lNewSN: highest key in (lSNBase, lSNBase + lSNRange) plus 1, so the first is 100000001 (200000001 in etb).
 
 CREATE TABLE IF NOT EXISTS IP (
   IP INT UNSIGNED NOT NULL PRIMARY KEY,

@@ -1,7 +1,9 @@
 #!/bin/sh
-# Stand-in for the maker's MySQL server (Common.Get_IPInfo: db.vendor.example:3307, database ETB):
-# a local MariaDB on 127.0.0.1:3307 with stubs/db/schema.sql, the connection string's user and
-# password, and the maker's host names pointed at 127.0.0.1 in /etc/hosts.
+# Stand-in for the maker's MySQL servers (Common.Get_IPInfo: db.vendor.example:3307, database ETB;
+# in China, and in Simplified Chinese without internet, db-cn.vendor.example:3306, database etb):
+# one local MariaDB on 127.0.0.1:3307 and :3306 (extra port, as many connections) with
+# stubs/db/schema.sql in both databases, each connection string's user and password, and the
+# maker's host names pointed at 127.0.0.1 in /etc/hosts.
 # Usage: start.sh        start (safe to run again; keeps data across restarts)
 #        start.sh stop   stop it
 # Data lives in $BRIRONIX_DB_DIR (default /var/tmp/brironix-mariadb); stop and delete it to reset.
@@ -33,7 +35,8 @@ if ! ping_db; then
       --auth-root-authentication-method=normal --skip-test-db >"$DATA/install.log" 2>&1
   fi
   setsid mariadbd --no-defaults --datadir="$DATA" --user="$ME" \
-    --bind-address=127.0.0.1 --port=3307 --socket="$SOCK" --pid-file="$DATA/mysqld.pid" \
+    --bind-address=127.0.0.1 --port=3307 --extra-port=3306 --extra-max-connections=151 \
+    --socket="$SOCK" --pid-file="$DATA/mysqld.pid" \
     --log-error="$DATA/error.log" --character-set-server=utf8mb4 \
     --collation-server=utf8mb4_general_ci </dev/null >/dev/null 2>&1 &
   i=0
@@ -44,7 +47,7 @@ if ! ping_db; then
   done
 fi
 
-# User and password exactly as the connection string writes them, with the plugin
+# Users and passwords exactly as the connection strings write them, with the plugin
 # Connector/NET 8.0.31 logs in with. The program only reads, inserts and updates.
 mariadb --no-defaults --socket="$SOCK" -uroot <<'EOF'
 CREATE DATABASE IF NOT EXISTS ETB CHARACTER SET utf8mb4;
@@ -52,12 +55,18 @@ CREATE USER IF NOT EXISTS '<DB_USER>'@'%' IDENTIFIED VIA mysql_native_password U
 CREATE USER IF NOT EXISTS '<DB_USER>'@'localhost' IDENTIFIED VIA mysql_native_password USING PASSWORD('<DB_PASSWORD>');
 GRANT SELECT, INSERT, UPDATE ON ETB.* TO '<DB_USER>'@'%';
 GRANT SELECT, INSERT, UPDATE ON ETB.* TO '<DB_USER>'@'localhost';
+CREATE DATABASE IF NOT EXISTS etb CHARACTER SET utf8mb4;
+CREATE USER IF NOT EXISTS '<DB_USER_CN>'@'%' IDENTIFIED VIA mysql_native_password USING PASSWORD('<DB_PASSWORD_CN>');
+CREATE USER IF NOT EXISTS '<DB_USER_CN>'@'localhost' IDENTIFIED VIA mysql_native_password USING PASSWORD('<DB_PASSWORD_CN>');
+GRANT SELECT, INSERT, UPDATE ON etb.* TO '<DB_USER_CN>'@'%';
+GRANT SELECT, INSERT, UPDATE ON etb.* TO '<DB_USER_CN>'@'localhost';
 EOF
 mariadb --no-defaults --socket="$SOCK" -uroot ETB <"$HERE/schema.sql"
+mariadb --no-defaults --socket="$SOCK" -uroot etb <"$HERE/schema.sql"
 
 # Host names the code names: database (Common.Get_IPInfo) and web (Common.Check_and_DownloadManual, PROG URLs).
-for h in db.vendor.example db-cn.vendor.example www.vendor.example www-cn.vendor.example files.vendor.example; do
+for h in db.vendor.example db-cn.vendor.example www.vendor.example www.vendor-cn.example files.vendor.example; do
   awk -v h="$h" '$1 == "127.0.0.1" { for (i = 2; i <= NF; i++) if ($i == h) f = 1 } END { exit !f }' /etc/hosts ||
     echo "127.0.0.1 $h" >>/etc/hosts
 done
-echo "MariaDB stand-in on 127.0.0.1:3307 (database ETB, data in $DATA)"
+echo "MariaDB stand-in on 127.0.0.1:3307 (database ETB) and :3306 (database etb), data in $DATA"

@@ -1,6 +1,6 @@
 #!/bin/sh
 # Stand-in for the maker's web server: plain python3 http.server serving stubs/web/root/ on
-#   127.0.0.1:80   for http://www.vendor.example/service/...   (and www-cn.vendor.example)
+#   127.0.0.1:80   for http://www.vendor.example/service/...   (and www.vendor-cn.example)
 #   127.0.0.1:8295 for http://files.vendor.example:8295/PROG/... (the code's rewrite when the OS
 #                  version starts with "6."; root/PROG links to root/service)
 # root/service holds what the code downloads: Manual<language>.pdf (Common.Check_and_DownloadManual;
@@ -52,7 +52,7 @@ for port in 80 8295; do
 done
 [ "$1" = stop ] && exit 0
 
-for h in www.vendor.example www-cn.vendor.example files.vendor.example; do
+for h in www.vendor.example www.vendor-cn.example files.vendor.example; do
   awk -v h="$h" '$1 == "127.0.0.1" { for (i = 2; i <= NF; i++) if ($i == h) f = 1 } END { exit !f }' /etc/hosts ||
     echo "127.0.0.1 $h" >>/etc/hosts
 done

@@ -128,6 +128,35 @@ namespace BriroNix.Tests
                 "%M0005, " + Common.MCU.lPrinterID + "%" + Common.MCU.sMachine_Code + "%"));
         }
 
+        [Fact]
+        public void InSimplifiedChineseWithoutInternetTheStartRegistersWithTheChinaServer()
+        {
+            WaitRefusedPrinter();
+            ushort iLanguage = Common.iLanguage;
+            try
+            {
+                using (PrinterStandIn printer = new PrinterStandIn())
+                using (OnlinePrinter online = new OnlinePrinter(app, printer.Link))
+                {
+                    online.Mcu.iErrorNo = 0;
+                    Common.iLanguage = 1;
+                    Common.SQL_INIT();
+                    Assert.True(Common.SQL.bConn_OK, "no registration with the China server");
+                    Assert.Contains("Database=etb;", Common.SQL.connStr);
+                    Assert.InRange(Common.SQL.lPCSN, 200000001u, 399999999u);
+                    Assert.NotNull(Row("SELECT PCSN FROM PC WHERE PCSN = @p0", Common.SQL.lPCSN));
+                    Assert.Equal(5, Common.MCU.iErrorNo);
+                    Common.SQL_TIMESTAMP();
+                    Assert.True(Common.SQL.bConn_OK, "no keep-alive beside the start's connection");
+                }
+            }
+            finally
+            {
+                Common.iLanguage = iLanguage;
+                Common.SQL_INIT();
+            }
+        }
+
         // ---- Program self-update (check, offer, download; the restart is checked by hand)
 
         [Fact]
@@ -374,7 +403,7 @@ namespace BriroNix.Tests
             {
                 conn.Open();
                 Command(conn, "INSERT INTO PROG (PROGID, PROGVER, MD5, URL, URLcn, BETA, ACT) VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6)",
-                    new object[] { sID, sVer, sMD5, sURL, sURL.Replace("www.", "www-cn."), iBeta, iAct }).ExecuteNonQuery();
+                    new object[] { sID, sVer, sMD5, sURL, sURL.Replace("www.vendor.", "www.vendor-cn."), iBeta, iAct }).ExecuteNonQuery();
             }
         }
 
