@@ -443,6 +443,7 @@ namespace BriroNix
             }
             catch (Exception hrr)
             {
+                if (fileR != null) fileR.Close();
                 // One HResult value shows only "EOF", and it and one other value show no
                 // ImportError text. Segments written before the failure stay in place.
                 if (hrr.HResult == -2147024858)
@@ -487,7 +488,7 @@ namespace BriroNix
         /// <summary>
         /// MAX format rows need at least 6 comma fields: fields 0 to 3 are text lines, field 4 is
         /// the multiple and field 5 is the length. A shorter row returns before any segment is
-        /// written.
+        /// deleted or written.
         /// </summary>
         private void exec_import_MAX(string sFilename, bool bdelete_All_Segment)
         {
@@ -560,15 +561,6 @@ namespace BriroNix
 
                         }
 
-                        if (bdelete_All_Segment)
-                        {
-                            frm_Main.delete_All_Segment();
-                        }
-                        else
-                        {
-                            frm_Main.iCurrentSegPtr = Convert.ToUInt16(frm_Main.stSeg.Length);
-                        }
-
                         // Only fields 0 to 3 are used as text, and trailing empty ones are
                         // dropped.
                         int maxsslen = 3;
@@ -591,6 +583,18 @@ namespace BriroNix
                         fiset.SG[k].SL = Convert.ToUInt16(Convert.ToSingle(sSplitString[5]) * 10);
                     }
                     stream.Close();
+                }
+
+                // The current segments are deleted only once every row has been read, and not
+                // for a file without rows.
+                if (fiset.SG.Length == 0) return;
+                if (bdelete_All_Segment)
+                {
+                    frm_Main.delete_All_Segment();
+                }
+                else
+                {
+                    frm_Main.iCurrentSegPtr = Convert.ToUInt16(frm_Main.stSeg.Length);
                 }
 
                 int ioldSn = frm_Main.stSeg.Length;  //得到原來的段數
@@ -670,6 +674,7 @@ namespace BriroNix
             }
             catch (Exception hrr)
             {
+                if (fileR != null) fileR.Close();
                 if (hrr.HResult == -2147024858)
                 {
                     MessageBox.Show("EOF");

@@ -257,14 +257,15 @@ namespace BriroNix
             // this method opened it.
             bool bCOMport_Pre_Open = Common.MCU.COMport.IsOpen;
 
-            // bMCUBusy is left set when the SQL thread is started, and is cleared here only when
-            // there is no database connection.
+            // bMCUBusy is left set when the SQL thread is started, and is cleared here when the
+            // port cannot be opened or there is no database connection.
             Common.MCU.bMCUBusy = true;
            
             if (!bCOMport_Pre_Open)
             {
                 if (!Common.RetryMCUCOMportOpen())   // 嘗試打開COMPort
                 {
+                    Common.MCU.bMCUBusy = false;
                     bMCU_INIT_CONNECT_Running = false;
                     return;
                 }
@@ -280,9 +281,9 @@ namespace BriroNix
             }
             else
             {
-                // Without a printer serial number, the status label shows sMachine_Code from
-                // character 16 on; a code shorter than 16 characters would throw here.
-                Control_UpdateCallBack(l_Status_MCU, MyExtensions.Lang("lbl_TBPrinter") + ": " + Common.MCU.sMachine_Code.Substring(16));
+                // Without a printer serial number, the status label shows the last 8 characters of
+                // sMachine_Code (from character 16 on in its 24), or all of a shorter code.
+                Control_UpdateCallBack(l_Status_MCU, MyExtensions.Lang("lbl_TBPrinter") + ": " + Common.MCU.sMachine_Code.Right(8));
             }
             Common.Get_Read_Factory_Calibration(Common.MCU);
             Common.Get_Read_Motor_Speed(Common.MCU);

@@ -381,9 +381,9 @@ namespace BriroNix
             b_btn_in[1].Text = "Seg.Delete".Lang();
             b_btn_in[2].Text = "Seg.Insert".Lang();
 
-            // The returned bitmap is discarded; the call only makes sure the cached copy exists
-            // and is current.
-            BitmapfromFileStream(sImagePath + "011.PNG");
+            // The returned bitmap is disposed at once; the call only makes sure the cached copy
+            // exists and is current.
+            BitmapfromFileStream(sImagePath + "011.PNG").Dispose();
 
             toolTip1.SetToolTip(b_btn_in[2], "+[Shift]:新增在本段之前");
 

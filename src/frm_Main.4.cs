@@ -766,6 +766,8 @@ namespace BriroNix
 			{
 				// A new context menu with localized labels is built on each right-button release.
 				// Its actions send the standard shortcut keys to the focused control.
+				if (frm_Main.t_Input.ContextMenu != null)
+					frm_Main.t_Input.ContextMenu.Dispose();
 				ContextMenu contextMenu = new ContextMenu();
 				MenuItem menuItem = new MenuItem(MyExtensions.Lang("Key_Cut"));
 				menuItem.Click += CutAction;

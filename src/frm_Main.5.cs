@@ -989,8 +989,8 @@ namespace BriroNix
 
 
 
-                            // An interval of 0 would make the modulo below divide by zero, so it
-                            // falls back to 30 s. Values under 10 still divide by zero.
+                            // An interval of 0 falls back to 30 s. Values under 10 send a
+                            // timestamp every tick.
                             if (Common.SQL.iPC_Update_Interval_Sec == 0)
                             {
                                 Log.WriteFtp("SQL.iPC_Update_Interval_Sec == 0");
@@ -998,7 +998,7 @@ namespace BriroNix
                             }
                             // The interval is in seconds and a tick is taken as 10 s. Example: 30
                             // s sends a timestamp every 3 ticks.
-                            if (iTimerCtr % (Common.SQL.iPC_Update_Interval_Sec / 10) == 0)
+                            if (iTimerCtr % Math.Max(1, Common.SQL.iPC_Update_Interval_Sec / 10) == 0)
                             {
                                 ThreadStart ts = new ThreadStart(Common.SQL_TIMESTAMP);
                                 Thread t = new Thread(ts);
@@ -1047,9 +1047,8 @@ namespace BriroNix
                                 }
                                 else
                                 {
-                                    // This fallback assumes sMachine_Code is longer than 16
-                                    // characters.
-                                    l_Status_MCU.Text = "lbl_TBPrinter".Lang() + ": " + Common.MCU.sMachine_Code.Substring(16);
+                                    // This fallback shows the last 8 characters of sMachine_Code.
+                                    l_Status_MCU.Text = "lbl_TBPrinter".Lang() + ": " + Common.MCU.sMachine_Code.Right(8);
                                 }
 
                             if (Common.PCID.bSetCORESNEnable)

@@ -77,7 +77,18 @@ namespace BriroNix
                         sZipPath = sZipPath + "\\";
                     }
                     
-                    ZipFile.ExtractToDirectory(Common.CheckPROGNewVer.sLocalFullName, sZipPath);
+                    // Files the delete above could not remove are overwritten, so the new program
+                    // is still unpacked whole; entries are kept inside sZipPath.
+                    using (ZipArchive zip = ZipFile.OpenRead(Common.CheckPROGNewVer.sLocalFullName))
+                        foreach (ZipArchiveEntry entry in zip.Entries)
+                        {
+                            string sEntryPath = Path.GetFullPath(Path.Combine(sZipPath, entry.FullName));
+                            if (!sEntryPath.StartsWith(Path.GetFullPath(sZipPath)))
+                                throw new IOException(entry.FullName);
+                            Directory.CreateDirectory(Path.GetDirectoryName(sEntryPath));
+                            if (entry.Name != "")
+                                entry.ExtractToFile(sEntryPath, true);
+                        }
                     if (!Common.PCID.bZenvorixGroup)
                     {
                         File.Delete(Common.CheckPROGNewVer.sLocalFullName);

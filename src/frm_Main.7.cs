@@ -22,6 +22,8 @@ namespace BriroNix
 
             if (bRead_data.Read(bHeader_data, 0, bHeader_data.Length) != bHeader_data.Length)
             {
+                bRead_data.Close();
+                rStream_data.Close();
                 MessageBoxShowError("檔案:" + sFilename + " 讀取錯誤！#1");
                 return false;
             }
@@ -33,6 +35,8 @@ namespace BriroNix
             // the bytes 0x45 0x4D 0x57 0x44.
             if (stEMWD_FileHeader.Header != 0x44574D45)
             {
+                bRead_data.Close();
+                rStream_data.Close();
                 MessageBoxShowError("檔案:" + sFilename + " 讀取錯誤！#2");
                 return false;
             }
@@ -55,6 +59,8 @@ namespace BriroNix
             // indexes bEMWD_Data, not the file.
             if (bRead_data.Read(bEMWD_Data, 0, (int)stEMWD_FileHeader.File_length) != stEMWD_FileHeader.File_length)
             {
+                bRead_data.Close();
+                rStream_data.Close();
                 MessageBoxShowError("檔案:" + sFilename + "讀取錯誤！#3");
                 return false;
             }

@@ -490,6 +490,10 @@ namespace BriroNix
             // "CODE39:" is 7 characters. Any other 1D prefix is taken as 8.
             string s = OneSeg.sText.Substring(frm_Print.bLeftStringEqual(OneSeg.sText, "CODE39:") ? 7 : 8);
 
+            // A leading "Snn:" caption font size is not encoded, as in GenBarCode1D_RUN.
+            if (s.Length > 4 && s.Substring(0, 1) == "S" && char.IsDigit(System.Convert.ToChar(s.Substring(1, 1))) && char.IsDigit(System.Convert.ToChar(s.Substring(2, 1))) && s.Substring(3, 1) == ":")
+                s = s.Substring(4);
+
             if (s.Contains("[TPSN####]"))
             {
                 // The [TPSN####] placeholder becomes sTPSNPR, or ten dashes when that is null,
@@ -511,8 +515,8 @@ namespace BriroNix
                 }
             };
 
-            System.Drawing.Bitmap oneBmp = Code128Writer.Write(s);
-            return System.Convert.ToUInt16(oneBmp.Width);
+            using (System.Drawing.Bitmap oneBmp = Code128Writer.Write(s))
+                return System.Convert.ToUInt16(oneBmp.Width);
         }
         public static System.Drawing.Bitmap GenBarCode1D_RUN(struct_Seg OneSeg)
         {
@@ -586,10 +590,12 @@ namespace BriroNix
             do
             {
                 System.Drawing.FontStyle style = System.Drawing.FontStyle.Regular;
-                System.Drawing.Font font = new System.Drawing.Font(new System.Drawing.FontFamily("Consolas"), (float)nText_FontSize, style);
-
-                tmpGraph.FillRectangle(System.Drawing.Brushes.White, rcFill);
-                tmpGraph.DrawString(s, font, System.Drawing.Brushes.Black, new System.Drawing.PointF(0, 0));
+                using (System.Drawing.FontFamily family = new System.Drawing.FontFamily("Consolas"))
+                using (System.Drawing.Font font = new System.Drawing.Font(family, (float)nText_FontSize, style))
+                {
+                    tmpGraph.FillRectangle(System.Drawing.Brushes.White, rcFill);
+                    tmpGraph.DrawString(s, font, System.Drawing.Brushes.Black, new System.Drawing.PointF(0, 0));
+                }
 
                 rcBound = default(System.Drawing.Rectangle);
                 CalcBitmapBound(tmpBMP, tmpBMP.Size, ref rcBound);
@@ -631,6 +637,8 @@ namespace BriroNix
                     oneBmp.SetPixel(nDx + rcBound.Width- x-1, y + nDy, cWhite);
                 }
 
+            tmpGraph.Dispose();
+            tmpBMP.Dispose();
             return oneBmp;
         }
 

@@ -39,6 +39,20 @@ namespace BriroNix.Tests
             DateTime dtBefore = (DateTime)Row("SELECT TSL FROM PC WHERE PCSN = @p0", Common.SQL.lPCSN)[0];
             Tick(Common.SQL.iPC_Update_Interval_Sec / 10);
             Assert.True(Until(() => (DateTime)Row("SELECT TSL FROM PC WHERE PCSN = @p0", Common.SQL.lPCSN)[0] > dtBefore, 10), "no keep-alive");
+
+            // An interval under the 10 s tick, as the database may give it, keeps it alive on every tick.
+            int iSaved = Common.SQL.iPC_Update_Interval_Sec_ORG;
+            try
+            {
+                Common.SQL.iPC_Update_Interval_Sec_ORG = Common.SQL.iPC_Update_Interval_Sec = 5;
+                dtBefore = (DateTime)Row("SELECT TSL FROM PC WHERE PCSN = @p0", Common.SQL.lPCSN)[0];
+                Tick(1);
+                Assert.True(Until(() => (DateTime)Row("SELECT TSL FROM PC WHERE PCSN = @p0", Common.SQL.lPCSN)[0] > dtBefore, 10), "no keep-alive at 5 s");
+            }
+            finally
+            {
+                Common.SQL.iPC_Update_Interval_Sec_ORG = Common.SQL.iPC_Update_Interval_Sec = iSaved;
+            }
         }
 
         [Fact]

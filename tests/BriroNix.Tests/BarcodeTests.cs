@@ -18,7 +18,7 @@ namespace BriroNix.Tests
         public void BarcodeSegmentsAreDrawnAsCodesThatReadBack()
         {
             app.NewLabel(0);
-            foreach (var (sText, sCode) in new[] { ("QR:A1", "A1"), ("CODE128:AB-12", "AB-12"), ("CODE39:AB12", "AB12") })
+            foreach (var (sText, sCode) in new[] { ("QR:A1", "A1"), ("CODE128:AB-12", "AB-12"), ("CODE39:AB12", "AB12"), ("CODE128:S18:ABCD", "ABCD") })
             {
                 app.Type(sText);
                 Assert.False(frm_Main.stSeg[0].bViolation, sText);

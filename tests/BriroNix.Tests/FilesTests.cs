@@ -146,7 +146,7 @@ namespace BriroNix.Tests
             Assert.Equal((3, 254), ((int)frm_Main.stSeg[0].iMultiple, (int)frm_Main.stSeg[0].iSegLength));
             Assert.True(Drawn(0));
 
-            File.WriteAllText(sFile, "Y1,2\r\n");
+            File.WriteAllText(sFile, "Y1,,,,2,12\r\nY2,2\r\n");
             InFiles(f =>
             {
                 IAsyncResult r = Click(f, "b_Import_MAX");

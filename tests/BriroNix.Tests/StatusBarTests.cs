@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using BriroNix;
+using ExtensionMethods;
 using Xunit;
 
 namespace BriroNix.Tests
@@ -25,6 +26,22 @@ namespace BriroNix.Tests
             Label l = app.Get<Label>("l_Status_MCU");
             app.Call("l_Status_MCU_Click", l, EventArgs.Empty);
             Assert.Equal("機芯序號: CORE24000500", app.Ui(() => l.Text));
+        }
+
+        [Fact]
+        public void APrinterWithoutSerialNumberOrMachineCodeIsShownWithoutThem()
+        {
+            app.NewLabel(0);
+            using (PrinterStandIn printer = new PrinterStandIn())
+            using (OnlinePrinter online = new OnlinePrinter(app, printer.Link))
+            {
+                // Registered, but its serial number and machine code were not read.
+                online.Mcu.iErrorNo = 0;
+                online.Mcu.sPrinterSN = online.Mcu.sMachine_Code = "";
+                online.Mcu.sTPSNPR = null;
+                app.Call("timer1_Tick", null, EventArgs.Empty);
+                Assert.Equal("lbl_TBPrinter".Lang() + ": ", app.Ui(() => app.Get<Label>("l_Status_MCU").Text));
+            }
         }
 
         [Fact]
