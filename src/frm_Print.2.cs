@@ -16,8 +16,8 @@ namespace BriroNix
     {
         private void Check_Ribbon(bool bWithSQL_Static)
         {
-            // timer1 is held off while this owns the COM port and is restored on exit. The early
-            // "machine in use" return skips that restore, so the timer stays off.
+            // timer1 is held off while this owns the COM port and is restored on exit, the early
+            // "machine in use" return included.
             bool lTimer1Enabled;
             lTimer1Enabled = timer1.Enabled;
 
@@ -38,6 +38,7 @@ namespace BriroNix
                         if (ex.HResult == -2147024891)
                         {
                             MessageBox.Show("線號機使用中...");
+                            timer1.Enabled = lTimer1Enabled;
                             return;
                         }
                     }
@@ -763,7 +764,7 @@ namespace BriroNix
                 }
 
                 OneSeg.sText = stSeg[i].sText.Substring(0, iCONT_pos) + sRepl + stSeg[i].sText.Substring(iCONT_pos + 1);
-                OneSeg.sTextAttrib = stSeg[i].sTextAttrib.Substring(0, iCONT_pos) + "------".Substring(0, sRepl.Length) + stSeg[i].sTextAttrib.Substring(iCONT_pos + 1);
+                OneSeg.sTextAttrib = stSeg[i].sTextAttrib.Substring(0, iCONT_pos) + new string('-', sRepl.Length) + stSeg[i].sTextAttrib.Substring(iCONT_pos + 1);
             }
         }
 

@@ -274,7 +274,7 @@ namespace BriroNix
                                         // does so without a dialog, because printing goes on by
                                         // itself once the fault is cleared. The timeout is turned
                                         // off until a zero status comes back.
-                                        if ((get[5] & 1) != 0 || (get[5] & 8) != 0 || (get[5] & 16) != 0)
+                                        if ((get[5] & 1) != 0 || (get[5] & 8) != 0 || (get[5] & 16) != 0 || (get[5] & 32) != 0)
                                         {
                                             if (Common.MCU.iFWIDClass == FWIDClass.ME_1_Series)
                                             {
@@ -312,7 +312,9 @@ namespace BriroNix
                                         Common.MCU.Thermal_Head_T_Mul10 = Convert.ToUInt16(get[7] * 256 + get[8]);
                                         dTPHTemperature = Common.MCU.Thermal_Head_T_Mul10 / 10f;
 
-                                        if(get[7]>2)
+                                        // The hot-head "Pause" box is a debug aid, shown only
+                                        // with the Tx/Rx debug display on.
+                                        if(get[7]>2 && b_Show_t_TxRx)
                                         { 
                                             MessageBox.Show("Pause");
                                         }

@@ -36,10 +36,12 @@ namespace BriroNix
                 // A missing printer serial prints as a dash run, so the field keeps a visible
                 // width on the label.
                 OneSeg.sText = OneSeg.sText.Replace("[TPSN####]", Common.MCU.sPrinterSN==null?"----------":Common.MCU.sPrinterSN);
+                OneSeg.sTextAttrib = new string('-', OneSeg.sText.Length);
             }
             if(OneSeg.sText.Contains("[CORE#]"))
             {
                 OneSeg.sText = OneSeg.sText.Replace("[CORE#]", Common.MCU.sCORESN.Length==0?"----------":Common.MCU.sCORESN);
+                OneSeg.sTextAttrib = new string('-', OneSeg.sText.Length);
             }
             // The calibration values are formatted before the check, so Calib_H and Calib_V are
             // read even when the text has no calibration placeholder.
@@ -595,16 +597,16 @@ namespace BriroNix
             ClassResize<PR_BitMapData>(ref PR_BitMapData , PR_Segment.BK[0].BM[0].BSX);
             PR_Segment.BK[0].BM[0].BXD = PR_BitMapData;
             // Columns alternate in blocks of 8: solid columns, then columns with alternating bytes
-            // set, which makes horizontal stripes. Each column holds 15 bytes.
+            // set, which makes horizontal stripes. Each column holds 16 bytes, the 128 dots of BSY.
             for(int x = 0 ; x < PR_Segment.BK[0].BM[0].BSX ; x++)
             {
                 if(x / 8 % 2 == 0)
                 {
-                    PR_Segment.BK[0].BM[0].BXD[x].BXBT = "FFFFFFFFFFFFFFFFFFFFFFFFFFFFFF";
+                    PR_Segment.BK[0].BM[0].BXD[x].BXBT = "FFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFF";
                 }
                 else
                 {
-                    PR_Segment.BK[0].BM[0].BXD[x].BXBT = "FF00FF00FF00FF00FF00FF00FF00FF";
+                    PR_Segment.BK[0].BM[0].BXD[x].BXBT = "FF00FF00FF00FF00FF00FF00FF00FF00";
                 }
             }
         }

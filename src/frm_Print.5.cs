@@ -326,12 +326,13 @@ namespace BriroNix
             PR_Segment.SR = 5;    //右邊
             PR_Segment.SO = 5;    //左邊
 
-            // Short input is padded with 19 dashes so the Substring calls below do not go past the
-            // end. Characters 9-12 are the bar code text, 13-16 are the chip code, and the rest is
-            // the number printed under the QR code.
+            // Short input is padded with dashes to 16 characters and its number with zeros to three
+            // digits, so the Substring calls and the number parse below do not fail. Characters
+            // 9-12 are the bar code text, 13-16 are the chip code, and the rest is the number
+            // printed under the QR code.
             if(sText.Length<19)  //C57:con; C57:0; C57:14fc000100000000-------------------
             {
-                sText = sText + "-------------------";
+                sText = sText.PadRight(16, '-') + sText.Substring(Math.Min(sText.Length, 16)).PadLeft(3, '0');
             }
             string BarCode = sText.Substring(8, 4);
             string ChipCode = sText.Substring(12, 4);
@@ -479,8 +480,9 @@ namespace BriroNix
         {
             // Rows trimmed from the top so the QR code fits the print height, with bias
             // iYBias_Offset. For example, print height 96 and bias 0 give 64 - 48 = 16 rows
-            // skipped, which leaves 112.
+            // skipped, which leaves 112. A larger bias skips none.
             int iSkipRow = (64 - frm_Main.stSet.iPrintHeight / 2) - iYBias_Offset;
+            if (iSkipRow < 0) iSkipRow = 0;
             PR_Segment.BK[0].BP = 128;  //印針數 現行設定
             PR_Segment.BK[0].BR = 0;
             PR_Segment.BK[0].BO = 0;   //Offset(0 : 無位移, 1~255 : 往下位移印出)
@@ -494,7 +496,7 @@ namespace BriroNix
             PR_Segment.BK[0].BM[0].BOX = 0;    //印完 8Dot 沒碰觸到頭時才印 8Dot
             PR_Segment.BK[0].BM[0].BOY = 0;
             PR_Segment.BK[0].BM[0].BSX = 128;  //Bitmap X軸大小(1~75)
-            // A negative iSkipRow would make this exceed 128, so it is clamped back to 128 below.
+            // iSkipRow is not negative, so this stays within 128; the check below keeps it there.
             PR_Segment.BK[0].BM[0].BSY = Convert.ToUInt16(128 - iSkipRow);  //Bitmap Y軸大小(8*N, 0 x 存在時可印製範圍大小
             if (PR_Segment.BK[0].BM[0].BSY > 128)
             {
@@ -507,8 +509,7 @@ namespace BriroNix
             ClassResize<PR_BitMapData>(ref PR_Segment.BK[0].BM[0].BXD, PR_Segment.BK[0].BM[0].BSX);
 
             ZXing.BarcodeWriter BW = new ZXing.BarcodeWriter { Format = ZXing.BarcodeFormat.QR_CODE, Options = new ZXing.QrCode.QrCodeEncodingOptions { Height = 128, Width = 128, CharacterSet = "UTF-8" } };
-            Bitmap bmp = new Bitmap(128, 128);
-            bmp = BW.Write(sQRText);
+            Bitmap bmp = BW.Write(sQRText);
 
             byte s = 0;
 
@@ -549,6 +550,7 @@ namespace BriroNix
 
                 PR_Segment.BK[0].BM[0].BXD[x].BXBT = sTemp;
             }
+            bmp.Dispose();
         }
 
 

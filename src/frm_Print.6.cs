@@ -208,7 +208,7 @@ namespace BriroNix
 
                     byte[] bGV = new byte[iCnt_b8 * SDKOfs];
                     for (int i = 0; i < (iCnt_b8 * SDKOfs); i++) bGV[i] = b[i];
-                    PR_Segment.BK[0].BM[0].BXD[iCnt_Send++].BXBE = iCnt_b8.ToString() + "," + SDKOfs.ToString() + ", " + System.Convert.ToBase64String(bGV);
+                    PR_Segment.BK[0].BM[0].BXD[iCnt_Send++].BXBE = iCnt_b8.ToString() + "," + SDKOfs.ToString() + "," + System.Convert.ToBase64String(bGV);
                 }
 
                 iBX = iBX + bpval;

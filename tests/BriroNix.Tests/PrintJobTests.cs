@@ -212,5 +212,67 @@ namespace BriroNix.Tests
                 });
             }
         }
+
+        /// <summary>Prints with the log on and returns the log's text.</summary>
+        private string PrintLogged(frm_Print f)
+        {
+            string[] logsBefore = Directory.GetFiles(Environment.CurrentDirectory, "*PR_txt.log");
+            app.Ui(() => PrinterKit.Get<CheckBox>(f, "cb_Log").Checked = true);
+            Print(f);
+            string sLog = Directory.GetFiles(Environment.CurrentDirectory, "*PR_txt.log").Except(logsBefore).Single();
+            string sText = File.ReadAllText(sLog);
+            File.Delete(sLog);
+            return sText;
+        }
+
+        [Fact]
+        public void TestPatternsAndAQrCodeAtTheFullTubeHeightPrint_EveryBitmapColumnWithItsSixteenBytes()
+        {
+            using (PrinterStandIn printer = new PrinterStandIn())
+            using (OnlinePrinter online = new OnlinePrinter(app, printer.Link))
+            using (AnsweredMessageBoxes boxes = new AnsweredMessageBoxes(app))
+            {
+                // Tube 8.0 mm²: 128 dots high, its Y bias 2. TESTPTN9 without its code and number.
+                Segments("TESTPTN3", "TESTPTN9", "QR:A1");
+                app.Ui(() =>
+                {
+                    frm_Main.stSet.MS = 6;
+                    frm_Main.stSet.iPrintHeight = frm_Main.stPrintSize[0].iItemValue[6];
+                });
+                WithPrintForm(f =>
+                {
+                    string sText = PrintLogged(f);
+                    string[] columns = Regex.Matches(sText, "\"BXBT\": \"([0-9A-F]*)\"").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
+                    Assert.Equal(180 + 170 + 128, columns.Length);
+                    Assert.All(columns, c => Assert.Equal(32, c.Length));
+                    Assert.Equal(3, printer.Requests(0x61));
+                });
+                Assert.Empty(boxes.Seen);
+            }
+        }
+
+        [Fact]
+        public void APcFontSegmentGoesToNewerFirmwareInChunksOfEightColumns_EachAsColumnsBytesAndBase64()
+        {
+            using (PrinterStandIn printer = new PrinterStandIn())
+            using (OnlinePrinter online = new OnlinePrinter(app, printer.Link))
+            using (AnsweredMessageBoxes boxes = new AnsweredMessageBoxes(app))
+            {
+                Segments("PC 123");
+                app.Ui(() =>
+                {
+                    frm_Main.stSeg[0].Line[0].sFontName = "DejaVu Sans";
+                    frm_Main.bTestViolation_and_CalcLength(ref frm_Main.stSeg[0]);
+                });
+                online.Mcu.sFirmwareVer = "02.10";
+                WithPrintForm(f =>
+                {
+                    string[] chunks = Regex.Matches(PrintLogged(f), "\"BXBE\": \"([^\"]*)\"").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
+                    Assert.NotEmpty(chunks);
+                    Assert.All(chunks, c => Assert.Matches("^[1-8],[0-9]+,[A-Za-z0-9+/]+=*$", c));
+                });
+                Assert.Empty(boxes.Seen);
+            }
+        }
     }
 }

@@ -147,5 +147,24 @@ namespace BriroNix.Tests
                 Assert.Equal(0, p.Mcu.iCheckSumErrorCount);
             }
         }
+
+        [Fact]
+        public void InThePrintLoop_AHotHeadInTheSensorReplyIsReadWithoutADialog()
+        {
+            using (Line line = new Line())
+            using (OnlinePrinter p = new OnlinePrinter(app, line.Link, false))
+            using (AnsweredMessageBoxes boxes = new AnsweredMessageBoxes(app))
+            {
+                // ST 0: the wait for this segment ends at the full-cut finish.
+                PR_Segment seg = new PR_Segment { BK = new[] { new PR_Block() } };
+                app.Ui(() => p.Mcu.COMport.Open());
+                IAsyncResult r = app.Main.BeginInvoke((Action)(() => frm_Print.SendMCUOneSegment(seg, null, false, 5, null, null, null)));
+                Assert.Equal(0x61, line.Request()[4]);
+                line.Send(Reply(0xB5, 0x08, 0, 0x03, 0x20).Concat(Reply(0x62, 5)).ToArray());
+                Assert.True(r.AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(30)), "the segment's wait did not end");
+                Assert.Equal(80.0, frm_Print.dTPHTemperature, 1);
+                Assert.Empty(boxes.Seen);
+            }
+        }
     }
 }
