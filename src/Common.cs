@@ -105,6 +105,7 @@ namespace BriroNix
                 iRevByte = COMport.Read(bRecv, iRecvLength, bRecv.Length - iRecvLength);
                 iRecvLength += iRevByte;
                 GetOneReplyPacket(ref bRecv, ref iRecvLength, ref bReply, ref iReplyLength);
+                dNowTicks = (DateTime.Now - dtStart).TotalMilliseconds;
             }
 
             if ((sw != null) && (iReplyLength > 0))
@@ -297,6 +298,7 @@ namespace BriroNix
             catch (Exception ex)
             {
                 Log.WriteFtp("Command: " + Command.ToString() + ": " + ex.Message);
+                bTimeOut = true;
             }
 
             return bTimeOut;
@@ -340,7 +342,7 @@ namespace BriroNix
                     }
                     byte[] bData = new byte[] { }; // 0 Bytes
                     bRunCommand(MCUCMD.Read_Machine_Status, bData, 5);
-                    if (bRecv[4] == 0x82)
+                    if (bRecv.Length > 11 && bRecv[4] == 0x82)
                     {
                         dTPHTemperature = (bRecv[10] * 256 + bRecv[11]) / 10.0f;
                     }
@@ -469,7 +471,8 @@ namespace BriroNix
 
                 bData = new byte[] { }; // 0 Bytes
                 bRunCommand(MCUCMD.Read_MCU_Information, bData, 5);
-                if (bRecv[4] == 0x85)
+                int iReplyLength = bRecv.Length;
+                if (bRecv.Length > 4 && bRecv[4] == 0x85)
                 {
 
                     if (bRecv.Length == 36)
@@ -507,7 +510,7 @@ namespace BriroNix
                     MCU.iFWIDClass=i_GetModelClass(MCU.sFWID);
 
                     MCU.sBMP_Version = "0000";
-                    if (bRecv.Length == 40)
+                    if (iReplyLength == 40)
                     {
                         if(bRecv[35]==0 || bRecv[36]==0 || bRecv[37]==0 || bRecv[38]==0)
                         {
@@ -518,8 +521,8 @@ namespace BriroNix
                             MCU.sBMP_Version = System.Text.Encoding.UTF8.GetString(bRecv, 35, 4);
                         }
                     }
-                    if (!bAlreadyOpen) MCU.COMport.Close();
                 }
+                if (!bAlreadyOpen) MCU.COMport.Close();
 
                 if ((String.Compare(MCU.sFirmwareVer, "01.06") >= 0) ) MCU.bFWGE0106 = true; else MCU.bFWGE0106 = false;
                 if ((String.Compare(MCU.sFirmwareVer, "01.20") >= 0) ) MCU.bFWGE0120 = true; else MCU.bFWGE0120 = false;
@@ -786,7 +789,7 @@ namespace BriroNix
                     Convert.ToByte(dtSend.Month), Convert.ToByte(dtSend.Day), Convert.ToByte(dtSend.Hour),
                     Convert.ToByte(dtSend.Minute), Convert.ToByte(dtSend.Second)};
                 bRunCommand(MCUCMD.Set_Date_and_Time, bData, 5);
-                if (bRecv[4] == 0x8C)
+                if (bRecv.Length > 4 && bRecv[4] == 0x8C)
                 {
                     sDT += (bRecv[5] * 256 + bRecv[6]).ToString();
                     sDT += "/" + bRecv[7].ToString().PadLeft(2, '0');
@@ -821,7 +824,7 @@ namespace BriroNix
 
                 bData = new byte[] { }; // 0 Bytes
                 bRunCommand(MCUCMD.Read_Date_and_Time, bData, 5);
-                if (bRecv[4] == 0x8D)
+                if (bRecv.Length > 4 && bRecv[4] == 0x8D)
                 {
                     sDT += (bRecv[5] * 256 + bRecv[6]).ToString();
                     sDT += "/" + bRecv[7].ToString().PadLeft(2, '0');
@@ -875,7 +878,7 @@ namespace BriroNix
 
                 bData = new byte[] { Convert.ToByte(MT), Convert.ToByte(MS) };
                 bRunCommand(MCUCMD.Read_Material_Printing_Parameters, bData, 5);
-                if (bRecv[4] == 0x8F)
+                if (bRecv.Length > 4 && bRecv[4] == 0x8F)
                 {
                     Cali.bHorizontal = bRecv[7];
                     Cali.bVertical = bRecv[8];
@@ -1138,7 +1141,7 @@ namespace BriroNix
                         bData[60 + i] = 0x00;
                 }
                 bRunCommand(MCUCMD.Set_Factory_Device_Information, bData, 5);
-                if (bRecv[4] == 0x97)
+                if (bRecv.Length > 4 && bRecv[4] == 0x97)
                     Log.WriteFtp("Print, MCU:" + Common.MCU.lMCUIDSN.ToString() + " Set_Factory_Device_Information");
 
                 if (!bAlreadyOpen) MCU.COMport.Close();
@@ -1165,7 +1168,7 @@ namespace BriroNix
                 int iBufferLength_80 = 85;
                 int iBufferLength_86 = 86;
 
-                if (bRecv[4] == 0x98)
+                if (bRecv.Length > 4 && bRecv[4] == 0x98)
                 {
                     if (((MCU.iFWIDClass == FWIDClass.ME_1_Series) && bRecv.Length == iBufferLength_80 && MCU.bFWGE0106) ||
                         (bRecv.Length == iBufferLength_86 && MCU.bFWGE0120 ||
@@ -1414,7 +1417,7 @@ namespace BriroNix
 
                 bData = new byte[] { Convert.ToByte(frm_Main.stSet.iPrintType), Convert.ToByte(frm_Main.stSet.MS) };
                 bRunCommand(MCUCMD.Read_Motor_Speed, bData, 5);
-                if (bRecv[4] == 0xB3)
+                if (bRecv.Length > 4 && bRecv[4] == 0xB3)
                 {
                     if (bRecv.Length < 10)
                     {
@@ -1457,8 +1460,11 @@ namespace BriroNix
                     bData = new byte[] { Convert.ToByte(frm_Main.stSet.iPrintType), Convert.ToByte(frm_Main.stSet.MS) };
                     bRunCommand(MCUCMD.Read_Cutter_Depth, bData, 5);
 
-                    MCU.iHCStep = Convert.ToUInt16(bRecv[7]);
-                    MCU.iFCStep = Convert.ToUInt16(bRecv[8]);
+                    if (bRecv.Length > 8)
+                    {
+                        MCU.iHCStep = Convert.ToUInt16(bRecv[7]);
+                        MCU.iFCStep = Convert.ToUInt16(bRecv[8]);
+                    }
                     if (!bAlreadyOpen) MCU.COMport.Close();
                 }
                 else
@@ -1487,7 +1493,7 @@ namespace BriroNix
                             return false;
                     }
                     else
-                        break;
+                        return false;
                 }
             }
             return true;
@@ -1670,6 +1676,7 @@ namespace BriroNix
             {
                 SQL.bConn_OK = false;
                 Log.WriteFtp(ex.Message + " SQL_INIT()", System.DateTime.Now.ToString("yyyyMM") + "MySQL");
+                conn.Close();
             }
 
             if (File.Exists(frm_Main.sAppDataPath + "\\$$$.txt"))
@@ -1824,9 +1831,9 @@ namespace BriroNix
                 if (Common.CheckPROGNewVer.bUpdatefromCN)
                 {
                     sConnODP = "db-cn.vendor.example";
-                    SQL.connStr = "Server=" + sConnODP + ";Port=3306;Database=etb;SslMode=none;Connection Timeout=5;Uid=<DB_USER_CN>;Pwd=<DB_PASSWORD_CN>";
-                    SQL.connStrT5 = "Server=" + sConnODP + ";Port=3306;Database=etb;SslMode=none;Connection Timeout=3;Uid=<DB_USER_CN>;Pwd=<DB_PASSWORD_CN>";
-                    SQL.connStrT1 = "Server=" + sConnODP + ";Port=3306;Database=etb;SslMode=none;Connection Timeout=1;Uid=<DB_USER_CN>;Pwd=<DB_PASSWORD_CN>";
+                    SQL.connStr = "Server=" + sConnODP + ";Port=3306;Database=etb;SslMode=Preferred;Connection Timeout=5;Uid=<DB_USER_CN>;Pwd=<DB_PASSWORD_CN>";
+                    SQL.connStrT5 = "Server=" + sConnODP + ";Port=3306;Database=etb;SslMode=Preferred;Connection Timeout=3;Uid=<DB_USER_CN>;Pwd=<DB_PASSWORD_CN>";
+                    SQL.connStrT1 = "Server=" + sConnODP + ";Port=3306;Database=etb;SslMode=Preferred;Connection Timeout=1;Uid=<DB_USER_CN>;Pwd=<DB_PASSWORD_CN>";
 
                     SQL.lSNBase = 200000000;
                     SQL.lSNRange = 200000000;
@@ -2148,6 +2155,7 @@ namespace BriroNix
             {
                 Log.WriteFtp(ex.Message + " SQL_MCUID()", System.DateTime.Now.ToString("yyyyMM") + "MySQL");
             }
+            MCU.bMCUBusy = false;
         }
 
         // 利用 SW開啟的固定連線聯機
@@ -3007,6 +3015,7 @@ namespace BriroNix
                 catch (Exception ex)
                 {
                     Log.WriteFtp("SQLPRSLLOG Error: " + ex.Message);
+                    if (sPRSL != null) sPRSL.Close();
                 }
 
                 int iSum = 0;

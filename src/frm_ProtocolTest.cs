@@ -604,7 +604,7 @@ namespace BriroNix
             }
             // Tells a reply that arrived apart from a wait that ran out. Only the first byte is
             // awaited above, so the fixed delay below gives the rest of the frame time to arrive.
-            if (totalMilliseconds <= (Convert.ToInt32(this.t_TimeOut.Text) * 1000f))
+            if (totalMilliseconds <= (Convert.ToDouble(this.t_TimeOut.Text) * 1000.0))
             {
                 // bRecv was shrunk to the previous reply's length, so it is grown back to 1024
                 // before reading. Afterwards it is cut to the bytes actually read. The decoders
@@ -636,11 +636,11 @@ namespace BriroNix
                     case MCUCMD.Report_Machine_Status:
                         // Status bytes 5–9 each index a text table in Common.sStatus. A value
                         // outside the table is shown as two-digit hex instead.
-                        this.l_RecvMsg.Text = "動作狀態: " + ((this.bRecv[5] > Common.sStatus[Convert.ToInt16(Common.CmdMsg.Action_State)].Length) ? ("0x" + Convert.ToString(this.bRecv[5], 0x10).ToUpper().PadLeft(2, '0')) : Common.sStatus[Convert.ToInt16(Common.CmdMsg.Action_State)][this.bRecv[5]]);
-                        this.l_RecvMsg.Text = this.l_RecvMsg.Text + "\n色帶狀態: " + ((this.bRecv[6] > Common.sStatus[Convert.ToInt16(Common.CmdMsg.Ribbon_State)].Length) ? ("0x" + Convert.ToString(this.bRecv[6], 0x10).ToUpper().PadLeft(2, '0')) : Common.sStatus[Convert.ToInt16(Common.CmdMsg.Ribbon_State)][this.bRecv[6]]);
-                        this.l_RecvMsg.Text = this.l_RecvMsg.Text + "\n色帶卡匣狀態: " + ((this.bRecv[7] > Common.sStatus[Convert.ToInt16(Common.CmdMsg.Cassette_State)].Length) ? ("0x" + Convert.ToString(this.bRecv[7], 0x10).ToUpper().PadLeft(2, '0')) : Common.sStatus[Convert.ToInt16(Common.CmdMsg.Cassette_State)][this.bRecv[7]]);
-                        this.l_RecvMsg.Text = this.l_RecvMsg.Text + "\n被印材料狀態: " + ((this.bRecv[8] > Common.sStatus[Convert.ToInt16(Common.CmdMsg.Material_State)].Length) ? ("0x" + Convert.ToString(this.bRecv[8], 0x10).ToUpper().PadLeft(2, '0')) : Common.sStatus[Convert.ToInt16(Common.CmdMsg.Material_State)][this.bRecv[8]]);
-                        this.l_RecvMsg.Text = this.l_RecvMsg.Text + "\n上蓋狀態: " + ((this.bRecv[9] > Common.sStatus[Convert.ToInt16(Common.CmdMsg.UpperCase_State)].Length) ? ("0x" + Convert.ToString(this.bRecv[9], 0x10).ToUpper().PadLeft(2, '0')) : Common.sStatus[Convert.ToInt16(Common.CmdMsg.UpperCase_State)][this.bRecv[9]]);
+                        this.l_RecvMsg.Text = "動作狀態: " + ((this.bRecv[5] >= Common.sStatus[Convert.ToInt16(Common.CmdMsg.Action_State)].Length) ? ("0x" + Convert.ToString(this.bRecv[5], 0x10).ToUpper().PadLeft(2, '0')) : Common.sStatus[Convert.ToInt16(Common.CmdMsg.Action_State)][this.bRecv[5]]);
+                        this.l_RecvMsg.Text = this.l_RecvMsg.Text + "\n色帶狀態: " + ((this.bRecv[6] >= Common.sStatus[Convert.ToInt16(Common.CmdMsg.Ribbon_State)].Length) ? ("0x" + Convert.ToString(this.bRecv[6], 0x10).ToUpper().PadLeft(2, '0')) : Common.sStatus[Convert.ToInt16(Common.CmdMsg.Ribbon_State)][this.bRecv[6]]);
+                        this.l_RecvMsg.Text = this.l_RecvMsg.Text + "\n色帶卡匣狀態: " + ((this.bRecv[7] >= Common.sStatus[Convert.ToInt16(Common.CmdMsg.Cassette_State)].Length) ? ("0x" + Convert.ToString(this.bRecv[7], 0x10).ToUpper().PadLeft(2, '0')) : Common.sStatus[Convert.ToInt16(Common.CmdMsg.Cassette_State)][this.bRecv[7]]);
+                        this.l_RecvMsg.Text = this.l_RecvMsg.Text + "\n被印材料狀態: " + ((this.bRecv[8] >= Common.sStatus[Convert.ToInt16(Common.CmdMsg.Material_State)].Length) ? ("0x" + Convert.ToString(this.bRecv[8], 0x10).ToUpper().PadLeft(2, '0')) : Common.sStatus[Convert.ToInt16(Common.CmdMsg.Material_State)][this.bRecv[8]]);
+                        this.l_RecvMsg.Text = this.l_RecvMsg.Text + "\n上蓋狀態: " + ((this.bRecv[9] >= Common.sStatus[Convert.ToInt16(Common.CmdMsg.UpperCase_State)].Length) ? ("0x" + Convert.ToString(this.bRecv[9], 0x10).ToUpper().PadLeft(2, '0')) : Common.sStatus[Convert.ToInt16(Common.CmdMsg.UpperCase_State)][this.bRecv[9]]);
                         // The temperature is in tenths of a degree, big-endian. For example, 0x01,
                         // 0x2C is 300, shown as 30.0℃.
                         this.l_RecvMsg.Text = this.l_RecvMsg.Text + "\n目前印字頭溫度: " + (((float)((this.bRecv[10] * 0x100) + this.bRecv[11])) / 10f).ToString("0.0") + "℃";
@@ -664,7 +664,7 @@ namespace BriroNix
                         }
                         else
                         {
-                            this.l_RecvMsg.Text = this.l_RecvMsg.Text + "0x" + Convert.ToString(this.bRecv[4], 0x10).ToUpper().PadLeft(2, '0');
+                            this.l_RecvMsg.Text = this.l_RecvMsg.Text + "0x" + Convert.ToString(this.bRecv[5], 0x10).ToUpper().PadLeft(2, '0');
                         }
                         break;
 
@@ -674,8 +674,7 @@ namespace BriroNix
                         // same offsets as in a longer reply. Bytes 18–21 keep their old values.
                         if (this.bRecv.Length == 0x24)
                         {
-                            count += 4;
-                            Array.Resize<byte>(ref this.bRecv, count);
+                            Array.Resize<byte>(ref this.bRecv, count + 4);
                             idRecv = 0x27;
                             while (idRecv > 21)
                             {
@@ -1094,7 +1093,7 @@ namespace BriroNix
                                     // through sRibbonType. For example, 0x09 gives cassette 2 and
                                     // ribbon type 1.
                                     int num9 = (this.bRecv[0x2d] & 0x1c) >> 2;
-                                    string str12 = "卡匣:" + this.sCassette_Type_Name[num9];
+                                    string str12 = "卡匣:" + ((num9 < this.sCassette_Type_Name.Length) ? this.sCassette_Type_Name[num9] : num9.ToString());
                                     // Type 0 is unspecified, so a default is shown instead: type 2
                                     // when page 0 byte 0 is 0x1D, otherwise type 1.
                                     if (num9 == 0)

@@ -136,6 +136,7 @@ namespace BriroNix.Tests
             Common.MCU.bMCUOnline = true;
             Common.SQL_MCUID();
             Assert.False(Common.MCU.bMCUOnline);
+            Assert.False(Common.MCU.bMCUBusy);
             Assert.Equal(5, Common.MCU.iErrorNo);
             Assert.Null(Row("SELECT PCBIDSN FROM PCBIDMCU WHERE MCUID = @p0", Common.MCU.sMachine_Code));
             Assert.NotNull(Row("SELECT MSGLOGID FROM MSGLOG WHERE MSGLOGID > @p0 AND PCIDSN = @p1 AND MSGLOG LIKE @p2", lMsg, Common.PCID.lPCIDSN,

@@ -80,5 +80,22 @@ namespace BriroNix.Tests
                 app.Ui(() => lStatus.TextChanged -= record);
             }
         }
+
+        [Fact]
+        public void AnUnpluggedPrinterAnswersNoHeartbeat()
+        {
+            using (PrinterStandIn printer = new PrinterStandIn())
+            using (OnlinePrinter p = new OnlinePrinter(app, printer.Link))
+            {
+                // Unplugged while its port is open: the request cannot be written.
+                app.Ui(() => p.Mcu.COMport.Open());
+                Assert.True(app.Ui(() => Common.Get_Heartbeat(5)));
+                printer.Unplug();
+                Assert.False(app.Ui(() => Common.Get_Heartbeat(1)));
+                // Unplugged while closed: its port does not open.
+                app.Ui(() => p.Mcu.COMport.Close());
+                Assert.False(app.Ui(() => Common.RetryMCUCOMportOpen()));
+            }
+        }
     }
 }

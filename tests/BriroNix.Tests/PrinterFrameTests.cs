@@ -20,7 +20,7 @@ namespace BriroNix.Tests
         public PrinterFrameTests(AppFixture app) { this.app = app; }
 
         /// <summary>A socat pty pair: the program opens Link, the test plays the printer on Device.</summary>
-        private sealed class Line : IDisposable
+        internal sealed class Line : IDisposable
         {
             public readonly string Link;
             public readonly SerialPort Device;
@@ -164,6 +164,28 @@ namespace BriroNix.Tests
                 Assert.True(r.AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(30)), "the segment's wait did not end");
                 Assert.Equal(80.0, frm_Print.dTPHTemperature, 1);
                 Assert.Empty(boxes.Seen);
+            }
+        }
+
+        [Fact]
+        public void AReplyThatNeverCompletesEndsInATimeout()
+        {
+            using (Line line = new Line())
+            using (OnlinePrinter p = new OnlinePrinter(app, line.Link, false))
+            {
+                // A command reply (Common.bRunCommand) that does not come: the reader goes on.
+                IAsyncResult r = app.Main.BeginInvoke((Action)(() => Common.Get_Read_MCU_Information(p.Mcu)));
+                Assert.Equal(0x15, line.Request()[4]);
+                app.Main.EndInvoke(r);
+
+                // The print loop's stream (Common.bGetReply): a length field the bytes never fill.
+                byte[] get = new byte[1024], buf = new byte[1024];
+                int iBuf = 0, iGet = 0;
+                app.Ui(() => p.Mcu.COMport.Open());
+                line.Send(new byte[] { 0xFE, 0x55, 0xFF, 0xFF }.Concat(new byte[1100]).ToArray());
+                IAsyncResult r2 = app.Main.BeginInvoke((Func<bool>)(() => Common.bGetReply(p.Mcu.COMport, ref buf, ref iBuf, ref get, ref iGet, 1, null, null)));
+                Assert.True(r2.AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(10)), "bGetReply did not time out");
+                Assert.True((bool)app.Main.EndInvoke(r2));
             }
         }
     }

@@ -53,6 +53,7 @@ namespace BriroNix.Tests
                     ("bRead_Factory_Device_Infomation", null, "PrinterSN: ET81A24000500"),
                     ("b_Read_Hardware_Status", null, "SDRAMStatus : 正常"),
                     ("b_Read_BLE_Display_State", null, "0x00：關閉"),
+                    ("b_Heartbeat", new[] { ("t_TimeOut", "1.5") }, "Heartbeat"),
                     ("b_Machine_Reset", null, "Reset Complete"),
                 };
                 PrinterKit.WithForm(app, () => new frm_ProtocolTest(), f =>
@@ -75,6 +76,26 @@ namespace BriroNix.Tests
                     Assert.Single(boxes.Seen);
                 });
                 Assert.Equal(0, online.Mcu.iCheckSumErrorCount);
+            }
+        }
+
+        [Fact]
+        public void AShortMcuInformationReplyShowsNoPictureVersion()
+        {
+            using (PrinterFrameTests.Line line = new PrinterFrameTests.Line())
+            using (OnlinePrinter online = new OnlinePrinter(app, line.Link, false))
+            {
+                PrinterKit.WithForm(app, () => new frm_ProtocolTest(), f =>
+                {
+                    IAsyncResult r = app.Main.BeginInvoke((Action)(() => PrinterKit.Get<Button>(f, "b_Read_MCU_Information").PerformClick()));
+                    Assert.Equal(0x15, line.Request()[4]);
+                    // 36 bytes: machine code, sales area, firmware, build date and model, no picture version
+                    byte[] reply = null;
+                    Common.SetFrameData(MCUCMD.Reply_MCU_Information, new byte[30], ref reply);
+                    line.Send(reply);
+                    app.Main.EndInvoke(r);
+                    Assert.EndsWith("圖檔版本: 無記錄(韌體00.23之後才提供)", app.Ui(() => PrinterKit.Get<Label>(f, "l_RecvMsg").Text));
+                });
             }
         }
     }
