@@ -1831,9 +1831,9 @@ namespace BriroNix
                 if (Common.CheckPROGNewVer.bUpdatefromCN)
                 {
                     sConnODP = "db-cn.vendor.example";
-                    SQL.connStr = "Server=" + sConnODP + ";Port=3306;Database=etb;SslMode=Preferred;Connection Timeout=5;Uid=<DB_USER_CN>;Pwd=<DB_PASSWORD_CN>";
-                    SQL.connStrT5 = "Server=" + sConnODP + ";Port=3306;Database=etb;SslMode=Preferred;Connection Timeout=3;Uid=<DB_USER_CN>;Pwd=<DB_PASSWORD_CN>";
-                    SQL.connStrT1 = "Server=" + sConnODP + ";Port=3306;Database=etb;SslMode=Preferred;Connection Timeout=1;Uid=<DB_USER_CN>;Pwd=<DB_PASSWORD_CN>";
+                    SQL.connStr = "Server=" + sConnODP + ";Port=3306;Database=etb;SslMode=Required;Connection Timeout=5;Uid=<DB_USER_CN>;Pwd=<DB_PASSWORD_CN>";
+                    SQL.connStrT5 = "Server=" + sConnODP + ";Port=3306;Database=etb;SslMode=Required;Connection Timeout=3;Uid=<DB_USER_CN>;Pwd=<DB_PASSWORD_CN>";
+                    SQL.connStrT1 = "Server=" + sConnODP + ";Port=3306;Database=etb;SslMode=Required;Connection Timeout=1;Uid=<DB_USER_CN>;Pwd=<DB_PASSWORD_CN>";
 
                     SQL.lSNBase = 200000000;
                     SQL.lSNRange = 200000000;

@@ -2,8 +2,8 @@
 # Stand-in for the maker's MySQL servers (Common.Get_IPInfo: db.vendor.example:3307, database ETB;
 # in China, and in Simplified Chinese without internet, db-cn.vendor.example:3306, database etb):
 # one local MariaDB on 127.0.0.1:3307 and :3306 (extra port, as many connections) with
-# stubs/db/schema.sql in both databases, each connection string's user and password, and the
-# maker's host names pointed at 127.0.0.1 in /etc/hosts.
+# stubs/db/schema.sql in both databases, each connection string's user and password, TLS with a
+# self-signed certificate, and the maker's host names pointed at 127.0.0.1 in /etc/hosts.
 # Usage: start.sh        start (safe to run again; keeps data across restarts)
 #        start.sh stop   stop it
 # Data lives in $BRIRONIX_DB_DIR (default /var/tmp/brironix-mariadb); stop and delete it to reset.
@@ -34,7 +34,13 @@ if ! ping_db; then
     mariadb-install-db --no-defaults --datadir="$DATA" --user="$ME" \
       --auth-root-authentication-method=normal --skip-test-db >"$DATA/install.log" 2>&1
   fi
+  # A self-signed certificate, so that the connections that ask for TLS get it.
+  if [ ! -f "$DATA/server-cert.pem" ]; then
+    openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=db.vendor.example" \
+      -keyout "$DATA/server-key.pem" -out "$DATA/server-cert.pem" >/dev/null 2>&1
+  fi
   setsid mariadbd --no-defaults --datadir="$DATA" --user="$ME" \
+    --ssl-cert="$DATA/server-cert.pem" --ssl-key="$DATA/server-key.pem" \
     --bind-address=127.0.0.1 --port=3307 --extra-port=3306 --extra-max-connections=151 \
     --socket="$SOCK" --pid-file="$DATA/mysqld.pid" \
     --log-error="$DATA/error.log" --character-set-server=utf8mb4 \

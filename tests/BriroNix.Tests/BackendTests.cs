@@ -160,6 +160,7 @@ namespace BriroNix.Tests
                     Assert.Contains("Database=etb;", Common.SQL.connStr);
                     Assert.InRange(Common.SQL.lPCSN, 200000001u, 399999999u);
                     Assert.NotNull(Row("SELECT PCSN FROM PC WHERE PCSN = @p0", Common.SQL.lPCSN));
+                    Assert.NotEqual("", Row("SHOW SESSION STATUS LIKE 'Ssl_cipher'")[1]);
                     Assert.Equal(5, Common.MCU.iErrorNo);
                     Common.SQL_TIMESTAMP();
                     Assert.True(Common.SQL.bConn_OK, "no keep-alive beside the start's connection");
