@@ -325,12 +325,12 @@ namespace BriroNix
             // radio buttons unchecked and the text box as it is.
             if (Common.MCU.sPrinterName != null)
             {
-                // An empty name is rebuilt as the flag "0" plus sTPSNPR from character 5 on. For
-                // example, "AB123XYZ" becomes "0XYZ".
+                // An empty name is rebuilt as the flag "0" plus sTPSNPR from character 5 on, which
+                // the alias box shows. For example, "AB123XYZ" becomes "0XYZ".
                 if (Common.MCU.sPrinterName.Length == 0) // 沒有別名 預設使用內定
                 {
                     rb_TP_Alias[0].Checked = true;
-                    rb_TP_Alias[1].Text = Common.MCU.sTPSNPR.Substring(5);
+                    t_TP_Alias.Text = Common.MCU.sTPSNPR.Substring(5);
                     Common.MCU.sPrinterName = "0" + Common.MCU.sTPSNPR.Substring(5);
                     t_TP_Alias.Enabled = false;
                 }

@@ -475,8 +475,7 @@ namespace BriroNix
         {
             Brush myBrush = Brushes.Black;
             e.DrawBackground();
-            // The FontFamily and Font created here are not disposed, so each repaint allocates new
-            // GDI objects.
+            // The FontFamily and Font created here are disposed once the entry is drawn.
             FontFamily myfontfamily = new FontFamily(lb_Fonts.Items[e.Index].ToString());
             Font myfont = null;
             if (myfontfamily.IsStyleAvailable(FontStyle.Regular))
@@ -488,6 +487,8 @@ namespace BriroNix
                 myfont = new Font(fFontNormal.Name, 16);
             }
             e.Graphics.DrawString(lb_Fonts.Items[e.Index].ToString(), myfont, myBrush, e.Bounds, StringFormat.GenericDefault);
+            myfont.Dispose();
+            myfontfamily.Dispose();
             e.DrawFocusRectangle();
         }
 

@@ -237,6 +237,8 @@ namespace BriroNix
                         l_FullCut_Title.BackColor = Color.LightCyan;
                         p_IMSG[2].Visible = true;
 
+                        MT = frm_Main.stSet.iPrintType;
+                        MS = frm_Main.stSet.MS;
                         Common.Get_Read_Adjustment_Data(MT, MS, Common.MCU.Cali[MT][MS]);
                         Set_CutdepthMSG_Location(
                             Common.ConvertSignedBytetoInt16(Common.MCU.Cali[MT][MS].bFull_Cut) + 3, false);

@@ -328,9 +328,8 @@ namespace BriroNix
       string str = frm_Main.stAutoUpdateFirmware.sPath + "\\" + frm_Main.stAutoUpdateFirmware.sFileName;
       if (System.IO.File.Exists(str))
       {
-        // A file name with "BM" after its first character is labelled as part 2. A name that
-        // starts with "BM" returns 0 from IndexOf and is labelled as part 1.
-        if (frm_Main.stAutoUpdateFirmware.sFileName.IndexOf("BM") > 0)
+        // A file name with "BM" anywhere in it, its start included, is labelled as part 2.
+        if (frm_Main.stAutoUpdateFirmware.sFileName.IndexOf("BM") >= 0)
           this.l_FirmwareFileName.Text = "Firmware, Part #2";
         else
           this.l_FirmwareFileName.Text = "Firmware, Part #1";
@@ -591,8 +590,9 @@ namespace BriroNix
           }
           catch (Exception ex)
           {
-            // If opening the port fails, the controls disabled earlier are not re-enabled here.
+            // If opening the port fails, the controls disabled earlier are enabled again.
             MessageBox.Show("This port has been occupied, please check it again.\r\n" + (object) ex, "Error");
+            this.EnableComponentWhenNotActive();
           }
         }
       }

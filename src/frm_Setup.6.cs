@@ -138,9 +138,8 @@ namespace BriroNix
 
             if (MyExtensions.Right(sFirmwareFullName, 4) == ".bin")
             {
-                // IndexOf > 0 misses a match at position 0, so a name that starts with "BM" gives
-                // type 0.
-                if (frm_Main.stAutoUpdateFirmware.sFileName.IndexOf("BM") > 0)
+                // A name with "BM" anywhere in it, its start included, gives type 1.
+                if (frm_Main.stAutoUpdateFirmware.sFileName.IndexOf("BM") >= 0)
                     iUpdateType_FW_BMP = 1;
                 else
                     iUpdateType_FW_BMP = 0;
@@ -212,9 +211,9 @@ namespace BriroNix
                 packetSize = (int)downloadData[4] * 256 + (int)(downloadData[5]);
                 totalPacket = (int)downloadData[6] * 256 + (int)(downloadData[7]);
 
-                // A packet is read whole into downloadData, so a packetSize in the header larger
-                // than that buffer is rejected.
-                if (packetSize > downloadData.Length)
+                // A packet is read whole, with its 4 extra bytes, into downloadData, so a packetSize
+                // in the header that leaves no room for them in that buffer is rejected.
+                if (packetSize + 4 > downloadData.Length)
                 {
                     MessageBox.Show("packetSize > downloadData.Length Error!");
                     FileExist = false;
@@ -419,6 +418,7 @@ namespace BriroNix
                         {
                             if (rxBuffer[5] == 0)
                             {
+                                dtStartDownload = System.DateTime.Now;
                                 DownloadCB.dcbPacketID = 0;
                                 DownloadCB.dcbSubState = 0;
                                 DownloadCB.dcbState = DCBState.DCBStateSendPacket;
@@ -452,7 +452,10 @@ namespace BriroNix
                             DownloadCB.dcbSubState = 0;
                             DownloadCB.dcbRetryCounter = 0;
                             // A timeout here goes back to Idle, which restarts the whole sequence
-                            // from OpenFile instead of reporting an error.
+                            // from OpenFile instead of reporting an error. OpenFile opens the file
+                            // again, so it is closed first.
+                            FWBReader.Close();
+                            FWStream.Close();
                             DownloadCB.dcbState = DCBState.DCBStateIdle;
                         }
                     }

@@ -457,9 +457,10 @@ namespace BriroNix
                                 break;
                             case SRCBState.SRCBStateWaitLength2:   // 檢查低位數長度
                                 SerialRxCB.srcbDesigredLength = SerialRxCB.srcbDesigredLength * 256 + data;
-                                // A length of 512 or more is dropped and the parser goes back to
-                                // hunting for 0xFE.
-                                if (SerialRxCB.srcbDesigredLength >= 512)   // the maximum buffer size is 512 bytes 
+                                // A length whose body, after the 4 header and length bytes, would
+                                // not fit the 512-byte buffer is dropped and the parser goes back
+                                // to hunting for 0xFE.
+                                if (SerialRxCB.srcbDesigredLength + 4 > 512)   // the maximum buffer size is 512 bytes 
                                 { SerialRxCB.srcbState = SRCBState.SRCBStateIdle; }
                                 else
                                 {
@@ -516,7 +517,7 @@ namespace BriroNix
                 mySerialPort.Open();
                 AndroidSendCommand(0x15, 0, null);
             }
-            catch { MessageBox.Show("This port has been occupied, please check it again.\r\n" + e.ToString(), "Error"); }
+            catch (Exception ex) { MessageBox.Show("This port has been occupied, please check it again.\r\n" + ex.ToString(), "Error"); }
 
             Thread.Sleep(1);
 

@@ -173,6 +173,47 @@ namespace BriroNix.Tests
         }
 
         [Fact]
+        public void AdvancedPage_FullCutDepthOpenedFirstOnceThePrinterIsOnline_IsThatOfThePrintSize()
+        {
+            app.NewLabel(0);
+            Assert.True(PrinterKit.Until(app, () => !app.Main.bMCU_INIT_CONNECT_Running && !Common.MCU.bMCUOnline, 60));
+            using (PrinterStandIn printer = new PrinterStandIn())
+                PrinterKit.WithForm(app, () => new frm_Setup(), f =>
+                {
+                    app.Ui(() => PrinterKit.Click(F<Button[]>(f, "b_Setup")[1]));
+                    using (OnlinePrinter online = new OnlinePrinter(app, printer.Link))
+                    using (AnsweredMessageBoxes boxes = new AnsweredMessageBoxes(app))
+                    {
+                        PrinterKit.Segments(app, "A1");
+                        app.Ui(() => Common.Set_Set_Adjustment_Data(0, 4, new MCU_Calibration_Data { bFull_Cut = 2 }));
+                        app.Ui(() => PrinterKit.Click(F<Label[]>(f, "l_lbl_item")[7]));
+                        Assert.Equal("+2", app.Ui(() => F<Label>(f, "l_FullCut").Text));
+                        Press(f, "b_FullCut_Minus");
+                        Assert.Equal(1, Adjustment(0, 4).bFull_Cut);
+                        Assert.Empty(boxes.Seen);
+                    }
+                });
+        }
+
+        [Fact]
+        public void OthersPage_AnEmptyStoredAliasShowsTheDefaultAliasInTheBox()
+        {
+            using (PrinterStandIn printer = new PrinterStandIn())
+            using (OnlinePrinter online = new OnlinePrinter(app, printer.Link))
+            using (AnsweredMessageBoxes boxes = new AnsweredMessageBoxes(app))
+            {
+                PrinterKit.Segments(app, "A1");
+                online.Mcu.sPrinterName = "";
+                PrinterKit.WithForm(app, () => new frm_Setup(), f =>
+                {
+                    Assert.Equal(app.Ui(() => "Alias_UserDefine".Lang()), app.Ui(() => F<RadioButton[]>(f, "rb_TP_Alias")[1].Text));
+                    Assert.Equal(online.Mcu.sTPSNPR.Substring(5), app.Ui(() => F<TextBox>(f, "t_TP_Alias").Text));
+                });
+                Assert.Empty(boxes.Seen);
+            }
+        }
+
+        [Fact]
         public void OthersPage_ShowsPrinterInformationAndStatistics_AndWritesTheAlias()
         {
             using (PrinterStandIn printer = new PrinterStandIn())
