@@ -483,6 +483,12 @@ namespace BriroNix
 
         }
 
+        /// <summary>Whether a 1D barcode text starts with a "Snn:" caption font size.</summary>
+        private static bool bCaptionFontSizePrefix(string s)
+        {
+            return s.Length > 4 && s.Substring(0, 1) == "S" && char.IsDigit(System.Convert.ToChar(s.Substring(1, 1))) && char.IsDigit(System.Convert.ToChar(s.Substring(2, 1))) && s.Substring(3, 1) == ":";
+        }
+
         public static ushort iGenBarCode1D_Calc_MinWidth(struct_Seg OneSeg)
         {
             bool b_Code39 = frm_Print.bLeftStringEqual(OneSeg.sText, "CODE39:");
@@ -491,7 +497,7 @@ namespace BriroNix
             string s = OneSeg.sText.Substring(frm_Print.bLeftStringEqual(OneSeg.sText, "CODE39:") ? 7 : 8);
 
             // A leading "Snn:" caption font size is not encoded, as in GenBarCode1D_RUN.
-            if (s.Length > 4 && s.Substring(0, 1) == "S" && char.IsDigit(System.Convert.ToChar(s.Substring(1, 1))) && char.IsDigit(System.Convert.ToChar(s.Substring(2, 1))) && s.Substring(3, 1) == ":")
+            if (bCaptionFontSizePrefix(s))
                 s = s.Substring(4);
 
             if (s.Contains("[TPSN####]"))
@@ -526,7 +532,7 @@ namespace BriroNix
 
             int nText_FontSize = 24;
             // A leading "Snn:" sets the caption font size, so "S18:ABC" prints "ABC" at 18.
-            if (s.Length > 4 && s.Substring(0, 1) == "S" && char.IsDigit(System.Convert.ToChar(s.Substring(1, 1))) && char.IsDigit(System.Convert.ToChar(s.Substring(2, 1))) && s.Substring(3, 1) == ":")
+            if (bCaptionFontSizePrefix(s))
             {
                 nText_FontSize = System.Convert.ToInt32(s.Substring(1, 2));
                 s = s.Substring(4);
