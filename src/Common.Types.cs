@@ -175,8 +175,7 @@ namespace BriroNix
                 // A newly created connection is always closed, so Open runs on every call.
                 if (connection.State.ToString() != "Open")
                     connection.Open();
-                int val = cmd.ExecuteNonQuery();
-                return val;
+                return cmd.ExecuteNonQuery();
             }
         }
     }
