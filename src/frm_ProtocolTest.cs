@@ -160,13 +160,13 @@ namespace BriroNix
         private void b_Motor_Move_Control_Click(object sender, EventArgs e)
         {
             byte[] bPayLoad = new byte[3];
-            int num = Convert.ToUInt16(this.t_MovePluse.Text);
+            int iPulse = Convert.ToUInt16(this.t_MovePluse.Text);
             // 0x11 is forward and 0x12 is backward. The reply decoder uses the same two codes.
             bPayLoad[0] = Convert.ToByte((byte)(this.ra_Forward.Checked ? 0x11 : 0x12));
             // The pulse count is sent big-endian in two bytes. For example, 118 becomes 0x00,
             // 0x76. Text that is not a number, or above 65535, makes Convert throw.
-            bPayLoad[1] = Convert.ToByte((int)(num / 0x100));
-            bPayLoad[2] = Convert.ToByte((int)(num % 0x100));
+            bPayLoad[1] = Convert.ToByte((int)(iPulse / 0x100));
+            bPayLoad[2] = Convert.ToByte((int)(iPulse % 0x100));
             this.RunCommand(MCUCMD.Motor_Move_ControlAction_Control, bPayLoad);
         }
 
@@ -181,13 +181,13 @@ namespace BriroNix
             else
             {
                 byte[] bPayLoad = new byte[8];
-                ushort num = ushort.Parse(this.t_MotoSpeed1.Text);
-                ushort num2 = ushort.Parse(this.t_MotoSpeed2.Text);
-                ushort num3 = ushort.Parse(this.t_MotoSpeed3.Text);
+                ushort iSpeed1 = ushort.Parse(this.t_MotoSpeed1.Text);
+                ushort iSpeed2 = ushort.Parse(this.t_MotoSpeed2.Text);
+                ushort iSpeed3 = ushort.Parse(this.t_MotoSpeed3.Text);
                 // The speeds are cached before the send, whatever the reply turns out to be.
-                Common.MCU.iMotor1 = num;
-                Common.MCU.iMotor2 = num2;
-                Common.MCU.iMotor3 = num3;
+                Common.MCU.iMotor1 = iSpeed1;
+                Common.MCU.iMotor2 = iSpeed2;
+                Common.MCU.iMotor3 = iSpeed3;
                 // A SelectedIndex of -1 makes Convert.ToByte throw, so a material and a size must
                 // be selected.
                 bPayLoad[0] = Convert.ToByte(this.cb_Material.SelectedIndex);
@@ -199,12 +199,12 @@ namespace BriroNix
                 bPayLoad[5] = Convert.ToByte((int)(Common.MCU.iMotor2 % 0x100));
                 bPayLoad[6] = Convert.ToByte((int)(Common.MCU.iMotor3 / 0x100));
                 bPayLoad[7] = Convert.ToByte((int)(Common.MCU.iMotor3 % 0x100));
-                string text = this.t_TimeOut.Text;
+                string sTimeOut = this.t_TimeOut.Text;
                 // With a timeout of "0", RunCommand waits at most one sleep interval, so this send
                 // returns at once. The user's timeout is put back afterwards.
                 this.t_TimeOut.Text = "0";
                 this.RunCommand(MCUCMD.Motor_Speed_Control, bPayLoad);
-                this.t_TimeOut.Text = text;
+                this.t_TimeOut.Text = sTimeOut;
             }
         }
 
@@ -333,10 +333,10 @@ namespace BriroNix
 
         private void b_Set_Cutter_Depth_Click(object sender, EventArgs e)
         {
-            ushort num = ushort.Parse(this.t_HCStep.Text);
-            ushort num2 = ushort.Parse(this.t_FCStep.Text);
-            Common.MCU.iHCStep = num;
-            Common.MCU.iFCStep = num2;
+            ushort iHCStep = ushort.Parse(this.t_HCStep.Text);
+            ushort iFCStep = ushort.Parse(this.t_FCStep.Text);
+            Common.MCU.iHCStep = iHCStep;
+            Common.MCU.iFCStep = iFCStep;
             byte[] bPayLoad = new byte[6];
             bPayLoad[0] = Convert.ToByte(this.cb_Material.SelectedIndex);
             bPayLoad[1] = Convert.ToByte(this.cb_MaterialSize.SelectedIndex);
@@ -417,8 +417,8 @@ namespace BriroNix
                 // The flag written next to the setting is the MD5 of today's date as ASCII
                 // "yyyyMMdd". It is stored as 32 hex digits with the dashes removed.
                 byte[] inputBytes = Encoding.ASCII.GetBytes(DateTime.Now.ToString("yyyyMMdd"));
-                byte[] buffer2 = MD5.Create().ComputeHash(inputBytes);
-                manager.WriteIniFile("Print", "frm_Print_Show_t_TxRx_flag", BitConverter.ToString(buffer2).Replace("-", ""));
+                byte[] bHash = MD5.Create().ComputeHash(inputBytes);
+                manager.WriteIniFile("Print", "frm_Print_Show_t_TxRx_flag", BitConverter.ToString(bHash).Replace("-", ""));
             }
         }
 
@@ -449,9 +449,9 @@ namespace BriroNix
         /// </summary>
         private uint lGetLong(byte[] bByte, int Start)
         {
-            uint num = (Convert.ToUInt32(bByte[Start]) * 0x100) + bByte[Start + 1];
-            uint num2 = (Convert.ToUInt32(bByte[Start + 2]) * 0x100) + bByte[Start + 3];
-            return ((num * 0x10000) + num2);
+            uint lHigh = (Convert.ToUInt32(bByte[Start]) * 0x100) + bByte[Start + 1];
+            uint lLow = (Convert.ToUInt32(bByte[Start + 2]) * 0x100) + bByte[Start + 3];
+            return ((lHigh * 0x10000) + lLow);
         }
 
         /// <summary>
@@ -460,37 +460,37 @@ namespace BriroNix
         /// </summary>
         private string sHexString(byte[] bIn, int iStart, int iLen)
         {
-            string str = "";
+            string sHex = "";
             for (int i = 0; i < iLen; i++)
             {
-                str = str + bIn[iStart + i].ToString("X02") + " ";
+                sHex = sHex + bIn[iStart + i].ToString("X02") + " ";
             }
-            return str;
+            return sHex;
         }
 
         private string sRibbonType(byte bP9B3)
         {
-            string str = "未知";
+            string sType = "未知";
             // Only the low two bits of the byte choose the text.
             switch ((bP9B3 % 4))
             {
                 case 0:
-                    str = "霧KURZ";
+                    sType = "霧KURZ";
                     break;
 
                 case 1:
-                    str = "亮DNP";
+                    sType = "亮DNP";
                     break;
 
                 case 2:
-                    str = "熱收縮";
+                    sType = "熱收縮";
                     break;
 
                 case 3:
-                    str = "保留";
+                    sType = "保留";
                     break;
             }
-            return str;
+            return sType;
         }
 
         /// <summary>
@@ -500,16 +500,16 @@ namespace BriroNix
         /// </summary>
         private string sWidth(uint iVal, int iFieldWidth)
         {
-            string str2 = iVal.ToString("N0");
-            if (str2.Length > iFieldWidth)
+            string sNumber = iVal.ToString("N0");
+            if (sNumber.Length > iFieldWidth)
             {
                 return new string('*', 0x1d).Substring(0, iFieldWidth);
             }
-            if (str2.Length == iFieldWidth)
+            if (sNumber.Length == iFieldWidth)
             {
-                return str2;
+                return sNumber;
             }
-            return (new string(' ', 0x1d).Substring(0, iFieldWidth - str2.Length) + str2);
+            return (new string(' ', 0x1d).Substring(0, iFieldWidth - sNumber.Length) + sNumber);
         }
 
         private void frm_ProtocolTest_Load(object sender, EventArgs e)
@@ -614,9 +614,9 @@ namespace BriroNix
                 Thread.Sleep(Common.iDelay_bRunCommand_Last);
                 int count = Common.MCU.COMport.Read(this.bRecv, 0, this.bRecv.Length);
                 Array.Resize<byte>(ref this.bRecv, count);
-                string str2 = null;
-                Common.ShowBinaryLabel(ref str2, this.bRecv, count, 0x10);
-                this.t_Recv.Text = str2;
+                string sIn = null;
+                Common.ShowBinaryLabel(ref sIn, this.bRecv, count, 0x10);
+                this.t_Recv.Text = sIn;
                 if (Common.CalculateCheckSum(this.bRecv, this.bRecv.Length + 1) != 0)
                 {
                     Common.MCU.iCheckSumErrorCount++;
@@ -744,8 +744,8 @@ namespace BriroNix
                                 }
                                 idRecv += 1;
                             }
-                            string str5 = Encoding.ASCII.GetString(this.bRecv, 5, idRecv);
-                            this.l_RecvMsg.Text = this.l_RecvMsg.Text + "\n檔名: " + str5;
+                            string sFileName = Encoding.ASCII.GetString(this.bRecv, 5, idRecv);
+                            this.l_RecvMsg.Text = this.l_RecvMsg.Text + "\n檔名: " + sFileName;
                             idRecv = 0;
                             while (true)
                             {
@@ -761,16 +761,16 @@ namespace BriroNix
                             }
                             // Decoded with the system ANSI code page, unlike the file name, which
                             // is decoded as ASCII.
-                            string str6 = Encoding.Default.GetString(this.bRecv, 0x85, idRecv);
-                            this.l_RecvMsg.Text = this.l_RecvMsg.Text + "\n日期時間: " + str6;
+                            string sDateTime = Encoding.Default.GetString(this.bRecv, 0x85, idRecv);
+                            this.l_RecvMsg.Text = this.l_RecvMsg.Text + "\n日期時間: " + sDateTime;
                             this.l_RecvMsg.Text = this.l_RecvMsg.Text + "\n字型種類: " + this.bRecv[0xa5].ToString();
-                            string str7 = "";
+                            string sFontID = "";
                             // Byte 0xa5 holds the count, and that many font ids follow from 0xa6.
                             for (int i = 0; i < this.bRecv[0xa5]; i++)
                             {
-                                str7 = str7 + "0x" + Convert.ToString(this.bRecv[0xa6 + i], 0x10).ToUpper().PadLeft(2, '0') + " ";
+                                sFontID = sFontID + "0x" + Convert.ToString(this.bRecv[0xa6 + i], 0x10).ToUpper().PadLeft(2, '0') + " ";
                             }
-                            this.l_RecvMsg.Text = this.l_RecvMsg.Text + "\n字型編號Font_ID: " + str7;
+                            this.l_RecvMsg.Text = this.l_RecvMsg.Text + "\n字型編號Font_ID: " + sFontID;
                             break;
                         }
                     case MCUCMD.Reply_Font_Type_Information:
@@ -927,20 +927,20 @@ namespace BriroNix
                             }
                             idRecv += 1;
                         }
-                        string str8 = Encoding.ASCII.GetString(this.bRecv, 9, idRecv);
-                        this.l_RecvMsg.Text = this.l_RecvMsg.Text + "\n  PrinterSN: " + str8;
-                        string str9 = "";
+                        string sPrinterSN = Encoding.ASCII.GetString(this.bRecv, 9, idRecv);
+                        this.l_RecvMsg.Text = this.l_RecvMsg.Text + "\n  PrinterSN: " + sPrinterSN;
+                        string sPrinterName = "";
                         for (int i = 0; i < 0x20; i++)
                         {
-                            str9 = str9 + Convert.ToString(this.bRecv[(i + 0x19)], 0x10).ToUpper().PadLeft(2, '0');
+                            sPrinterName = sPrinterName + Convert.ToString(this.bRecv[(i + 0x19)], 0x10).ToUpper().PadLeft(2, '0');
                         }
-                        this.l_RecvMsg.Text = this.l_RecvMsg.Text + "\n  PrinterName: " + str9;
-                        string str10 = "";
+                        this.l_RecvMsg.Text = this.l_RecvMsg.Text + "\n  PrinterName: " + sPrinterName;
+                        string sSalesArea = "";
                         for (int i = 0; i < 8; i++)
                         {
-                            str10 = str10 + Convert.ToString(this.bRecv[i + 0x39], 0x10).ToUpper().PadLeft(2, '0');
+                            sSalesArea = sSalesArea + Convert.ToString(this.bRecv[i + 0x39], 0x10).ToUpper().PadLeft(2, '0');
                         }
-                        this.l_RecvMsg.Text = this.l_RecvMsg.Text + "\n  SalesArea: " + str10;
+                        this.l_RecvMsg.Text = this.l_RecvMsg.Text + "\n  SalesArea: " + sSalesArea;
                         idRecv = 0;
                         while (true)
                         {
@@ -954,18 +954,18 @@ namespace BriroNix
                             }
                             idRecv += 1;
                         }
-                        string str11 = Encoding.ASCII.GetString(this.bRecv, 0x41, idRecv);
-                        this.l_RecvMsg.Text = this.l_RecvMsg.Text + "\n  MechnismSN: " + str11;
+                        string sMechnismSN = Encoding.ASCII.GetString(this.bRecv, 0x41, idRecv);
+                        this.l_RecvMsg.Text = this.l_RecvMsg.Text + "\n  MechnismSN: " + sMechnismSN;
                         int num4 = 0x55;
                         // FactoryState (16-bit big-endian at 0x51) and BLEModuleType (0x53) are
                         // read only from an 85-byte reply with bFWGE0106 set.
                         if ((this.bRecv.Length == num4) && Common.MCU.bFWGE0106)
                         {
                             int iStart = 0x51;
-                            ushort num6 = Convert.ToUInt16((int)((this.bRecv[iStart] * 0x100) + this.bRecv[iStart + 1]));
-                            byte num7 = this.bRecv[iStart + 2];
-                            this.l_RecvMsg.Text = this.l_RecvMsg.Text + "\n  FactoryState: " + num6.ToString();
-                            this.l_RecvMsg.Text = this.l_RecvMsg.Text + "\n  BLEModuleType: " + num7.ToString();
+                            ushort iFactoryState = Convert.ToUInt16((int)((this.bRecv[iStart] * 0x100) + this.bRecv[iStart + 1]));
+                            byte bBLEModuleType = this.bRecv[iStart + 2];
+                            this.l_RecvMsg.Text = this.l_RecvMsg.Text + "\n  FactoryState: " + iFactoryState.ToString();
+                            this.l_RecvMsg.Text = this.l_RecvMsg.Text + "\n  BLEModuleType: " + bBLEModuleType.ToString();
                         }
                         break;
 
@@ -1039,15 +1039,15 @@ namespace BriroNix
                             {
                                 this.bRecv[idRecv] = (byte)(this.bRecv[idRecv] ^ Common.MCU.bModel);
                             }
-                            int num8 = 0;
+                            int iPage0Sum = 0;
                             // Bytes are never negative, so the sum of page 0 is zero only when all
                             // four bytes are zero. That case is treated as no ribbon or a failed
                             // read, and lRSN is reset.
                             for (int k = 6; k < 10; k++)
                             {
-                                num8 += this.bRecv[k];
+                                iPage0Sum += this.bRecv[k];
                             }
-                            if (num8 == 0)
+                            if (iPage0Sum == 0)
                             {
                                 this.l_RecvMsg.Text = this.l_RecvMsg.Text + "\n無色帶 或 讀取錯誤";
                                 Common.RFID.lRSN = 0;
@@ -1092,23 +1092,23 @@ namespace BriroNix
                                     // type (0–7), and its low two bits give the ribbon type
                                     // through sRibbonType. For example, 0x09 gives cassette 2 and
                                     // ribbon type 1.
-                                    int num9 = (this.bRecv[0x2d] & 0x1c) >> 2;
-                                    string str12 = "卡匣:" + ((num9 < this.sCassette_Type_Name.Length) ? this.sCassette_Type_Name[num9] : num9.ToString());
+                                    int iCassetteType = (this.bRecv[0x2d] & 0x1c) >> 2;
+                                    string sCassette = "卡匣:" + ((iCassetteType < this.sCassette_Type_Name.Length) ? this.sCassette_Type_Name[iCassetteType] : iCassetteType.ToString());
                                     // Type 0 is unspecified, so a default is shown instead: type 2
                                     // when page 0 byte 0 is 0x1D, otherwise type 1.
-                                    if (num9 == 0)
+                                    if (iCassetteType == 0)
                                     {
                                         if (this.bRecv[6] == 0x1d)
                                         {
-                                            str12 = str12 + ", (預設" + this.sCassette_Type_Name[2] + ")";
+                                            sCassette = sCassette + ", (預設" + this.sCassette_Type_Name[2] + ")";
                                         }
                                         else
                                         {
-                                            str12 = str12 + ", (預設" + this.sCassette_Type_Name[1] + ")";
+                                            sCassette = sCassette + ", (預設" + this.sCassette_Type_Name[1] + ")";
                                         }
                                     }
                                     this.l_RecvMsg.Text = this.l_RecvMsg.Text + "\n色帶編號: " + Common.RFID.sRSNPR + " [" + this.sRibbonType(this.bRecv[0x2d]) + "][" + "繁簡".Substring(this.bRecv[(6 + (9 * 4)) + 0] - 11, 1) + "]";
-                                    this.l_RecvMsg.Text = this.l_RecvMsg.Text + "\n" + str12;
+                                    this.l_RecvMsg.Text = this.l_RecvMsg.Text + "\n" + sCassette;
                                     this.l_RecvMsg.Text = this.l_RecvMsg.Text + "\nSN:" + Common.RFID.lRSN.ToString();
                                     this.l_RecvMsg.Text = this.l_RecvMsg.Text + "\n製造時間: " + Common.dtSN2DT(Common.RFID.lDTM).ToString("yyyy/MM/dd HH:mm:ss");
                                     // Lengths are in pixels at 300 per inch, converted to metres.
@@ -1121,7 +1121,7 @@ namespace BriroNix
                                     // The per-machine list printed below is read from
                                     // Common.RFID.Machine after this call.
                                     Common.SQLorNot_CheckRibbionMachineID(this.bRecv);
-                                    bool flag = false;
+                                    bool bThisMachine = false;
                                     for (idRecv = 0; idRecv < Common.RFID.MAX_Machine; idRecv++)
                                     {
                                         // Slots whose id and used length are both zero are
@@ -1134,11 +1134,11 @@ namespace BriroNix
                                             if (Common.RFID.Machine[idRecv].lMCUIDSN == Common.MCU.lMCUIDSN)
                                             {
                                                 this.l_RecvMsg.Text = this.l_RecvMsg.Text + "*";
-                                                flag = true;
+                                                bThisMachine = true;
                                             }
                                         }
                                     }
-                                    if (flag)
+                                    if (bThisMachine)
                                     {
                                         this.l_RecvMsg.Text = this.l_RecvMsg.Text + "\n  (*目前線號機)";
                                     }
@@ -1161,22 +1161,22 @@ namespace BriroNix
                             // total use, this machine's use and a time serial. For example, a
                             // 38-byte reply holds 2 records. Records are listed only when the
                             // length is an exact fit; otherwise only the heading shows.
-                            int num10 = (this.bRecv.Length - 6) / 0x10;
+                            int iRecords = (this.bRecv.Length - 6) / 0x10;
                             if (((this.bRecv.Length - 6) % 0x10) == 0)
                             {
                                 MCUCMD bP = (MCUCMD)this.bRecv[4];
                                 if (bP == MCUCMD.Reply_Used_Cassette_List)
                                 {
-                                    for (int i = 0; i < num10; i++)
+                                    for (int i = 0; i < iRecords; i++)
                                     {
                                         // Field f of record i starts at byte 5 + (i*4 + f)*4.
-                                        uint num12 = Common.lBytetoUInt32_HB1st(this.bRecv, 5 + (i * 4) * 4);
-                                        this.l_RecvMsg.Text = this.l_RecvMsg.Text + num12 + " ";
+                                        uint lRSN = Common.lBytetoUInt32_HB1st(this.bRecv, 5 + (i * 4) * 4);
+                                        this.l_RecvMsg.Text = this.l_RecvMsg.Text + lRSN + " ";
                                         this.l_RecvMsg.Text = this.l_RecvMsg.Text + this.sWidth(Common.lBytetoUInt32_HB1st(this.bRecv, 5 + ((i * 4) + 1) * 4), 9) + " ";
                                         this.l_RecvMsg.Text = this.l_RecvMsg.Text + this.sWidth(Common.lBytetoUInt32_HB1st(this.bRecv, 5 + ((i * 4) + 2) * 4), 9) + " ";
                                         // The asterisk marks the ribbon whose serial matches the
                                         // last RFID read (Common.RFID.lRSN).
-                                        this.l_RecvMsg.Text = this.l_RecvMsg.Text + Common.dtSN2DT(Common.lBytetoUInt32_HB1st(this.bRecv, 5 + ((i * 4) + 3) * 4)).ToString("yyyy/MM/dd HH:mm:ss") + ((Common.RFID.lRSN == num12) ? "*" : "") + "\n";
+                                        this.l_RecvMsg.Text = this.l_RecvMsg.Text + Common.dtSN2DT(Common.lBytetoUInt32_HB1st(this.bRecv, 5 + ((i * 4) + 3) * 4)).ToString("yyyy/MM/dd HH:mm:ss") + ((Common.RFID.lRSN == lRSN) ? "*" : "") + "\n";
                                     }
                                 }
                             }
