@@ -162,11 +162,11 @@ namespace BriroNix
             byte[] bPayLoad = new byte[3];
             int iPulse = Convert.ToUInt16(this.t_MovePluse.Text);
             // 0x11 is forward and 0x12 is backward. The reply decoder uses the same two codes.
-            bPayLoad[0] = Convert.ToByte((byte)(this.ra_Forward.Checked ? 0x11 : 0x12));
+            bPayLoad[0] = Convert.ToByte(this.ra_Forward.Checked ? 0x11 : 0x12);
             // The pulse count is sent big-endian in two bytes. For example, 118 becomes 0x00,
             // 0x76. Text that is not a number, or above 65535, makes Convert throw.
-            bPayLoad[1] = Convert.ToByte((int)(iPulse / 0x100));
-            bPayLoad[2] = Convert.ToByte((int)(iPulse % 0x100));
+            bPayLoad[1] = Convert.ToByte(iPulse / 0x100);
+            bPayLoad[2] = Convert.ToByte(iPulse % 0x100);
             this.RunCommand(MCUCMD.Motor_Move_ControlAction_Control, bPayLoad);
         }
 
@@ -193,12 +193,12 @@ namespace BriroNix
                 bPayLoad[0] = Convert.ToByte(this.cb_Material.SelectedIndex);
                 bPayLoad[1] = Convert.ToByte(this.cb_MaterialSize.SelectedIndex);
                 // Each speed is big-endian. For example, 1000 becomes 0x03, 0xE8.
-                bPayLoad[2] = Convert.ToByte((int)(Common.MCU.iMotor1 / 0x100));
-                bPayLoad[3] = Convert.ToByte((int)(Common.MCU.iMotor1 % 0x100));
-                bPayLoad[4] = Convert.ToByte((int)(Common.MCU.iMotor2 / 0x100));
-                bPayLoad[5] = Convert.ToByte((int)(Common.MCU.iMotor2 % 0x100));
-                bPayLoad[6] = Convert.ToByte((int)(Common.MCU.iMotor3 / 0x100));
-                bPayLoad[7] = Convert.ToByte((int)(Common.MCU.iMotor3 % 0x100));
+                bPayLoad[2] = Convert.ToByte(Common.MCU.iMotor1 / 0x100);
+                bPayLoad[3] = Convert.ToByte(Common.MCU.iMotor1 % 0x100);
+                bPayLoad[4] = Convert.ToByte(Common.MCU.iMotor2 / 0x100);
+                bPayLoad[5] = Convert.ToByte(Common.MCU.iMotor2 % 0x100);
+                bPayLoad[6] = Convert.ToByte(Common.MCU.iMotor3 / 0x100);
+                bPayLoad[7] = Convert.ToByte(Common.MCU.iMotor3 % 0x100);
                 string sTimeOut = this.t_TimeOut.Text;
                 // With a timeout of "0", RunCommand waits at most one sleep interval, so this send
                 // returns at once. The user's timeout is put back afterwards.
@@ -320,14 +320,14 @@ namespace BriroNix
         {
             byte[] bPayLoad = new byte[1];
             // The display-state and module-state commands both take the same BLE radio pair.
-            bPayLoad[0] = Convert.ToByte((byte)(this.ra_BLEOn.Checked ? 1 : 0));
+            bPayLoad[0] = Convert.ToByte(this.ra_BLEOn.Checked ? 1 : 0);
             this.RunCommand(MCUCMD.Set_BLE_Display_State, bPayLoad);
         }
 
         private void b_Set_BT_State_Click(object sender, EventArgs e)
         {
             byte[] bPayLoad = new byte[1];
-            bPayLoad[0] = Convert.ToByte((byte)(this.ra_BLEOn.Checked ? 1 : 0));
+            bPayLoad[0] = Convert.ToByte(this.ra_BLEOn.Checked ? 1 : 0);
             this.RunCommand(MCUCMD.Enable_BLE_Module, bPayLoad);
         }
 
@@ -341,10 +341,10 @@ namespace BriroNix
             bPayLoad[0] = Convert.ToByte(this.cb_Material.SelectedIndex);
             bPayLoad[1] = Convert.ToByte(this.cb_MaterialSize.SelectedIndex);
             // Half-cut then full-cut steps, each big-endian in two bytes after material and size.
-            bPayLoad[2] = Convert.ToByte((int)(Common.MCU.iHCStep / 0x100));
-            bPayLoad[3] = Convert.ToByte((int)(Common.MCU.iHCStep % 0x100));
-            bPayLoad[4] = Convert.ToByte((int)(Common.MCU.iFCStep / 0x100));
-            bPayLoad[5] = Convert.ToByte((int)(Common.MCU.iFCStep % 0x100));
+            bPayLoad[2] = Convert.ToByte(Common.MCU.iHCStep / 0x100);
+            bPayLoad[3] = Convert.ToByte(Common.MCU.iHCStep % 0x100);
+            bPayLoad[4] = Convert.ToByte(Common.MCU.iFCStep / 0x100);
+            bPayLoad[5] = Convert.ToByte(Common.MCU.iFCStep % 0x100);
             this.RunCommand(MCUCMD.Set_Cutter_Depth, bPayLoad);
         }
 
@@ -353,7 +353,7 @@ namespace BriroNix
             DateTime now = DateTime.Now;
             // The year is sent high byte first. For example, 0x07D0 becomes 0x07, 0xD0. The other
             // fields are one byte each.
-            byte[] bPayLoad = new byte[] { Convert.ToByte((int)(now.Year / 0x100)), Convert.ToByte((int)(now.Year % 0x100)), Convert.ToByte(now.Month), Convert.ToByte(now.Day), Convert.ToByte(now.Hour), Convert.ToByte(now.Minute), Convert.ToByte(now.Second) };
+            byte[] bPayLoad = new byte[] { Convert.ToByte(now.Year / 0x100), Convert.ToByte(now.Year % 0x100), Convert.ToByte(now.Month), Convert.ToByte(now.Day), Convert.ToByte(now.Hour), Convert.ToByte(now.Minute), Convert.ToByte(now.Second) };
             this.RunCommand(MCUCMD.Set_Date_and_Time, bPayLoad);
         }
 
@@ -962,7 +962,7 @@ namespace BriroNix
                         if ((this.bRecv.Length == num4) && Common.MCU.bFWGE0106)
                         {
                             int iStart = 0x51;
-                            ushort iFactoryState = Convert.ToUInt16((int)((this.bRecv[iStart] * 0x100) + this.bRecv[iStart + 1]));
+                            ushort iFactoryState = Convert.ToUInt16((this.bRecv[iStart] * 0x100) + this.bRecv[iStart + 1]);
                             byte bBLEModuleType = this.bRecv[iStart + 2];
                             this.l_RecvMsg.Text = this.l_RecvMsg.Text + "\n  FactoryState: " + iFactoryState.ToString();
                             this.l_RecvMsg.Text = this.l_RecvMsg.Text + "\n  BLEModuleType: " + bBLEModuleType.ToString();
