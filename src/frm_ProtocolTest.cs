@@ -956,10 +956,9 @@ namespace BriroNix
                         }
                         string sMechnismSN = Encoding.ASCII.GetString(this.bRecv, 0x41, idRecv);
                         this.l_RecvMsg.Text = this.l_RecvMsg.Text + "\n  MechnismSN: " + sMechnismSN;
-                        int num4 = 0x55;
                         // FactoryState (16-bit big-endian at 0x51) and BLEModuleType (0x53) are
                         // read only from an 85-byte reply with bFWGE0106 set.
-                        if ((this.bRecv.Length == num4) && Common.MCU.bFWGE0106)
+                        if ((this.bRecv.Length == 0x55) && Common.MCU.bFWGE0106)
                         {
                             int iStart = 0x51;
                             ushort iFactoryState = Convert.ToUInt16((this.bRecv[iStart] * 0x100) + this.bRecv[iStart + 1]);
