@@ -1115,7 +1115,7 @@ namespace BriroNix
                 for (int i = 0; i < 16; i++)
                 {
                     if (i < tempPrinterSN.Length)
-                        bData[4 + i] = (byte)tempPrinterSN[i];
+                        bData[4 + i] = tempPrinterSN[i];
                     else
                         bData[4 + i] = 0x00;
                 }
@@ -1124,7 +1124,7 @@ namespace BriroNix
                 for (int i = 0; i < 32; i++)
                 {
                     if (i < tempPrinterName.Length)
-                        bData[4 + 16 + i] = (byte)tempPrinterName[i];
+                        bData[4 + 16 + i] = tempPrinterName[i];
                     else
                         bData[4 + 16 + i] = 0x00;
                 }
@@ -1136,7 +1136,7 @@ namespace BriroNix
                 for (int i = 0; i < 16; i++)
                 {
                     if (i < tempMechnismSN.Length)
-                        bData[60 + i] = (byte)tempMechnismSN[i];
+                        bData[60 + i] = tempMechnismSN[i];
                     else
                         bData[60 + i] = 0x00;
                 }
