@@ -2721,8 +2721,8 @@ namespace BriroNix
             {
                 for (int i = 0; i < 5; i++)
                 {
-                    int t = RandNum.Next(0, 10);
-                    ArrayByte[i] = Convert.ToByte(t + 48);
+                    int iDigit = RandNum.Next(0, 10);
+                    ArrayByte[i] = Convert.ToByte(iDigit + 48);
                 }
                 sTemp = System.Text.Encoding.Default.GetString(ArrayByte);
                 String sSQL = "SELECT * from MCUID Where TPSNPR LIKE @TPSNPR";
@@ -3451,16 +3451,16 @@ namespace BriroNix
 
             MySqlCommand conn_command = new MySqlCommand(sSQL, conn);
             MySqlDataReader conn_reader = conn_command.ExecuteReader();
-            int i2 = 0;
+            int iCount = 0;
             while (conn_reader.Read())
             {
-                lDB_TPRBSN[i2] = Convert.ToUInt32(conn_reader["TPRBSN"]);
-                lDB_RSN[i2] = Convert.ToUInt32(conn_reader["RSN"]);
-                lDB_TimeStamp[i2] = Convert.ToUInt32(conn_reader["TimeStamp"]);
-                i2++;
+                lDB_TPRBSN[iCount] = Convert.ToUInt32(conn_reader["TPRBSN"]);
+                lDB_RSN[iCount] = Convert.ToUInt32(conn_reader["RSN"]);
+                lDB_TimeStamp[iCount] = Convert.ToUInt32(conn_reader["TimeStamp"]);
+                iCount++;
             }
             conn_reader.Close();
-            return i2;
+            return iCount;
         }
 
         public static void Update_Material_Statistics(MySqlConnection conn)
