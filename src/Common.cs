@@ -894,7 +894,7 @@ namespace BriroNix
         {
             bool bAlreadyOpen;
             byte[] bData;
-            bool bTimeOut = false;
+            bool bOK = false;
 
             if (MCU.COMport != null)
             {
@@ -911,15 +911,15 @@ namespace BriroNix
                     bRunCommand(MCUCMD.Connection_Request, bData, 5);
                     if (!bAlreadyOpen) MCU.COMport.Close();
 
-                    bTimeOut = true;
+                    bOK = true;
                 }
                 catch (Exception ex)
                 {
                     Common.MessageBoxShowError("無法與線號機連線");
-                    bTimeOut = false;
+                    bOK = false;
                 }
             }
-            return bTimeOut;
+            return bOK;
         }
 
         public static bool Get_Read_RFID_Content(ref struct_RFID RFID)
@@ -1583,9 +1583,9 @@ namespace BriroNix
 
                 string sLoad = JsonConvert.SerializeObject(language, Newtonsoft.Json.Formatting.Indented);
                 string sFileFullName = frm_Main.sdatPath + "language.Json";
-                StreamWriter sr = new StreamWriter(sFileFullName);
-                sr.WriteLine(sLoad);
-                sr.Close();
+                StreamWriter sw = new StreamWriter(sFileFullName);
+                sw.WriteLine(sLoad);
+                sw.Close();
                 return target;
             }
             else
@@ -1921,9 +1921,9 @@ namespace BriroNix
                 String sSQL = "SELECT IP FROM IP Where IP = " + PCipInfo.iip.ToString();
                 MySqlCommand conn_command = new MySqlCommand(sSQL, conn);
                 MySqlDataReader conn_reader = conn_command.ExecuteReader();
-                bool bEOF = conn_reader.Read();
+                bool bFound = conn_reader.Read();
                 conn_reader.Close();
-                if (!bEOF)
+                if (!bFound)
                 {
                     PCipInfo.city = sFixStringLen(PCipInfo.city, 20);
                     PCipInfo.region = sFixStringLen(PCipInfo.region, 20);
