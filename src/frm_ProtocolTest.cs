@@ -600,7 +600,7 @@ namespace BriroNix
                 Thread.Sleep(Common.iDelay_bRunCommand_One);
                 Application.DoEvents();
                 totalMilliseconds = (DateTime.Now - now).TotalMilliseconds;
-                this.l_Timer.Text = (((float)Convert.ToInt32(totalMilliseconds)) / 1000f).ToString("0.000/") + this.t_TimeOut.Text.ToString();
+                this.l_Timer.Text = (Convert.ToInt32(totalMilliseconds) / 1000f).ToString("0.000/") + this.t_TimeOut.Text.ToString();
             }
             // Tells a reply that arrived apart from a wait that ran out. Only the first byte is
             // awaited above, so the fixed delay below gives the rest of the frame time to arrive.
@@ -643,7 +643,7 @@ namespace BriroNix
                         this.l_RecvMsg.Text = this.l_RecvMsg.Text + "\n上蓋狀態: " + ((this.bRecv[9] >= Common.sStatus[Convert.ToInt16(Common.CmdMsg.UpperCase_State)].Length) ? ("0x" + Convert.ToString(this.bRecv[9], 0x10).ToUpper().PadLeft(2, '0')) : Common.sStatus[Convert.ToInt16(Common.CmdMsg.UpperCase_State)][this.bRecv[9]]);
                         // The temperature is in tenths of a degree, big-endian. For example, 0x01,
                         // 0x2C is 300, shown as 30.0℃.
-                        this.l_RecvMsg.Text = this.l_RecvMsg.Text + "\n目前印字頭溫度: " + (((float)((this.bRecv[10] * 0x100) + this.bRecv[11])) / 10f).ToString("0.0") + "℃";
+                        this.l_RecvMsg.Text = this.l_RecvMsg.Text + "\n目前印字頭溫度: " + (((this.bRecv[10] * 0x100) + this.bRecv[11]) / 10f).ToString("0.0") + "℃";
                         // The extra power-on test byte is shown only when the firmware flag
                         // bFWGE0106 is set.
                         if (Common.MCU.bFWGE0106)
@@ -830,7 +830,7 @@ namespace BriroNix
                         // "0.500%", because the trailing 0 in the format forces three decimals.
                         this.l_RecvMsg.Text = this.l_RecvMsg.Text + "\n全長補正參數: " + Convert.ToDouble(((this.bRecv[8] * 0x100) + this.bRecv[9]) / 1000f).ToString("0.##0") + "%";
                         // Tenths of a millimetre, so 312 is shown as 31.2mm.
-                        this.l_RecvMsg.Text = this.l_RecvMsg.Text + "\n切刀到印字頭距離(mm): " + (((float)((this.bRecv[10] * 0x100) + this.bRecv[11])) / 10f).ToString("0.0") + "mm";
+                        this.l_RecvMsg.Text = this.l_RecvMsg.Text + "\n切刀到印字頭距離(mm): " + (((this.bRecv[10] * 0x100) + this.bRecv[11]) / 10f).ToString("0.0") + "mm";
                         this.l_RecvMsg.Text = this.l_RecvMsg.Text + "\n印字頭溫度限制: " + this.bRecv[12].ToString() + "℃";
                         // One unit is 10 µs, so 25 is shown as 250µs.
                         this.l_RecvMsg.Text = this.l_RecvMsg.Text + "\n印字頭加熱最短時間: " + (this.bRecv[13] * 10).ToString() + "µs";
@@ -1114,8 +1114,8 @@ namespace BriroNix
                                     // For example, 30000 px is 100 in, which is 2.54 m. Adding
                                     // 0.00499 before the two-decimal format pushes values just
                                     // above a hundredth up to the next one.
-                                    this.l_RecvMsg.Text = this.l_RecvMsg.Text + "\n色帶長度: " + Common.RFID.lLENC.ToString("N0") + "Pixels (約" + (((((float)Common.RFID.lLENC) / 300f) * 0.0254) + 0.00499).ToString("N2") + "米)";
-                                    this.l_RecvMsg.Text = this.l_RecvMsg.Text + "\n使用長度: " + Common.RFID.lLENU.ToString("N0") + "Pixels (約" + (((((float)Common.RFID.lLENU) / 300f) * 0.0254) + 0.00499).ToString("N2") + "米)";
+                                    this.l_RecvMsg.Text = this.l_RecvMsg.Text + "\n色帶長度: " + Common.RFID.lLENC.ToString("N0") + "Pixels (約" + (((Common.RFID.lLENC / 300f) * 0.0254) + 0.00499).ToString("N2") + "米)";
+                                    this.l_RecvMsg.Text = this.l_RecvMsg.Text + "\n使用長度: " + Common.RFID.lLENU.ToString("N0") + "Pixels (約" + (((Common.RFID.lLENU / 300f) * 0.0254) + 0.00499).ToString("N2") + "米)";
                                     this.l_RecvMsg.Text = this.l_RecvMsg.Text + "\n-------------------";
                                     // The per-machine list printed below is read from
                                     // Common.RFID.Machine after this call.
