@@ -72,7 +72,7 @@ namespace BriroNix
     }
 
     /// <summary>
-    /// The header of an .EMWD file, read field by field in frm_Main.7.cs.
+    /// The header of an .EMWD file, read field by field in frm_Main.EMWDFileAndLineCalc.cs.
     /// </summary>
     public struct struct_EMWD_FileHeader
     {

@@ -65,9 +65,9 @@ STARTED, BUFFER_CLEAR, FINISHED_FULL_CUT, STOPPED = 2, 3, 5, 7
 PAUSE, RESUME, STOP, START_OF_SET = 0, 5, 6, 7
 
 MODEL = 0x81                        # ME_1 series; also the RFID XOR key
-SIZES = [7, 3, 3, 7]                # sizes per material (tube, label, plate, shrink): frm_Main.3.cs
+SIZES = [7, 3, 3, 7]                # sizes per material (tube, label, plate, shrink): frm_Main.SetupItemsAndButtons.cs
 PX_PER_MM = 300 / 25.4
-# Fonts 1..7 (id = base 0x10 + number): heights/widths as frm_Main.3.cs's defaults.
+# Fonts 1..7 (id = base 0x10 + number): heights/widths as frm_Main.SetupItemsAndButtons.cs's defaults.
 FONTS = [(18, 12), (24, 16), (36, 24), (48, 28), (60, 32), (72, 42), (84, 52)]
 CODE_RANGES = {0x10: [(0x20, 0x7E), (0x391, 0x3A1), (0x3A3, 0x3A9), (0x3B1, 0x3C9), (0x2460, 0x24FF),
                       (0x3200, 0x321E), (0x3220, 0x32CF), (0xE010, 0xE053)],
