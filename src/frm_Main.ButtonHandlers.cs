@@ -37,20 +37,19 @@ namespace BriroNix
 			frm_Main.stSeg[index].iContStep = 1;
 			frm_Main.stSeg[index].iBorder = 0;
 			frm_Main.stSeg[index].Line[0].CSFS = Convert.ToUInt16(iniManager.ReadIniFile("Setup", frm_Main.stSet.iPrintType + "_CSFS", this.sDefaultCSFS[(int)frm_Main.stSet.iPrintType]));
-			int num;
+			int iFontHeight;
 			if (frm_Main.stSeg[index].Line[0].CSFS != 0)
 			{
 				// CSFS counts down from the end of the font height table. A value of 0 skips the
 				// lookup and gives height 0, so any non-zero CSFS must lie in 1..N_FONTS to stay
 				// inside the table.
-				num = frm_Main.stFontHeight.iItemValue[frm_Main.N_FONTS - (int)frm_Main.stSeg[index].Line[0].CSFS];
+				iFontHeight = frm_Main.stFontHeight.iItemValue[frm_Main.N_FONTS - (int)frm_Main.stSeg[index].Line[0].CSFS];
 			}
 			else
 			{
-				num = 0;
+				iFontHeight = 0;
 			}
-			int num2 = num;
-			frm_Main.stSeg[index].Line[0].iFontHeight = Convert.ToUInt16(num2);
+			frm_Main.stSeg[index].Line[0].iFontHeight = Convert.ToUInt16(iFontHeight);
 			// The "65535" fallback is passed through iGetstSetupItemSelectedIndex. The stored
 			// value is mapped to an index of the item table, never used directly as a value. The
 			// same pattern holds for the reads below.
@@ -80,14 +79,14 @@ namespace BriroNix
 		public static string CalculateFileMD5(string filename)
 		{
 			string result;
-			using (MD5 mD = MD5.Create())
+			using (MD5 md5 = MD5.Create())
 			{
 				using (FileStream fileStream = File.OpenRead(filename))
 				{
-					byte[] array = mD.ComputeHash(fileStream);
+					byte[] bHash = md5.ComputeHash(fileStream);
 					// Produces the hash as 32 uppercase hex characters with the separators
 					// removed.
-					result = BitConverter.ToString(array).Replace("-", "");
+					result = BitConverter.ToString(bHash).Replace("-", "");
 				}
 			}
 			return result;
@@ -95,8 +94,7 @@ namespace BriroNix
 
 		private void b_btn_menu_Click(int index)
 		{
-			int num = index;
-			switch (num)
+			switch (index)
 			{
 			case 0:
 			{
@@ -168,7 +166,7 @@ namespace BriroNix
 				}
 				else if (frm_Main.sLoadFileJson != "")
 				{
-					bool enabled2 = this.timer1.Enabled;
+					bool enabled = this.timer1.Enabled;
 					this.timer1.Enabled = false;
 					frm_Main.delete_All_Segment();
 					// Files ending in ".ETB" go to the JSON reader and anything else to the EMWD
@@ -182,7 +180,7 @@ namespace BriroNix
 						this.FileReadEMWD(frm_Main.sLoadFileJson);
 					}
 					this.EditMode_StartButtonOffInputOn();
-					this.timer1.Enabled = enabled2;
+					this.timer1.Enabled = enabled;
 				}
 				break;
 			}
@@ -220,9 +218,9 @@ namespace BriroNix
 				frm_Main.p_Seg[(int)frm_Main.iCurrentSegPtr].p_Bgd.Image = (Image)frm_Main.bmp_Material_icon[1];
 				frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr].sText = "";
 				frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr].sTextAttrib = "";
-				ushort num = frm_Main.iCalc_nLine(frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr].sText);
-				frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr].iCalc_nLine = num;
-				Array.Resize<struct_SegLine>(ref frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr].Line, (int)num);
+				ushort nLine = frm_Main.iCalc_nLine(frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr].sText);
+				frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr].iCalc_nLine = nLine;
+				Array.Resize<struct_SegLine>(ref frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr].Line, (int)nLine);
 				frm_Main.stSet.iPrintType = Convert.ToUInt16(index);
 				this.SetDefaultSegmentData(0);
 				this.EditMode_StartButtonOffInputOn();
@@ -237,8 +235,7 @@ namespace BriroNix
 
 		private void b_btn_in_Click(int index)
 		{
-			int num = index;
-			switch (num)
+			switch (index)
 			{
 			case 0:
 			{
@@ -303,13 +300,13 @@ namespace BriroNix
 				break;
 			case 2:
 			{
-				bool flag = false;
+				bool bInsertBefore = false;
 				if (Control.ModifierKeys == Keys.Shift)
 				{
-					flag = true;
+					bInsertBefore = true;
 				}
 				Array.Resize<struct_Seg>(ref frm_Main.stSeg, frm_Main.stSeg.Length + 1);
-				if (!flag)
+				if (!bInsertBefore)
 				{
 					frm_Main.iCurrentSegPtr += 1;
 				}
@@ -320,7 +317,7 @@ namespace BriroNix
 				{
 					frm_Main.stSeg[i] = frm_Main.stSeg[i - 1];
 				}
-				if (flag)
+				if (bInsertBefore)
 				{
 					// The new segment copies its settings from the segment it was inserted next
 					// to. Text, sequence data and lines are then reset below.
@@ -340,7 +337,7 @@ namespace BriroNix
 				// so that editing this segment's lines does not change the neighbour it was cloned
 				// from.
 				frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr].Line = new struct_SegLine[1];
-				if (flag)
+				if (bInsertBefore)
 				{
 					frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr].Line[0] = frm_Main.stSeg[(int)(frm_Main.iCurrentSegPtr + 1)].Line[0];
 				}
@@ -349,7 +346,7 @@ namespace BriroNix
 					frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr].Line[0] = frm_Main.stSeg[(int)(frm_Main.iCurrentSegPtr - 1)].Line[0];
 				}
 				p_Seg_Add((int)frm_Main.iCurrentSegPtr);
-				if (flag)
+				if (bInsertBefore)
 				{
 					frm_Main.p_Seg[frm_Main.iCurrentSegPtr + 1].p_Bgd.Image = (Image)frm_Main.bmp_Material_icon[0];
 				}
@@ -453,8 +450,7 @@ namespace BriroNix
 
 		private void b_btn_op_Click(int index)
 		{
-			int num = index;
-			switch (num)
+			switch (index)
 			{
 			case 0:
 				this.b_btn_op[0].Enabled = false;
@@ -552,18 +548,9 @@ namespace BriroNix
 				{
 					frm_Main.Seq_iContStep = 1;
 				}
-				int num2;
-				if (frm_Main.Seq_iContType != 0)
-				{
-					num2 = 0;
-				}
-				else
-				{
-					num2 = 1;
-				}
 				// The flag is true when the segment had no sequence before the dialog opened. Only
 				// in that case is an "N" marker inserted into the text after a sequence is set.
-				bool flag = (byte)num2 == 1;
+				bool bNewSeq = frm_Main.Seq_iContType == 0;
 				frm_SeqNum.ShowDialog();
 				if (frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr].sText == "")
 				{
@@ -582,7 +569,7 @@ namespace BriroNix
 					this.ReCheckOneSeg(frm_Main.iCurrentSegPtr);
 					this.b_btn_op[0].Enabled = this.bPrintBtnEnable();
 					this.b_btn_in[0].Visible = !this.b_btn_op[0].Enabled;
-					if (flag)
+					if (bNewSeq)
 					{
 						this.t_Input_Font_Ins_InvN();
 					}
@@ -600,16 +587,16 @@ namespace BriroNix
 				{
 					// The dialog returns a 1-based segment number, and it is converted to a
 					// 0-based index.
-					int num3 = Convert.ToInt16(frm_SelectSeg.GetMsg()) - 1;
+					int iSegIndex = Convert.ToInt16(frm_SelectSeg.GetMsg()) - 1;
 					// A segment hidden by the violation filter cannot be selected.
-					if (frm_Main.bShowViolationOnly && !frm_Main.stSeg[num3].bViolation)
+					if (frm_Main.bShowViolationOnly && !frm_Main.stSeg[iSegIndex].bViolation)
 					{
 						this.MessageBoxShowError("選擇的段落目前是隱藏的！");
 					}
 					else
 					{
 						frm_Main.p_Seg[(int)frm_Main.iCurrentSegPtr].p_Bgd.Image = (Image)frm_Main.bmp_Material_icon[0];
-						frm_Main.iCurrentSegPtr = Convert.ToUInt16(num3);
+						frm_Main.iCurrentSegPtr = Convert.ToUInt16(iSegIndex);
 						frm_Main.p_Seg[(int)frm_Main.iCurrentSegPtr].p_Bgd.Image = (Image)frm_Main.bmp_Material_icon[1];
 						Set_t_Input_Text();
 						frm_Main.t_Input.Focus();
@@ -744,7 +731,6 @@ namespace BriroNix
 
 		private void t_Input_KeyPress(object sender, KeyPressEventArgs e)
 		{
-			bool flag = false;
 			this.b_PrivBackSpace = false;
 			// A backspace is detected when the attribute string is exactly one entry longer than
 			// the text. The attribute at the saved caret position is then cut out so both strings
@@ -754,7 +740,7 @@ namespace BriroNix
 				this.b_PrivBackSpace = true;
 				frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr].sTextAttrib = frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr].sTextAttrib.Substring(0, this.i_t_Input_SelectStartBackup) + MyExtensions.Right(frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr].sTextAttrib, frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr].sText.Length - this.i_t_Input_SelectStartBackup);
 			}
-			if (!flag && !this.b_Input_Font_Sup && !this.b_Input_Font_Sub)
+			if (!this.b_Input_Font_Sup && !this.b_Input_Font_Sub)
 			{
 				this.t_Input_Font_Set_Normal();
 			}
