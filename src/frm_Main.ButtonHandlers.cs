@@ -28,22 +28,22 @@ namespace BriroNix
 			frm_Main.stSeg[index].sTextAttrib = "";
 			// MS is read before iPrintHeight because it is the index used to pick the height from
 			// the print-size table for the current print type.
-			frm_Main.stSet.MS = Convert.ToUInt16(iniManager.ReadIniFile("Setup", frm_Main.stSet.iPrintType + "_MS", frm_Main.stPrintSize[(int)frm_Main.stSet.iPrintType].iDefaultSelectedIndex.ToString()));
-			frm_Main.stSet.iPrintHeight = frm_Main.stPrintSize[(int)frm_Main.stSet.iPrintType].iItemValue[(int)frm_Main.stSet.MS];
-			frm_Main.stSeg[index].iSegLength = Convert.ToUInt16(iniManager.ReadIniFile("Setup", frm_Main.stSet.iPrintType + "_iSegLength", this.iSegLengthDefaultValue[(int)frm_Main.stSet.iPrintType].ToString()));
+			frm_Main.stSet.MS = Convert.ToUInt16(iniManager.ReadIniFile("Setup", frm_Main.stSet.iPrintType + "_MS", frm_Main.stPrintSize[frm_Main.stSet.iPrintType].iDefaultSelectedIndex.ToString()));
+			frm_Main.stSet.iPrintHeight = frm_Main.stPrintSize[frm_Main.stSet.iPrintType].iItemValue[frm_Main.stSet.MS];
+			frm_Main.stSeg[index].iSegLength = Convert.ToUInt16(iniManager.ReadIniFile("Setup", frm_Main.stSet.iPrintType + "_iSegLength", this.iSegLengthDefaultValue[frm_Main.stSet.iPrintType].ToString()));
 			frm_Main.stSeg[index].iContType = 0;
 			frm_Main.stSeg[index].sContStart = "";
 			frm_Main.stSeg[index].sContStop = "";
 			frm_Main.stSeg[index].iContStep = 1;
 			frm_Main.stSeg[index].iBorder = 0;
-			frm_Main.stSeg[index].Line[0].CSFS = Convert.ToUInt16(iniManager.ReadIniFile("Setup", frm_Main.stSet.iPrintType + "_CSFS", this.sDefaultCSFS[(int)frm_Main.stSet.iPrintType]));
+			frm_Main.stSeg[index].Line[0].CSFS = Convert.ToUInt16(iniManager.ReadIniFile("Setup", frm_Main.stSet.iPrintType + "_CSFS", this.sDefaultCSFS[frm_Main.stSet.iPrintType]));
 			int iFontHeight;
 			if (frm_Main.stSeg[index].Line[0].CSFS != 0)
 			{
 				// CSFS counts down from the end of the font height table. A value of 0 skips the
 				// lookup and gives height 0, so any non-zero CSFS must lie in 1..N_FONTS to stay
 				// inside the table.
-				iFontHeight = frm_Main.stFontHeight.iItemValue[frm_Main.N_FONTS - (int)frm_Main.stSeg[index].Line[0].CSFS];
+				iFontHeight = frm_Main.stFontHeight.iItemValue[frm_Main.N_FONTS - frm_Main.stSeg[index].Line[0].CSFS];
 			}
 			else
 			{
@@ -55,7 +55,7 @@ namespace BriroNix
 			// same pattern holds for the reads below.
 			frm_Main.stSeg[index].Line[0].iFontWidth = frm_Main.stFontWidth.iItemValue[iGetstSetupItemSelectedIndex(frm_Main.stFontWidth, Convert.ToUInt16(iniManager.ReadIniFile("Setup", frm_Main.stSet.iPrintType + "_FontWidth", "65535")))];
 			Common.MCU.iHC = Convert.ToByte(frm_Main.stHCutdepth.iItemValue[iGetstSetupItemSelectedIndex(frm_Main.stHCutdepth, Convert.ToUInt16(iniManager.ReadIniFile("Setup", frm_Main.stSet.iPrintType + "_HCutdepth", "65535")))]);
-			frm_Main.stSet.iHCutMethod = frm_Main.stHCutMethod[(int)frm_Main.stSet.iPrintType].iItemValue[iGetstSetupItemSelectedIndex(frm_Main.stHCutMethod[(int)frm_Main.stSet.iPrintType], Convert.ToUInt16(iniManager.ReadIniFile("Setup", frm_Main.stSet.iPrintType + "_HCutMethod", "65535")))];
+			frm_Main.stSet.iHCutMethod = frm_Main.stHCutMethod[frm_Main.stSet.iPrintType].iItemValue[iGetstSetupItemSelectedIndex(frm_Main.stHCutMethod[frm_Main.stSet.iPrintType], Convert.ToUInt16(iniManager.ReadIniFile("Setup", frm_Main.stSet.iPrintType + "_HCutMethod", "65535")))];
 			frm_Main.stSeg[index].Line[0].iCharHSpace = frm_Main.stCharHSpace.iItemValue[iGetstSetupItemSelectedIndex(frm_Main.stCharHSpace, Convert.ToUInt16(iniManager.ReadIniFile("Setup", frm_Main.stSet.iPrintType + "_CharHSpace", "65535")))];
 			frm_Main.stSeg[index].iCharVSpace = frm_Main.stCharVSpace.iItemValue[iGetstSetupItemSelectedIndex(frm_Main.stCharVSpace, Convert.ToUInt16(iniManager.ReadIniFile("Setup", frm_Main.stSet.iPrintType + "_CharVSpace", "65535")))];
 			frm_Main.stSeg[index].iCharHV = frm_Main.stCharHV.iItemValue[iGetstSetupItemSelectedIndex(frm_Main.stCharHV, Convert.ToUInt16(iniManager.ReadIniFile("Setup", frm_Main.stSet.iPrintType + "_CharHV", "65535")))];
@@ -104,8 +104,8 @@ namespace BriroNix
 					// setting from the other dialogs.
 					TopMost = !this.bTopMost,
 					StartPosition = FormStartPosition.Manual,
-					Size = new Size((int)Convert.ToUInt16((double)this.Width * 0.96), (int)Convert.ToUInt16((double)this.Height * 0.96)),
-					Location = new Point((int)Convert.ToInt16((double)this.Left + (double)this.Width * 0.02), (int)Convert.ToInt16((double)this.Top + (double)this.Height * 0.02))
+					Size = new Size(Convert.ToUInt16(this.Width * 0.96), Convert.ToUInt16(this.Height * 0.96)),
+					Location = new Point(Convert.ToInt16(this.Left + this.Width * 0.02), Convert.ToInt16(this.Top + this.Height * 0.02))
 				}.ShowDialog(this);
 				// Material changes can affect every segment's layout, so all segments are
 				// rechecked. Then the print button and the violation toggle are refreshed.
@@ -127,8 +127,8 @@ namespace BriroNix
 				{
 					TopMost = this.bTopMost,
 					StartPosition = FormStartPosition.Manual,
-					Size = new Size((int)Convert.ToUInt16((double)this.Width * 0.96), (int)Convert.ToUInt16((double)this.Height * 0.96)),
-					Location = new Point((int)Convert.ToInt16((double)this.Left + (double)this.Width * 0.02), (int)Convert.ToInt16((double)this.Top + (double)this.Height * 0.02))
+					Size = new Size(Convert.ToUInt16(this.Width * 0.96), Convert.ToUInt16(this.Height * 0.96)),
+					Location = new Point(Convert.ToInt16(this.Left + this.Width * 0.02), Convert.ToInt16(this.Top + this.Height * 0.02))
 				}.ShowDialog(this);
 				this.ShowViolationMsg(false);
 				for (int j = 0; j < frm_Main.stSeg.Length; j++)
@@ -148,8 +148,8 @@ namespace BriroNix
 				{
 					TopMost = this.bTopMost,
 					StartPosition = FormStartPosition.Manual,
-					Size = new Size((int)Convert.ToUInt16((double)this.Width * 0.96), (int)Convert.ToUInt16((double)this.Height * 0.96)),
-					Location = new Point((int)Convert.ToInt16((double)this.Left + (double)this.Width * 0.02), (int)Convert.ToInt16((double)this.Top + (double)this.Height * 0.02))
+					Size = new Size(Convert.ToUInt16(this.Width * 0.96), Convert.ToUInt16(this.Height * 0.96)),
+					Location = new Point(Convert.ToInt16(this.Left + this.Width * 0.02), Convert.ToInt16(this.Top + this.Height * 0.02))
 				}.ShowDialog(this);
 				// This marker value from the files dialog means keyword import. It only switches
 				// to edit mode and keeps the existing segments.
@@ -161,7 +161,7 @@ namespace BriroNix
 					bool enabled = this.timer1.Enabled;
 					this.timer1.Enabled = false;
 					this.EditMode_StartButtonOffInputOn();
-					frm_Main.p_Seg[(int)frm_Main.iCurrentSegPtr].p_Bgd.Image = (Image)frm_Main.bmp_Material_icon[1];
+					frm_Main.p_Seg[frm_Main.iCurrentSegPtr].p_Bgd.Image = frm_Main.bmp_Material_icon[1];
 					this.timer1.Enabled = enabled;
 				}
 				else if (frm_Main.sLoadFileJson != "")
@@ -195,7 +195,7 @@ namespace BriroNix
 				// Violating segments get no real layout, so their width comes straight from the
 				// set length: iSegLength * iDPI / 254 with integer division. For example, 500 at
 				// 300 DPI gives 150000 / 254 = 590 pixels.
-				frm_Main.stSeg[i].iCalc_ActualPrintLength_pixel = Convert.ToUInt16((int)frm_Main.stSeg[i].iSegLength * Common.iDPI / 254);
+				frm_Main.stSeg[i].iCalc_ActualPrintLength_pixel = Convert.ToUInt16(frm_Main.stSeg[i].iSegLength * Common.iDPI / 254);
 				p_Seg_ReLength(i);
 				frm_Main.stSeg[i].bmp = BitmapfromFileStream(frm_Main.sImagePath + "Violation.png");
 			}
@@ -215,12 +215,12 @@ namespace BriroNix
 				// stored defaults for that print type.
 				Array.Resize<struct_Seg>(ref frm_Main.stSeg, 1);
 				frm_Main.iCurrentSegPtr = 0;
-				frm_Main.p_Seg[(int)frm_Main.iCurrentSegPtr].p_Bgd.Image = (Image)frm_Main.bmp_Material_icon[1];
-				frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr].sText = "";
-				frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr].sTextAttrib = "";
-				ushort nLine = frm_Main.iCalc_nLine(frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr].sText);
-				frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr].iCalc_nLine = nLine;
-				Array.Resize<struct_SegLine>(ref frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr].Line, (int)nLine);
+				frm_Main.p_Seg[frm_Main.iCurrentSegPtr].p_Bgd.Image = frm_Main.bmp_Material_icon[1];
+				frm_Main.stSeg[frm_Main.iCurrentSegPtr].sText = "";
+				frm_Main.stSeg[frm_Main.iCurrentSegPtr].sTextAttrib = "";
+				ushort nLine = frm_Main.iCalc_nLine(frm_Main.stSeg[frm_Main.iCurrentSegPtr].sText);
+				frm_Main.stSeg[frm_Main.iCurrentSegPtr].iCalc_nLine = nLine;
+				Array.Resize<struct_SegLine>(ref frm_Main.stSeg[frm_Main.iCurrentSegPtr].Line, nLine);
 				frm_Main.stSet.iPrintType = Convert.ToUInt16(index);
 				this.SetDefaultSegmentData(0);
 				this.EditMode_StartButtonOffInputOn();
@@ -246,7 +246,7 @@ namespace BriroNix
 					// When the current segment already has a violation it stays selected.
 					// Otherwise the first violating segment becomes current. If none exists, an
 					// error is shown, but the filter stays on.
-					if (!frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr].bViolation)
+					if (!frm_Main.stSeg[frm_Main.iCurrentSegPtr].bViolation)
 					{
 						int j;
 						for (j = 0; j < frm_Main.stSeg.Length; j++)
@@ -262,9 +262,9 @@ namespace BriroNix
 						}
 						else
 						{
-							frm_Main.p_Seg[(int)frm_Main.iCurrentSegPtr].p_Bgd.Image = (Image)frm_Main.bmp_Material_icon[0];
+							frm_Main.p_Seg[frm_Main.iCurrentSegPtr].p_Bgd.Image = frm_Main.bmp_Material_icon[0];
 							frm_Main.iCurrentSegPtr = Convert.ToUInt16(j);
-							frm_Main.p_Seg[(int)frm_Main.iCurrentSegPtr].p_Bgd.Image = (Image)frm_Main.bmp_Material_icon[1];
+							frm_Main.p_Seg[frm_Main.iCurrentSegPtr].p_Bgd.Image = frm_Main.bmp_Material_icon[1];
 						}
 					}
 				}
@@ -290,11 +290,11 @@ namespace BriroNix
 			}
 			case 1:
 				// The prompt numbers segments from 1, while iCurrentSegPtr is 0-based.
-				if (MessageBox.Show(MyExtensions.Lang("Dialogue.DeleteSeg") + " " + ((int)(frm_Main.iCurrentSegPtr + 1)).ToString() + " ?", "Dialogue.Confirm", MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation) == DialogResult.Yes)
+				if (MessageBox.Show(MyExtensions.Lang("Dialogue.DeleteSeg") + " " + (frm_Main.iCurrentSegPtr + 1).ToString() + " ?", "Dialogue.Confirm", MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation) == DialogResult.Yes)
 				{
 					frm_Main.delete_Current_Segment();
 				}
-				frm_Main.p_Seg[(int)frm_Main.iCurrentSegPtr].p_Bgd.Image = (Image)frm_Main.bmp_Material_icon[1];
+				frm_Main.p_Seg[frm_Main.iCurrentSegPtr].p_Bgd.Image = frm_Main.bmp_Material_icon[1];
 				this.b_btn_op[0].Enabled = this.bPrintBtnEnable();
 				this.b_btn_in[0].Visible = !this.b_btn_op[0].Enabled;
 				break;
@@ -313,7 +313,7 @@ namespace BriroNix
 				// Shifts segments up by one to open a slot at iCurrentSegPtr. Without Shift, the
 				// pointer has already moved past the current segment, so the new one goes after
 				// it. With Shift, it goes before it.
-				for (int i = frm_Main.stSeg.Length - 1; i > (int)frm_Main.iCurrentSegPtr; i--)
+				for (int i = frm_Main.stSeg.Length - 1; i > frm_Main.iCurrentSegPtr; i--)
 				{
 					frm_Main.stSeg[i] = frm_Main.stSeg[i - 1];
 				}
@@ -321,42 +321,42 @@ namespace BriroNix
 				{
 					// The new segment copies its settings from the segment it was inserted next
 					// to. Text, sequence data and lines are then reset below.
-					frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr] = frm_Main.stSeg[(int)(frm_Main.iCurrentSegPtr + 1)];
+					frm_Main.stSeg[frm_Main.iCurrentSegPtr] = frm_Main.stSeg[frm_Main.iCurrentSegPtr + 1];
 				}
 				else
 				{
-					frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr] = frm_Main.stSeg[(int)(frm_Main.iCurrentSegPtr - 1)];
+					frm_Main.stSeg[frm_Main.iCurrentSegPtr] = frm_Main.stSeg[frm_Main.iCurrentSegPtr - 1];
 				}
-				frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr].sText = "";
-				frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr].sTextAttrib = "";
-				frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr].iContType = 0;
-				frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr].iContStep = 1;
-				frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr].sContStart = "";
-				frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr].sContStop = "";
+				frm_Main.stSeg[frm_Main.iCurrentSegPtr].sText = "";
+				frm_Main.stSeg[frm_Main.iCurrentSegPtr].sTextAttrib = "";
+				frm_Main.stSeg[frm_Main.iCurrentSegPtr].iContType = 0;
+				frm_Main.stSeg[frm_Main.iCurrentSegPtr].iContStep = 1;
+				frm_Main.stSeg[frm_Main.iCurrentSegPtr].sContStart = "";
+				frm_Main.stSeg[frm_Main.iCurrentSegPtr].sContStop = "";
 				// Copying the struct copies only the Line array reference. A fresh array is needed
 				// so that editing this segment's lines does not change the neighbour it was cloned
 				// from.
-				frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr].Line = new struct_SegLine[1];
+				frm_Main.stSeg[frm_Main.iCurrentSegPtr].Line = new struct_SegLine[1];
 				if (bInsertBefore)
 				{
-					frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr].Line[0] = frm_Main.stSeg[(int)(frm_Main.iCurrentSegPtr + 1)].Line[0];
+					frm_Main.stSeg[frm_Main.iCurrentSegPtr].Line[0] = frm_Main.stSeg[frm_Main.iCurrentSegPtr + 1].Line[0];
 				}
 				else
 				{
-					frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr].Line[0] = frm_Main.stSeg[(int)(frm_Main.iCurrentSegPtr - 1)].Line[0];
+					frm_Main.stSeg[frm_Main.iCurrentSegPtr].Line[0] = frm_Main.stSeg[frm_Main.iCurrentSegPtr - 1].Line[0];
 				}
-				p_Seg_Add((int)frm_Main.iCurrentSegPtr);
+				p_Seg_Add(frm_Main.iCurrentSegPtr);
 				if (bInsertBefore)
 				{
-					frm_Main.p_Seg[frm_Main.iCurrentSegPtr + 1].p_Bgd.Image = (Image)frm_Main.bmp_Material_icon[0];
+					frm_Main.p_Seg[frm_Main.iCurrentSegPtr + 1].p_Bgd.Image = frm_Main.bmp_Material_icon[0];
 				}
 				else
 				{
-					frm_Main.p_Seg[frm_Main.iCurrentSegPtr - 1].p_Bgd.Image = (Image)frm_Main.bmp_Material_icon[0];
+					frm_Main.p_Seg[frm_Main.iCurrentSegPtr - 1].p_Bgd.Image = frm_Main.bmp_Material_icon[0];
 				}
-				frm_Main.p_Seg[(int)frm_Main.iCurrentSegPtr].p_Bgd.Image = (Image)frm_Main.bmp_Material_icon[1];
-				frm_Main.p_Seg[(int)frm_Main.iCurrentSegPtr].l_Mul.Text = frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr].iMultiple.ToString();
-				frm_Main.p_Seg[(int)frm_Main.iCurrentSegPtr].l_Seq.Text = "";
+				frm_Main.p_Seg[frm_Main.iCurrentSegPtr].p_Bgd.Image = frm_Main.bmp_Material_icon[1];
+				frm_Main.p_Seg[frm_Main.iCurrentSegPtr].l_Mul.Text = frm_Main.stSeg[frm_Main.iCurrentSegPtr].iMultiple.ToString();
+				frm_Main.p_Seg[frm_Main.iCurrentSegPtr].l_Seq.Text = "";
 				frm_Main.t_Input.Text = "";
 				frm_Main.t_Input.SelectionBackColor = Color.White;
 				frm_Main.t_Input.Focus();
@@ -412,7 +412,7 @@ namespace BriroNix
 				// Removes the entry at iCurrentSegPtr by shifting the following entries down. The
 				// control names and number labels are renumbered so they match their new index,
 				// because click handlers read the segment index from Name.
-				for (int i = (int)frm_Main.iCurrentSegPtr; i < frm_Main.stSeg.Length - 1; i++)
+				for (int i = frm_Main.iCurrentSegPtr; i < frm_Main.stSeg.Length - 1; i++)
 				{
 					frm_Main.stSeg[i] = frm_Main.stSeg[i + 1];
 					frm_Main.p_Seg[i] = frm_Main.p_Seg[i + 1];
@@ -423,11 +423,11 @@ namespace BriroNix
 					frm_Main.p_Seg[i].p_Mul.Name = i.ToString();
 				}
 				Array.Resize<struct_Seg>(ref frm_Main.stSeg, frm_Main.stSeg.Length - 1);
-				frm_Main.flp_Edit.Controls.RemoveAt((int)frm_Main.iCurrentSegPtr);
+				frm_Main.flp_Edit.Controls.RemoveAt(frm_Main.iCurrentSegPtr);
 				Array.Resize<p_Seg>(ref frm_Main.p_Seg, frm_Main.p_Seg.Length - 1);
 				// When the last segment was removed, the pointer would point one past the end.
 				// Step it back so it indexes the new last segment.
-				if ((int)frm_Main.iCurrentSegPtr == frm_Main.stSeg.Length)
+				if (frm_Main.iCurrentSegPtr == frm_Main.stSeg.Length)
 				{
 					frm_Main.iCurrentSegPtr -= 1;
 				}
@@ -436,8 +436,8 @@ namespace BriroNix
 			// keeps the text-change handler from treating the reload as user input; it is raised
 			// again afterwards.
 			frm_Main.b_RUN_t_Input_TextChanged = false;
-			frm_Main.t_Input.Text = frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr].sText;
-			frm_Main.Set_t_Input_Attrib(frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr].sTextAttrib);
+			frm_Main.t_Input.Text = frm_Main.stSeg[frm_Main.iCurrentSegPtr].sText;
+			frm_Main.Set_t_Input_Attrib(frm_Main.stSeg[frm_Main.iCurrentSegPtr].sTextAttrib);
 			frm_Main.b_RUN_t_Input_TextChanged = true;
 		}
 
@@ -457,8 +457,8 @@ namespace BriroNix
 				SaveLastRUNFile(true);
 				this.F_Print = new frm_Print();
 				this.F_Print.StartPosition = FormStartPosition.Manual;
-				this.F_Print.Size = new Size((int)Convert.ToUInt16((double)this.Width * 0.96), (int)Convert.ToUInt16((double)this.Height * 0.96));
-				this.F_Print.Location = new Point((int)Convert.ToInt16((double)this.Left + (double)this.Width * 0.02), (int)Convert.ToInt16((double)this.Top + (double)this.Height * 0.02));
+				this.F_Print.Size = new Size(Convert.ToUInt16(this.Width * 0.96), Convert.ToUInt16(this.Height * 0.96));
+				this.F_Print.Location = new Point(Convert.ToInt16(this.Left + this.Width * 0.02), Convert.ToInt16(this.Top + this.Height * 0.02));
 				this.F_Print.ShowDialog(this);
 				// The print button stays disabled while the print dialog is open. The dialog is
 				// disposed before the button is re-enabled.
@@ -514,15 +514,15 @@ namespace BriroNix
 				{
 					TopMost = !this.bTopMost,
 					StartPosition = FormStartPosition.Manual,
-					Size = new Size((int)Convert.ToUInt16((double)this.Width * 0.96), (int)Convert.ToUInt16((double)this.Height * 0.96)),
-					Location = new Point((int)Convert.ToInt16((double)this.Left + (double)this.Width * 0.02), (int)Convert.ToInt16((double)this.Top + (double)this.Height * 0.02))
+					Size = new Size(Convert.ToUInt16(this.Width * 0.96), Convert.ToUInt16(this.Height * 0.96)),
+					Location = new Point(Convert.ToInt16(this.Left + this.Width * 0.02), Convert.ToInt16(this.Top + this.Height * 0.02))
 				}.ShowDialog(this);
 				if (frm_Main.sSpecChar != null)
 				{
-					if (frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr].sText == "")
+					if (frm_Main.stSeg[frm_Main.iCurrentSegPtr].sText == "")
 					{
-						frm_Main.t_Input.Text = frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr].sText;
-						frm_Main.Set_t_Input_Attrib(frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr].sTextAttrib);
+						frm_Main.t_Input.Text = frm_Main.stSeg[frm_Main.iCurrentSegPtr].sText;
+						frm_Main.Set_t_Input_Attrib(frm_Main.stSeg[frm_Main.iCurrentSegPtr].sTextAttrib);
 						frm_Main.t_Input.SelectionStart = frm_Main.t_Input.TextLength;
 					}
 					int selectionStart = frm_Main.t_Input.SelectionStart;
@@ -539,10 +539,10 @@ namespace BriroNix
 				frm_Main.frm_Main_Size = this.Size;
 				frm_Main.frm_Main_Location = this.Location;
 				frm_SeqNum.StartPosition = FormStartPosition.Manual;
-				frm_Main.Seq_iContType = frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr].iContType;
-				frm_Main.Seq_sContStart = frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr].sContStart;
-				frm_Main.Seq_sContStop = frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr].sContStop;
-				frm_Main.Seq_iContStep = frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr].iContStep;
+				frm_Main.Seq_iContType = frm_Main.stSeg[frm_Main.iCurrentSegPtr].iContType;
+				frm_Main.Seq_sContStart = frm_Main.stSeg[frm_Main.iCurrentSegPtr].sContStart;
+				frm_Main.Seq_sContStop = frm_Main.stSeg[frm_Main.iCurrentSegPtr].sContStop;
+				frm_Main.Seq_iContStep = frm_Main.stSeg[frm_Main.iCurrentSegPtr].iContStep;
 				// A stored step of 0 is shown to the dialog as 1.
 				if (frm_Main.Seq_iContStep == 0)
 				{
@@ -552,20 +552,20 @@ namespace BriroNix
 				// in that case is an "N" marker inserted into the text after a sequence is set.
 				bool bNewSeq = frm_Main.Seq_iContType == 0;
 				frm_SeqNum.ShowDialog();
-				if (frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr].sText == "")
+				if (frm_Main.stSeg[frm_Main.iCurrentSegPtr].sText == "")
 				{
-					frm_Main.t_Input.Text = frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr].sText;
-					frm_Main.Set_t_Input_Attrib(frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr].sTextAttrib);
+					frm_Main.t_Input.Text = frm_Main.stSeg[frm_Main.iCurrentSegPtr].sText;
+					frm_Main.Set_t_Input_Attrib(frm_Main.stSeg[frm_Main.iCurrentSegPtr].sTextAttrib);
 					frm_Main.t_Input.SelectionStart = frm_Main.t_Input.TextLength;
 				}
 				if (frm_Main.Seq_bUpdate)
 				{
-					frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr].iContType = frm_Main.Seq_iContType;
-					frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr].sContStart = frm_Main.Seq_sContStart;
-					frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr].sContStop = frm_Main.Seq_sContStop;
-					frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr].iContStep = frm_Main.Seq_iContStep;
-					frm_Main.p_Seg[(int)frm_Main.iCurrentSegPtr].l_Seq.Text = sGenSeqString(frm_Main.iCurrentSegPtr);
-					frm_Main.iCalc_Cont_MUL_MAXDigit(ref frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr]);
+					frm_Main.stSeg[frm_Main.iCurrentSegPtr].iContType = frm_Main.Seq_iContType;
+					frm_Main.stSeg[frm_Main.iCurrentSegPtr].sContStart = frm_Main.Seq_sContStart;
+					frm_Main.stSeg[frm_Main.iCurrentSegPtr].sContStop = frm_Main.Seq_sContStop;
+					frm_Main.stSeg[frm_Main.iCurrentSegPtr].iContStep = frm_Main.Seq_iContStep;
+					frm_Main.p_Seg[frm_Main.iCurrentSegPtr].l_Seq.Text = sGenSeqString(frm_Main.iCurrentSegPtr);
+					frm_Main.iCalc_Cont_MUL_MAXDigit(ref frm_Main.stSeg[frm_Main.iCurrentSegPtr]);
 					this.ReCheckOneSeg(frm_Main.iCurrentSegPtr);
 					this.b_btn_op[0].Enabled = this.bPrintBtnEnable();
 					this.b_btn_in[0].Visible = !this.b_btn_op[0].Enabled;
@@ -595,9 +595,9 @@ namespace BriroNix
 					}
 					else
 					{
-						frm_Main.p_Seg[(int)frm_Main.iCurrentSegPtr].p_Bgd.Image = (Image)frm_Main.bmp_Material_icon[0];
+						frm_Main.p_Seg[frm_Main.iCurrentSegPtr].p_Bgd.Image = frm_Main.bmp_Material_icon[0];
 						frm_Main.iCurrentSegPtr = Convert.ToUInt16(iSegIndex);
-						frm_Main.p_Seg[(int)frm_Main.iCurrentSegPtr].p_Bgd.Image = (Image)frm_Main.bmp_Material_icon[1];
+						frm_Main.p_Seg[frm_Main.iCurrentSegPtr].p_Bgd.Image = frm_Main.bmp_Material_icon[1];
 						Set_t_Input_Text();
 						frm_Main.t_Input.Focus();
 					}
@@ -652,7 +652,7 @@ namespace BriroNix
 			// Superscript uses a font two thirds of the base size, raised by one third of it. For
 			// example, a 12 pt base gives an 8 pt font offset by 4. Subscript uses the same size
 			// with no offset.
-			frm_Main.t_Input.SelectionCharOffset = (int)Convert.ToInt16(frm_Main.t_InputFont.Size / 3f);
+			frm_Main.t_Input.SelectionCharOffset = Convert.ToInt16(frm_Main.t_InputFont.Size / 3f);
 			frm_Main.t_Input.SelectionFont = new Font(frm_Main.t_InputFont.Name, frm_Main.t_InputFont.Size * 2f / 3f);
 			frm_Main.t_Input.Select(frm_Main.t_Input.SelectionStart, 0);
 			frm_Main.t_Input.Focus();
@@ -735,10 +735,10 @@ namespace BriroNix
 			// A backspace is detected when the attribute string is exactly one entry longer than
 			// the text. The attribute at the saved caret position is then cut out so both strings
 			// line up again.
-			if (e.KeyChar == '\b' && frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr].sText.Length + 1 == frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr].sTextAttrib.Length)
+			if (e.KeyChar == '\b' && frm_Main.stSeg[frm_Main.iCurrentSegPtr].sText.Length + 1 == frm_Main.stSeg[frm_Main.iCurrentSegPtr].sTextAttrib.Length)
 			{
 				this.b_PrivBackSpace = true;
-				frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr].sTextAttrib = frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr].sTextAttrib.Substring(0, this.i_t_Input_SelectStartBackup) + MyExtensions.Right(frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr].sTextAttrib, frm_Main.stSeg[(int)frm_Main.iCurrentSegPtr].sText.Length - this.i_t_Input_SelectStartBackup);
+				frm_Main.stSeg[frm_Main.iCurrentSegPtr].sTextAttrib = frm_Main.stSeg[frm_Main.iCurrentSegPtr].sTextAttrib.Substring(0, this.i_t_Input_SelectStartBackup) + MyExtensions.Right(frm_Main.stSeg[frm_Main.iCurrentSegPtr].sTextAttrib, frm_Main.stSeg[frm_Main.iCurrentSegPtr].sText.Length - this.i_t_Input_SelectStartBackup);
 			}
 			if (!this.b_Input_Font_Sup && !this.b_Input_Font_Sub)
 			{
