@@ -613,13 +613,13 @@ namespace BriroNix
                     {
                         frm_Main.p_Seg_Resize(i);
                     }
-                    for (int i = 0; i < 5; i++)
+                    for (int i = 0; i < MAX_BUTTON_PRTYPE; i++)
                     {
                         p_btn_type[i].Location = Point_Calc(93 + 212 * i, 500);
                         p_btn_type[i].Size = Size_Calc(175, 200);
                     }
 
-                    for (int i = 0; i < 3; i++)
+                    for (int i = 0; i < MAX_BUTTON_MENU; i++)
                     {
                         b_btn_menu[i].Font = fFontNormal;
                         b_btn_menu[i].Location = Point_Calc(0 + i * 132, 0);
@@ -629,7 +629,7 @@ namespace BriroNix
                 set_t_Input_Location_Size();
 
 
-                for (int i = 0; i < 3; i++)
+                for (int i = 0; i < MAX_BUTTON_IN; i++)
                 {
                     b_btn_in[i].Font = fFontNormal;
                     b_btn_in[i].Location = Point_Calc(20 + 175 * (4 + i), 580);
@@ -637,7 +637,7 @@ namespace BriroNix
 
                 }
 
-                for (int i = 0; i < 7; i++)
+                for (int i = 0; i < MAX_BUTTON_OP; i++)
                 {
                     b_btn_op[i].Font = fFontNormal;
                     b_btn_op[i].Location = Point_Calc(20+175*i, 670);

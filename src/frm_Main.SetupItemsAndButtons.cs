@@ -290,7 +290,7 @@ namespace BriroNix
         #region 功能鍵與標籤
         private void CreateBtnAndLabel()
         {
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < MAX_BUTTON_MENU; i++)
             {
                 b_btn_menu[i] = new Button();
                 b_btn_menu[i].Margin = new Padding(4);
@@ -310,7 +310,7 @@ namespace BriroNix
             b_btn_menu[2].Text = "File".Lang();
 
 
-            for (int i = 0; i < 5; i++)
+            for (int i = 0; i < MAX_BUTTON_PRTYPE; i++)
             {
                 p_btn_type[i] = new PictureBox();
 
@@ -331,7 +331,7 @@ namespace BriroNix
             p_btn_type[3].Image = BitmapfromFileStream(sImageLangPath + "06.png");
             p_btn_type[4].Image = BitmapfromFileStream(sImageLangPath + "07.png");
 
-            for (int i = 0; i < 7; i++)
+            for (int i = 0; i < MAX_BUTTON_OP; i++)
             {
                 b_btn_op[i] = new Button();
 
@@ -358,7 +358,7 @@ namespace BriroNix
             b_btn_op[6].Text = "btn_RepeatNumber".Lang();
 
 
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < MAX_BUTTON_IN; i++)
             {
                 b_btn_in[i] = new Button();
 
@@ -444,23 +444,23 @@ namespace BriroNix
 
             l_Status_MCU.ForeColor = Color.Black;
             // set 開始按鈕
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < MAX_BUTTON_MENU; i++)
             {
                 this.b_btn_menu[i].Visible = true;     //Set Start button
             }
 
-            for (int i = 0; i < 7; i++)
+            for (int i = 0; i < MAX_BUTTON_OP; i++)
             {
                 this.b_btn_op[i].Visible = true; // set All function buttons
             }
-            for (int i = 0; i < 5; i++)
+            for (int i = 0; i < MAX_BUTTON_PRTYPE; i++)
             {
                 this.p_btn_type[i].Visible = false;          //Set "Material" button
             }
 
             // Starts at 1, so b_btn_in[0] stays hidden while the delete and insert buttons are
             // shown.
-            for (int i = 1; i < 3; i++)
+            for (int i = 1; i < MAX_BUTTON_IN; i++)
             {
                 b_btn_in[i].Visible = true; // set 刪段及增段 button
             }
