@@ -115,8 +115,8 @@ namespace BriroNix
 				}
 				// Printing is allowed only when no segment has a violation. The violation-only
 				// toggle button is shown exactly when printing is disabled.
-				this.b_btn_op[0].Enabled = this.bPrintBtnEnable();
-				this.b_btn_in[0].Visible = !this.b_btn_op[0].Enabled;
+				this.b_btn_op[(int)p_OP.print].Enabled = this.bPrintBtnEnable();
+				this.b_btn_in[0].Visible = !this.b_btn_op[(int)p_OP.print].Enabled;
 				this.ShowViolationMsg(false);
 				break;
 			}
@@ -135,8 +135,8 @@ namespace BriroNix
 				{
 					this.ReCheckOneSeg(j);
 				}
-				this.b_btn_op[0].Enabled = this.bPrintBtnEnable();
-				this.b_btn_in[0].Visible = !this.b_btn_op[0].Enabled;
+				this.b_btn_op[(int)p_OP.print].Enabled = this.bPrintBtnEnable();
+				this.b_btn_in[0].Visible = !this.b_btn_op[(int)p_OP.print].Enabled;
 				Set_t_Input_Text();
 				break;
 			}
@@ -295,8 +295,8 @@ namespace BriroNix
 					frm_Main.delete_Current_Segment();
 				}
 				frm_Main.p_Seg[frm_Main.iCurrentSegPtr].p_Bgd.Image = frm_Main.bmp_Material_icon[1];
-				this.b_btn_op[0].Enabled = this.bPrintBtnEnable();
-				this.b_btn_in[0].Visible = !this.b_btn_op[0].Enabled;
+				this.b_btn_op[(int)p_OP.print].Enabled = this.bPrintBtnEnable();
+				this.b_btn_in[0].Visible = !this.b_btn_op[(int)p_OP.print].Enabled;
 				break;
 			case 2:
 			{
@@ -453,7 +453,7 @@ namespace BriroNix
 			switch (index)
 			{
 			case 0:
-				this.b_btn_op[0].Enabled = false;
+				this.b_btn_op[(int)p_OP.print].Enabled = false;
 				SaveLastRUNFile(true);
 				this.F_Print = new frm_Print();
 				this.F_Print.StartPosition = FormStartPosition.Manual;
@@ -463,7 +463,7 @@ namespace BriroNix
 				// The print button stays disabled while the print dialog is open. The dialog is
 				// disposed before the button is re-enabled.
 				this.F_Print.Dispose();
-				this.b_btn_op[0].Enabled = true;
+				this.b_btn_op[(int)p_OP.print].Enabled = true;
 				break;
 			case 1:
 				// Superscript and subscript are mutually exclusive. Turning one on first turns the
@@ -567,8 +567,8 @@ namespace BriroNix
 					frm_Main.p_Seg[frm_Main.iCurrentSegPtr].l_Seq.Text = sGenSeqString(frm_Main.iCurrentSegPtr);
 					frm_Main.iCalc_Cont_MUL_MAXDigit(ref frm_Main.stSeg[frm_Main.iCurrentSegPtr]);
 					this.ReCheckOneSeg(frm_Main.iCurrentSegPtr);
-					this.b_btn_op[0].Enabled = this.bPrintBtnEnable();
-					this.b_btn_in[0].Visible = !this.b_btn_op[0].Enabled;
+					this.b_btn_op[(int)p_OP.print].Enabled = this.bPrintBtnEnable();
+					this.b_btn_in[0].Visible = !this.b_btn_op[(int)p_OP.print].Enabled;
 					if (bNewSeq)
 					{
 						this.t_Input_Font_Ins_InvN();

@@ -161,7 +161,7 @@ namespace BriroNix
                 }
                 // The print button state is refreshed after every rescan, whether a printer was
                 // connected or the tool went offline.
-                Control_UpdateCallBack_forCtrlEnable(b_btn_op[0], bPrintBtnEnable().ToString());
+                Control_UpdateCallBack_forCtrlEnable(b_btn_op[(int)p_OP.print], bPrintBtnEnable().ToString());
 
             } //if bCOMnameChanged
         }

@@ -652,8 +652,8 @@ namespace BriroNix
                 b_FileExisted = false;
             }
 
-            b_btn_op[0].Enabled = bPrintBtnEnable();
-            b_btn_in[0].Visible = !(b_btn_op[0].Enabled);
+            b_btn_op[(int)p_OP.print].Enabled = bPrintBtnEnable();
+            b_btn_in[0].Visible = !(b_btn_op[(int)p_OP.print].Enabled);
 
             Progress.Close();
 
