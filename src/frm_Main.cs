@@ -451,17 +451,17 @@ namespace BriroNix
             IniManager IniManager_Class = new IniManager(sAppDataPath + "\\TP20.ini");
 
             //================首先做語言選擇=================
-            string tc;
+            string sLangDefault;
             string sLanguage;
             if (CultureInfo.CurrentCulture.Name.ToUpper() == "ZH-TW")
-                tc = "0";
+                sLangDefault = "0";
             else if (CultureInfo.CurrentCulture.Name.ToUpper() == "ZH-CN")
-                tc = "1";
+                sLangDefault = "1";
             else
-                tc = "2";
+                sLangDefault = "2";
             // The ini setting wins over the culture default: 0 for zh-TW, 1 for zh-CN, 2 for
             // anything else. A non-numeric value makes Convert throw during load.
-            Common.iLanguage = Convert.ToUInt16(IniManager_Class.ReadIniFile("Setup", "Language", tc));
+            Common.iLanguage = Convert.ToUInt16(IniManager_Class.ReadIniFile("Setup", "Language", sLangDefault));
             // Per-language icons are read from a folder named after the language number, e.g.
             // "lang2\".
             sImageLangPath = sImagePath + "lang" + Common.iLanguage + "\\";
@@ -707,13 +707,13 @@ namespace BriroNix
         {
             int iMax = 0;
             int iCountFont = 0;
-            foreach (FontFamily x in fontFamilyArray)
+            foreach (FontFamily oneFamily in fontFamilyArray)
             {
                 iCountFont += 1;
                 int iValue = 0;
-                byte[] s = Encoding.UTF8.GetBytes(x.Name);
-                for (int i = 0; i < s.Length; i++)
-                    iValue += s[i];
+                byte[] bName = Encoding.UTF8.GetBytes(oneFamily.Name);
+                for (int i = 0; i < bName.Length; i++)
+                    iValue += bName[i];
                 iValue *= 4;
                 //===找最大KI===
                 if (iMax < iValue) iMax = iValue;
