@@ -237,24 +237,24 @@ namespace BriroNix
         /// </summary>
         private void SetSegLocation()
         {
-            int i;
+            int iStep;
             while (p_Seg[iCurrentSegPtr].Seg.Left > (flp_Edit.Width   - p_Seg[iCurrentSegPtr].Seg.Width))
             {
-                i = (int)(p_Seg[iCurrentSegPtr].Seg.Left - (flp_Edit.Width - p_Seg[iCurrentSegPtr].Seg.Width)) / 10;
+                iStep = (p_Seg[iCurrentSegPtr].Seg.Left - (flp_Edit.Width - p_Seg[iCurrentSegPtr].Seg.Width)) / 10;
 
-                if (i == 0)
-                    i = 1;
-                flp_Edit.AutoScrollPosition = new Point(-(flp_Edit.AutoScrollPosition.X - i), 0);
+                if (iStep == 0)
+                    iStep = 1;
+                flp_Edit.AutoScrollPosition = new Point(-(flp_Edit.AutoScrollPosition.X - iStep), 0);
 
                 Application.DoEvents();
             }
             while (p_Seg[iCurrentSegPtr].Seg.Left < 0)
             {
-                i = (int)p_Seg[iCurrentSegPtr].Seg.Left / 10;
+                iStep = p_Seg[iCurrentSegPtr].Seg.Left / 10;
 
-                if (i == 0)
-                    i = -1;
-                flp_Edit.AutoScrollPosition = new Point(-(flp_Edit.AutoScrollPosition.X - i), 0);
+                if (iStep == 0)
+                    iStep = -1;
+                flp_Edit.AutoScrollPosition = new Point(-(flp_Edit.AutoScrollPosition.X - iStep), 0);
 
                 Application.DoEvents();
             }
@@ -399,8 +399,7 @@ namespace BriroNix
         private string s_t_Input_GetAttrib()
         {
 
-            RichTextBox t_Input = new RichTextBox();
-            t_Input = frm_Main.t_Input;
+            RichTextBox t_Input = frm_Main.t_Input;
 
           
 
@@ -577,13 +576,13 @@ namespace BriroNix
             // 400. Example: height 600 gives width 1024.
             if (WindowState == FormWindowState.Normal)
             {
-                Int32 i = Size.Height;
-                if (i < 400)
+                Int32 iHeight = Size.Height;
+                if (iHeight < 400)
                 {
-                    i = 400;
+                    iHeight = 400;
 
                 }
-                Size = new Size(i * 1024/600 , i);
+                Size = new Size(iHeight * 1024/600 , iHeight);
             }
 
             frm_Main_Size = Size;
@@ -874,17 +873,17 @@ namespace BriroNix
         private void timer1_Tick(object sender, EventArgs e)
         {
 
-            Boolean b;
+            Boolean bPrintFormOpen;
             // Status updates pause while the print form is open.
             if (F_Print != null)
             {
-                b = !(F_Print.IsDisposed);
+                bPrintFormOpen = !(F_Print.IsDisposed);
             }
             else
             {
-                b = false;
+                bPrintFormOpen = false;
             }
-            if (b==false)
+            if (bPrintFormOpen==false)
               {
 
                 String sBatteryStatus="";
