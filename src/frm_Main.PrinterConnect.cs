@@ -78,7 +78,7 @@ namespace BriroNix
                 Array.Resize(ref sComPortName_All, com_ComPortName.Items.Count);
 
                 Control_UpdateCallBack_forCtrlItemClear(cb_TubePrinter, "null");
-                Thread.Sleep(MAX_RUN_t_Input_GetAttrib);
+                Thread.Sleep(1000);
 
                 for (int n = 0; n < com_ComPortName.Items.Count; n++)
                 {
@@ -770,9 +770,9 @@ namespace BriroNix
         public static void p_Seg_Add(int iPosi)
         {
             int n = p_Seg.Count();
-            int i = n + 1;
+            int iNewCount = n + 1;
 
-            Array.Resize(ref p_Seg, i);
+            Array.Resize(ref p_Seg, iNewCount);
 
             p_Seg[n] = new p_Seg();
             p_Seg[n].Seg = new Panel();
@@ -837,7 +837,7 @@ namespace BriroNix
 
             // Refreshes image, multiple, sequence text and length for every segment from the last
             // one down to iPosi + 1, so the new slot and the ones after it show the shifted data.
-            for (int j = i - 1; j > iPosi; j--)
+            for (int j = iNewCount - 1; j > iPosi; j--)
             {
                 p_Seg[j].p_Bmp.Image = stSeg[j].bmp;
                 p_Seg[j].l_Mul.Text = stSeg[j].iMultiple.ToString();
