@@ -270,7 +270,7 @@ namespace BriroNix
             ushort iIndex = 0;
             for (; iIndex < stItem.iItemValue.Length; iIndex += 1)
             {
-                if (iVal == stItem.iItemValue[(int)iIndex])
+                if (iVal == stItem.iItemValue[iIndex])
                 {
                     break;
                 }
