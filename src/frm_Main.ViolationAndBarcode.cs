@@ -26,8 +26,7 @@ namespace BriroNix
 
             // iH_Ex is the border thickness across the text. Border 0 adds none, 1 adds one
             // gap+frame, and anything higher adds one on each side.
-            int nMarginX = OneSeg.iBorder;
-            switch (nMarginX)
+            switch (OneSeg.iBorder)
             {
                 case 0:
                     OneSeg.iH_Ex = 0;
@@ -68,10 +67,10 @@ namespace BriroNix
                 TestSeg.Line = new struct_SegLine[OneSeg.Line.Length];
                 for (int nL = 0; nL < TestSeg.Line.Length; nL++)
                     TestSeg.Line[nL] = OneSeg.Line[nL];
-                var x = OneSeg.Line[0].sFontName == null ? STARTTESTINDEX : 0;
+                var nFonthStart = OneSeg.Line[0].sFontName == null ? STARTTESTINDEX : 0;
 
                 int nFonth;
-                for (nFonth = x; nFonth < stFontHeight.iItemValue.Length - 1; nFonth++)
+                for (nFonth = nFonthStart; nFonth < stFontHeight.iItemValue.Length - 1; nFonth++)
                 {
                     for (int nL = 0; nL < TestSeg.Line.Length; nL++)
                         TestSeg.Line[nL].iFontHeight = stFontHeight.iItemValue[nFonth];
@@ -79,9 +78,9 @@ namespace BriroNix
                     // This recursion ends because every TestSeg line now has a nonzero
                     // iFontHeight, so the nested call takes the fixed-font branch. The search
                     // stops at the first height that does not violate.
-                    bool b = bTestViolation_and_CalcLength(ref TestSeg);
+                    bool bViolation = bTestViolation_and_CalcLength(ref TestSeg);
 
-                    if (b == false)
+                    if (bViolation == false)
                         break;
                 }
                 // The last table entry is never tried. Reaching it means no tested height fitted,
@@ -199,9 +198,9 @@ namespace BriroNix
                                 // code unit value. Codes up to 126 take the table width; all
                                 // others take a square cell as wide as the font height.
                                 System.Byte[] Words = System.Text.Encoding.Unicode.GetBytes(OneSeg.sText.Substring(nCharIndex, 1));
-                                ushort usLen = System.Convert.ToUInt16(Words[1] * 256 + Words[0]);
+                                ushort usCode = System.Convert.ToUInt16(Words[1] * 256 + Words[0]);
 
-                                if (usLen <= 126)
+                                if (usCode <= 126)
                                     CharWidth = FontW;
                                 else
                                     CharWidth = FontH;
@@ -477,9 +476,7 @@ namespace BriroNix
             };
 
 
-            System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(128, 128);
-            bmp = barcodeWriter.Write(stSeg[iSeg].sText.Substring(3));
-            stSeg[iSeg].bmp = bmp;
+            stSeg[iSeg].bmp = barcodeWriter.Write(stSeg[iSeg].sText.Substring(3));
 
         }
 
@@ -507,14 +504,14 @@ namespace BriroNix
                 s = s.Replace("[TPSN####]", Common.MCU.sTPSNPR == null ? "----------" : Common.MCU.sTPSNPR);
             }
 
-            ushort us = 64;
+            ushort usHeight = 64;
 
             ZXing.BarcodeWriter Code128Writer = new ZXing.BarcodeWriter
             {
                 Format = b_Code39 ? ZXing.BarcodeFormat.CODE_39 : ZXing.BarcodeFormat.CODE_128,
                 Options = new ZXing.QrCode.QrCodeEncodingOptions()
                 {
-                    Height = us,
+                    Height = usHeight,
                     Width = 0,
                     Margin = 0,
                     PureBarcode = true
@@ -547,20 +544,20 @@ namespace BriroNix
             if (SegLengthPixel == 0)
                 SegLengthPixel = 500 * Common.iDPI / 254;
 
-            ushort us = 128;  // 條碼高度
+            ushort usHeight = 128;  // 條碼高度
 
             // Only print type 1 picks bar height from MS (64/96/128). All others use 128.
             if (frm_Main.stSet.iPrintType == 1)
                 switch (frm_Main.stSet.MS)
                 {
                     case 0:
-                        us = 64;
+                        usHeight = 64;
                         break;
                     case 1:
-                        us = 96;
+                        usHeight = 96;
                         break;
                     case 2:
-                        us = 128;
+                        usHeight = 128;
                         break;
                 }
 
@@ -570,7 +567,7 @@ namespace BriroNix
                 Format = b_Code39 ? ZXing.BarcodeFormat.CODE_39 : ZXing.BarcodeFormat.CODE_128,
                 Options = new ZXing.QrCode.QrCodeEncodingOptions()
                 {
-                    Height = us,
+                    Height = usHeight,
                     Width = OneSeg.iCalc_ActualPrintLength_pixel,
                     Margin = 0,
                     PureBarcode = true
@@ -581,12 +578,12 @@ namespace BriroNix
 
             // This is the scratch width estimate. 10 chars at size 24 give (500/24 = 20)*24 = 480,
             // with the integer division done first.
-            System.Drawing.Bitmap tmpBMP = new System.Drawing.Bitmap((s.Length * 50 / 24) * nText_FontSize, us);
+            System.Drawing.Bitmap tmpBMP = new System.Drawing.Bitmap((s.Length * 50 / 24) * nText_FontSize, usHeight);
             System.Drawing.Graphics tmpGraph = System.Drawing.Graphics.FromImage(tmpBMP);
             // Single-bit rendering gives only black or white pixels, so the 0x40 threshold below
             // copies the text crisply.
             tmpGraph.TextRenderingHint = System.Drawing.Text.TextRenderingHint.SingleBitPerPixelGridFit;
-            System.Drawing.Rectangle rcFill = new System.Drawing.Rectangle(0, 0, (s.Length * 50 / 24) * nText_FontSize, us);
+            System.Drawing.Rectangle rcFill = new System.Drawing.Rectangle(0, 0, (s.Length * 50 / 24) * nText_FontSize, usHeight);
             System.Drawing.Rectangle rcBound;
 
             int DistanceToBorder = 4;
