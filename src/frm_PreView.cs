@@ -29,7 +29,7 @@ namespace BriroNix
             flp_PreView = new FlowLayoutPanel();
             flp_PreView.AutoScroll = true;
             flp_PreView.FlowDirection = FlowDirection.TopDown;
-            flp_PreView.Name = "flp_SpecCharBtn";
+            flp_PreView.Name = "flp_PreView";
             this.Controls.Add(flp_PreView);
             // The form size must be settled here, before any card is built, because every card's
             // position and size is scaled from it.
@@ -53,7 +53,7 @@ namespace BriroNix
         void p_Seg_Add(int iPosi)
         {
             int iCount = p_Seg.Count();
-            int iCount_;
+            int iNewCount;
 
             // The six arrays grow together so that one index addresses every part of the same
             // card.
@@ -63,7 +63,7 @@ namespace BriroNix
             Array.Resize(ref pl_Seq, iCount + 1);
             Array.Resize(ref pp_Bgd, iCount + 1);
             Array.Resize(ref pp_Bmp, iCount + 1);
-            iCount_ = p_Seg.Count();
+            iNewCount = p_Seg.Count();
 
             p_Seg[iCount] = new Panel();
             pl_Num[iCount] = new Label();
@@ -105,7 +105,7 @@ namespace BriroNix
             pp_Bmp[iPosi].BackColor = Color.White;
             pp_Bmp[iPosi].Image = frm_Main.stSeg[iPosi].bmp;
             // From the load path iPosi equals the new index, so this loop does not run.
-            for (int m = iCount_ - 1; m > iPosi; m--)
+            for (int m = iNewCount - 1; m > iPosi; m--)
             {
                 pp_Bmp[m].Image = frm_Main.stSeg[m].bmp;
             }
@@ -149,14 +149,12 @@ namespace BriroNix
             // Maps a coordinate on a 980x960 design grid onto the form, less 20 px width and 40 px
             // height for borders. With a 1000 px wide form, X 490 maps to 490 * 980 / 980 = 490.
             // Multiplying before dividing keeps integer truncation to one step.
-            Point point = new Point(X * (this.Size.Width - 20) / 980, Y * (this.Size.Height - 40) / 960);
-            return point;
+            return new Point(X * (this.Size.Width - 20) / 980, Y * (this.Size.Height - 40) / 960);
         }
 
         Size Size_Calc(int X, int Y)
         {
-            Size size = new Size(X * (this.Size.Width - 20) / 980, Y * (this.Size.Height - 40) / 960);
-            return size;
+            return new Size(X * (this.Size.Width - 20) / 980, Y * (this.Size.Height - 40) / 960);
         }
 
         protected override void Dispose(bool disposing)
