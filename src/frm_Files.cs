@@ -76,7 +76,7 @@ namespace BriroNix
             }
 
             this.BackColor = Color.FromArgb(232, 232, 232);
-            pic_Back.Image = (Image)frm_Main.BitmapfromFileStream(frm_Main.sImagePath + "040.png");
+            pic_Back.Image = frm_Main.BitmapfromFileStream(frm_Main.sImagePath + "040.png");
             pic_Back.BackColor = Color.Transparent;
 
             b_Save.Text = "Save".Lang();
@@ -156,8 +156,6 @@ namespace BriroNix
             // DrawItem can fire with no valid item, and then there is nothing to draw.
             if (e.Index == -1) return;
             e.DrawBackground();
-            Rectangle itemBounds = e.Bounds;
-            Rectangle r = new Rectangle(itemBounds.X, e.Bounds.Y, 24, 24);
             e.Graphics.DrawImage(imgMaterial[iMaterialType[e.Index]], e.Bounds.X, e.Bounds.Y + 2, 40, 26);
             e.Graphics.DrawString(((ListBox)sender).Items[e.Index].ToString(), e.Font, Brushes.Black,
                 new RectangleF(e.Bounds.X + 45, e.Bounds.Y, e.Bounds.Width, e.Bounds.Height), StringFormat.GenericDefault);
@@ -295,7 +293,6 @@ namespace BriroNix
                 {
                     FileInfo fi = new System.IO.FileInfo(sFilename);
                     Encoding encoding = null;
-                    Int64 ikk = fi.Length;
                     Stream stream = File.Open(sFilename, FileMode.Open, FileAccess.Read);
 
                     // FF FE means UTF-16LE, FE FF means UTF-16BE, and EF BB BF means UTF-8.
@@ -328,8 +325,8 @@ namespace BriroNix
                     Byte[] buffer = new Byte[fi.Length - stream.Position];
                     // Convert.ToInt32 throws for files above int.MaxValue bytes, and that lands in
                     // the catch below.
-                    int n = stream.Read(buffer, 0, Convert.ToInt32(fi.Length - stream.Position));
-                    string sData = encoding.GetString(buffer, 0, n);
+                    int nRead = stream.Read(buffer, 0, Convert.ToInt32(fi.Length - stream.Position));
+                    string sData = encoding.GetString(buffer, 0, nRead);
                     stream.Close();
                     // Tabs are removed outright, not treated as separators.
                     sData = sData.Replace("\t", "");
@@ -511,7 +508,6 @@ namespace BriroNix
 
                     FileInfo fi = new System.IO.FileInfo(sFilename);
                     Encoding encoding = null;
-                    Int64 ikk = fi.Length;
                     Stream stream = File.Open(sFilename, FileMode.Open, FileAccess.Read);
 
                     byte[] BOM = new byte[3];
@@ -539,8 +535,8 @@ namespace BriroNix
 
                     //修改成未知數量的
                     Byte[] buffer = new Byte[fi.Length - stream.Position];
-                    int n = stream.Read(buffer, 0, Convert.ToInt32(fi.Length - stream.Position));
-                    string sData = encoding.GetString(buffer, 0, n);
+                    int nRead = stream.Read(buffer, 0, Convert.ToInt32(fi.Length - stream.Position));
+                    string sData = encoding.GetString(buffer, 0, nRead);
                     stream.Close();
                     sData = sData.Replace("\t", "");
 
