@@ -216,11 +216,11 @@ namespace BriroNix
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls12;
 
             //---------------------------------------------
-            String sTemp = sAppDataPath + "\\" + Common.MCU.sPrinterSN;
+            String sPrinterDir = sAppDataPath + "\\" + Common.MCU.sPrinterSN;
 
-            if (!Directory.Exists(sTemp))
+            if (!Directory.Exists(sPrinterDir))
             {
-                Directory.CreateDirectory(sTemp);
+                Directory.CreateDirectory(sPrinterDir);
             }
             //--------------------------------------------
 
@@ -295,10 +295,10 @@ namespace BriroNix
             string sFTPMd5;
 
             //---------------------------------------------
-            String sTemp = sAppDataPath + "\\" + Common.MCU.sPrinterSN;
-            if (!Directory.Exists(sTemp))
+            String sPrinterDir = sAppDataPath + "\\" + Common.MCU.sPrinterSN;
+            if (!Directory.Exists(sPrinterDir))
             {
-                Directory.CreateDirectory(sTemp);
+                Directory.CreateDirectory(sPrinterDir);
             }
 
             try
