@@ -548,9 +548,9 @@ namespace BriroNix
 
                 stSeg[0].sText = "";
                 stSeg[0].sTextAttrib = "";
-                ushort i = iCalc_nLine(stSeg[0].sText);
-                stSeg[0].iCalc_nLine = i;
-                stSeg[0].Line = new struct_SegLine[i];
+                ushort nLine = iCalc_nLine(stSeg[0].sText);
+                stSeg[0].iCalc_nLine = nLine;
+                stSeg[0].Line = new struct_SegLine[nLine];
 
             }
 
@@ -610,11 +610,7 @@ namespace BriroNix
                 bTmp2[j] = bTmp[4 - iSize + j];
             }
 
-            string sTmp;
-
-            sTmp = Encoding.ASCII.GetString(bTmp2);
-
-            return sTmp;
+            return Encoding.ASCII.GetString(bTmp2);
 
         }
         private void On_FileReadEMWD_OneSegFinish(int iLoadSeg, ushort iLoadSegLine)
