@@ -152,9 +152,9 @@ namespace BriroNix
             #region 每個Segment
             while (iPtr + 2 <= bEMWD_Data.Length)
             {
-                ushort iTmp = Convert.ToUInt16(Common.iBytetoUInt16_LB1st(bEMWD_Data, (int)iPtr));
+                ushort iWord = Convert.ToUInt16(Common.iBytetoUInt16_LB1st(bEMWD_Data, (int)iPtr));
                 iPtr += 2;
-                if (iTmp == 0xF860)
+                if (iWord == 0xF860)
                 {
                     iSegNo++;
 
@@ -207,9 +207,9 @@ namespace BriroNix
                     // tags set bAbort, which breaks out of every nested loop level by level.
                     while (iEndSegPara < iPtr)
                     {
-                        iTmp = Convert.ToUInt16(Common.iBytetoUInt16_LB1st(bEMWD_Data, (int)iEndSegPara));
+                        iWord = Convert.ToUInt16(Common.iBytetoUInt16_LB1st(bEMWD_Data, (int)iEndSegPara));
                         iEndSegPara += 2;
-                        switch (iTmp)
+                        switch (iWord)
                         {
                             case 0xF862: //EMWDCtrl.Seg_param
                                 // The fixed block is 11 words: seven values, three words that are
@@ -233,8 +233,8 @@ namespace BriroNix
                                 // If the end word does not match, iEndSegPara is not advanced. The
                                 // next pass then reads the first parameter as a tag, and that
                                 // normally hits the default case and aborts.
-                                iTmp = Convert.ToUInt16(Common.iBytetoUInt16_LB1st(bEMWD_Data, (int)iEndSegPara + 20));
-                                if (iTmp != 0xF863)
+                                iWord = Convert.ToUInt16(Common.iBytetoUInt16_LB1st(bEMWD_Data, (int)iEndSegPara + 20));
+                                if (iWord != 0xF863)
                                 {
                                     MessageBoxShowError("檔案格式錯誤: EMWDCtrl.Seg_param_end");
                                     bRet = false;
@@ -279,8 +279,8 @@ namespace BriroNix
                                     iCalc_Cont_MUL_MAXDigit(ref stSeg[iSegNo]);
                                     p_Seg[iSegNo].l_Seq.Text = sGenSeqString(iSegNo);
                                 }
-                                iTmp = Convert.ToUInt16(Common.iBytetoUInt16_LB1st(bEMWD_Data, (int)iEndSegPara + 16));
-                                if (iTmp != 0xF865)
+                                iWord = Convert.ToUInt16(Common.iBytetoUInt16_LB1st(bEMWD_Data, (int)iEndSegPara + 16));
+                                if (iWord != 0xF865)
                                 {
                                     MessageBoxShowError("檔案格式錯誤: EMWDCtrl.Seg_seq_end");
                                     bRet = false;
@@ -296,9 +296,9 @@ namespace BriroNix
                                 // belongs to that line.
                                 while (iEndSegPara < iPtr)
                                 {
-                                    iTmp = Convert.ToUInt16(Common.iBytetoUInt16_LB1st(bEMWD_Data, (int)iEndSegPara));
+                                    iWord = Convert.ToUInt16(Common.iBytetoUInt16_LB1st(bEMWD_Data, (int)iEndSegPara));
                                     iEndSegPara += 2;
-                                    switch (iTmp)
+                                    switch (iWord)
                                     {
                                         case 0xF868: //EMWD.LineStart 此行是新的一行
                                             // Lines are joined into sText with a newline. A "-" is
@@ -320,9 +320,9 @@ namespace BriroNix
 
                                             while (iEndSegPara < iPtr)
                                             {
-                                                iTmp = Convert.ToUInt16(Common.iBytetoUInt16_LB1st(bEMWD_Data, (int)iEndSegPara));
+                                                iWord = Convert.ToUInt16(Common.iBytetoUInt16_LB1st(bEMWD_Data, (int)iEndSegPara));
                                                 iEndSegPara += 2;
-                                                switch (iTmp)
+                                                switch (iWord)
                                                 {
                                                     case 0xF8A0: //EMWD.LineData_Param_Start
                                                         if (iEndSegPara + 12 > iPtr)
@@ -359,8 +359,8 @@ namespace BriroNix
                                                         // the line data.
                                                         stSeg[iSegNo].Line[iptrLine - 1].iFontName = iFontName;
                                                         stSeg[iSegNo].Line[iptrLine - 1].iCharHSpace = iCharHSpace;
-                                                        iTmp = Convert.ToUInt16(Common.iBytetoUInt16_LB1st(bEMWD_Data, (int)iEndSegPara + 10));
-                                                        if (iTmp != 0xF8A1) //EMWD.LineData_Param_End
+                                                        iWord = Convert.ToUInt16(Common.iBytetoUInt16_LB1st(bEMWD_Data, (int)iEndSegPara + 10));
+                                                        if (iWord != 0xF8A1) //EMWD.LineData_Param_End
                                                         {
                                                             MessageBoxShowError("檔案格式錯誤: EMWDCtrl.Seg_seq_end");
                                                             bRet = false;
@@ -376,21 +376,21 @@ namespace BriroNix
                                                     // 0xF8A5 and 0xF8A7 runs below do the same with "U"
                                                     // and "D".
                                                     case 0xF8A2:
-                                                        iTmp = 0;
+                                                        iWord = 0;
                                                         while (iEndSegPara < iPtr)
                                                         {
-                                                            iTmp = Convert.ToUInt16(Common.iBytetoUInt16_LB1st(bEMWD_Data, (int)iEndSegPara));
+                                                            iWord = Convert.ToUInt16(Common.iBytetoUInt16_LB1st(bEMWD_Data, (int)iEndSegPara));
                                                             iEndSegPara += 2;
-                                                            if (iTmp == 0xF8A3) break;
+                                                            if (iWord == 0xF8A3) break;
                                                             // The cursor already points past the character, so
                                                             // the helper reads the two bytes just before it.
                                                             stSeg[iSegNo].sText += s2ByteUniCodetoString(bEMWD_Data, iEndSegPara);
                                                             stSeg[iSegNo].sTextAttrib += "-";
                                                         }
                                                         // If the loop ran out of data before the closing
-                                                        // word, iTmp holds the last character read rather
+                                                        // word, iWord holds the last character read rather
                                                         // than the closing word, and the file is rejected.
-                                                        if (iTmp != 0xF8A3)
+                                                        if (iWord != 0xF8A3)
                                                         {
                                                             MessageBoxShowError("檔案格式錯誤: LineData");
                                                             bRet = false;
@@ -399,16 +399,16 @@ namespace BriroNix
 
                                                         break;
                                                     case 0xF8A4:
-                                                        iTmp = 0;
+                                                        iWord = 0;
                                                         while (iEndSegPara < iPtr)
                                                         {
-                                                            iTmp = Convert.ToUInt16(Common.iBytetoUInt16_LB1st(bEMWD_Data, (int)iEndSegPara));
+                                                            iWord = Convert.ToUInt16(Common.iBytetoUInt16_LB1st(bEMWD_Data, (int)iEndSegPara));
                                                             iEndSegPara += 2;
-                                                            if (iTmp == 0xF8A5) break;
+                                                            if (iWord == 0xF8A5) break;
                                                             stSeg[iSegNo].sText += s2ByteUniCodetoString(bEMWD_Data, iEndSegPara);
                                                             stSeg[iSegNo].sTextAttrib += "U";
                                                         }
-                                                        if (iTmp != 0xF8A5)
+                                                        if (iWord != 0xF8A5)
                                                         {
                                                             MessageBoxShowError("檔案格式錯誤: LineData");
                                                             bRet = false;
@@ -417,17 +417,17 @@ namespace BriroNix
 
                                                         break;
                                                     case 0xF8A6:
-                                                        iTmp = 0;
+                                                        iWord = 0;
                                                         while (iEndSegPara < iPtr)
                                                         {
-                                                            iTmp = Convert.ToUInt16(Common.iBytetoUInt16_LB1st(bEMWD_Data, (int)iEndSegPara));
+                                                            iWord = Convert.ToUInt16(Common.iBytetoUInt16_LB1st(bEMWD_Data, (int)iEndSegPara));
                                                             iEndSegPara += 2;
-                                                            if (iTmp == 0xF8A7) break;
+                                                            if (iWord == 0xF8A7) break;
                                                             stSeg[iSegNo].sText += s2ByteUniCodetoString(bEMWD_Data, iEndSegPara);
                                                             stSeg[iSegNo].sTextAttrib += "D";
 
                                                         }
-                                                        if (iTmp != 0xF8A7)
+                                                        if (iWord != 0xF8A7)
                                                         {
                                                             MessageBoxShowError("檔案格式錯誤: LineData");
                                                             bRet = false;
@@ -440,13 +440,13 @@ namespace BriroNix
                                                     case 0xF8A8:
                                                         stSeg[iSegNo].sText += "N";
                                                         stSeg[iSegNo].sTextAttrib += "N";
-                                                        iTmp = 0;
-                                                        while (iEndSegPara < iPtr && iTmp != 0xF8A9)
+                                                        iWord = 0;
+                                                        while (iEndSegPara < iPtr && iWord != 0xF8A9)
                                                         {
-                                                            iTmp = Convert.ToUInt16(Common.iBytetoUInt16_LB1st(bEMWD_Data, (int)iEndSegPara));
+                                                            iWord = Convert.ToUInt16(Common.iBytetoUInt16_LB1st(bEMWD_Data, (int)iEndSegPara));
                                                             iEndSegPara += 2;
                                                         }
-                                                        if (iTmp != 0xF8A9)
+                                                        if (iWord != 0xF8A9)
                                                         {
                                                             MessageBoxShowError("檔案格式錯誤: LineData");
                                                             bRet = false;
@@ -527,9 +527,9 @@ namespace BriroNix
                 }
                 // The word after the parameter block must be the segment end marker. Then the
                 // outer loop expects the next 0xF860 or the end of the data.
-                iTmp = Convert.ToUInt16(Common.iBytetoUInt16_LB1st(bEMWD_Data, (int)iPtr));
+                iWord = Convert.ToUInt16(Common.iBytetoUInt16_LB1st(bEMWD_Data, (int)iPtr));
                 iPtr += 2;
-                if (iTmp != 0xF861)
+                if (iWord != 0xF861)
                 {
                     MessageBoxShowError("檔案格式錯誤: EMWDCtrl.Seg_end");
                     bRet = false;
