@@ -367,7 +367,7 @@ namespace BriroNix
 
 		public static void p_Seg_mul_Click(object sender, EventArgs e)
 		{
-			frm_Multiple frm_Multiple = new frm_Multiple();
+			frm_Multiple fMultiple = new frm_Multiple();
 			if (sender.GetType().Name == "Label")
 			{
 				// The sender's Name holds the segment index as text.
@@ -377,8 +377,8 @@ namespace BriroNix
 			{
 				frm_Main.iSetMultiSeg = Convert.ToUInt16(((PictureBox)sender).Name);
 			}
-			frm_Multiple.StartPosition = FormStartPosition.Manual;
-			frm_Multiple.ShowDialog();
+			fMultiple.StartPosition = FormStartPosition.Manual;
+			fMultiple.ShowDialog();
 		}
 
 		public static void delete_All_Segment()
@@ -535,10 +535,10 @@ namespace BriroNix
 				break;
 			case 4:
 			{
-				frm_SeqNum frm_SeqNum = new frm_SeqNum();
+				frm_SeqNum fSeqNum = new frm_SeqNum();
 				frm_Main.frm_Main_Size = this.Size;
 				frm_Main.frm_Main_Location = this.Location;
-				frm_SeqNum.StartPosition = FormStartPosition.Manual;
+				fSeqNum.StartPosition = FormStartPosition.Manual;
 				frm_Main.Seq_iContType = frm_Main.stSeg[frm_Main.iCurrentSegPtr].iContType;
 				frm_Main.Seq_sContStart = frm_Main.stSeg[frm_Main.iCurrentSegPtr].sContStart;
 				frm_Main.Seq_sContStop = frm_Main.stSeg[frm_Main.iCurrentSegPtr].sContStop;
@@ -551,7 +551,7 @@ namespace BriroNix
 				// The flag is true when the segment had no sequence before the dialog opened. Only
 				// in that case is an "N" marker inserted into the text after a sequence is set.
 				bool bNewSeq = frm_Main.Seq_iContType == 0;
-				frm_SeqNum.ShowDialog();
+				fSeqNum.ShowDialog();
 				if (frm_Main.stSeg[frm_Main.iCurrentSegPtr].sText == "")
 				{
 					frm_Main.t_Input.Text = frm_Main.stSeg[frm_Main.iCurrentSegPtr].sText;
@@ -578,16 +578,16 @@ namespace BriroNix
 			}
 			case 5:
 			{
-				frm_SelectSeg frm_SelectSeg = new frm_SelectSeg();
+				frm_SelectSeg fSelectSeg = new frm_SelectSeg();
 				frm_Main.frm_Main_Size = this.Size;
 				frm_Main.frm_Main_Location = this.Location;
-				frm_SelectSeg.StartPosition = FormStartPosition.Manual;
-				DialogResult dialogResult = frm_SelectSeg.ShowDialog();
-				if (dialogResult == DialogResult.OK && frm_SelectSeg.GetMsg() != "")
+				fSelectSeg.StartPosition = FormStartPosition.Manual;
+				DialogResult dialogResult = fSelectSeg.ShowDialog();
+				if (dialogResult == DialogResult.OK && fSelectSeg.GetMsg() != "")
 				{
 					// The dialog returns a 1-based segment number, and it is converted to a
 					// 0-based index.
-					int iSegIndex = Convert.ToInt16(frm_SelectSeg.GetMsg()) - 1;
+					int iSegIndex = Convert.ToInt16(fSelectSeg.GetMsg()) - 1;
 					// A segment hidden by the violation filter cannot be selected.
 					if (frm_Main.bShowViolationOnly && !frm_Main.stSeg[iSegIndex].bViolation)
 					{
@@ -606,12 +606,12 @@ namespace BriroNix
 			}
 			case 6:
 			{
-				frm_Multiple frm_Multiple = new frm_Multiple();
+				frm_Multiple fMultiple = new frm_Multiple();
 				frm_Main.frm_Main_Size = this.Size;
 				frm_Main.frm_Main_Location = this.Location;
 				frm_Main.iSetMultiSeg = frm_Main.iCurrentSegPtr;
-				frm_Multiple.StartPosition = FormStartPosition.Manual;
-				frm_Multiple.ShowDialog();
+				fMultiple.StartPosition = FormStartPosition.Manual;
+				fMultiple.ShowDialog();
 				break;
 			}
 			}
