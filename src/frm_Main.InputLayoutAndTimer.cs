@@ -505,7 +505,6 @@ namespace BriroNix
 
 
             TimeSpan ts = new TimeSpan(DateTime.Now.Ticks);
-            TimeSpan t_diff = ShowMsg_Prev.Subtract(ts).Duration();
 
 
 
