@@ -4,7 +4,7 @@ namespace BriroNix
     /// Command codes of the printer protocol. A reply is its request plus 0x70. The codes the
     /// code leaves open are picked to fit its hints and to keep every switch label distinct:
     /// Set_Device_Configuration 0x2A (between 0x29 and 0x2B), the print-job commands after the
-    /// T:5n 61 / R:62 / T:5n 66 comments in frm_Print.3.cs, and Read_Sensor_State 0x46, whose reply
+    /// T:5n 61 / R:62 / T:5n 66 comments in frm_Print.SendAndTextSegment.cs, and Read_Sensor_State 0x46, whose reply
     /// 0xB5 is the literal compared in Common.Read_Sensor_State.
     /// </summary>
     public enum MCUCMD : byte
