@@ -493,11 +493,11 @@ namespace BriroNix
 
                 //BFL 列印矩形高度中央 For example: H = 64,  AstualHigh = 25, i := trunc ((64 - 25)/2) =trunc(39.33/2) = trunc(19.6) = 19. 等同頂端對齊+2最上圖形
                 //BFL 列印矩形高度中央 For example: H = 64,  AstualHigh = 26, i := trunc ((64 - 26)/2) =trunc(38/2) = trunc(19) = 19. 等同頂端對齊+2最上圖形
-                Int32 i = Convert.ToInt16(iYBias_Offset + (frm_Main.stSet.iPrintHeight - OneSeg.iCalc_ActualPrintHeight_pixel) / 2);
+                Int32 iBFL = Convert.ToInt16(iYBias_Offset + (frm_Main.stSet.iPrintHeight - OneSeg.iCalc_ActualPrintHeight_pixel) / 2);
                 // The frame offsets are clamped to 0..127 before they are stored as unsigned
                 // values.
-                if (i < 0) i = 0;
-                if (i > 127) i = 127;
+                if (iBFL < 0) iBFL = 0;
+                if (iBFL > 127) iBFL = 127;
                 //BFT = 4
                 //Types of line on the bottom frame side. For BF.BFT = 0, 1, 2, 6, the line is placed along BF.BFH. The default value is 0.
                 //0: No line
@@ -509,13 +509,13 @@ namespace BriroNix
                 //6: Thick line
                 //7: Deep line + BF.BFR
                 //Note: If BFT = 3~5.7,  BF.BFR must not be 0
-                PR_Segment.BK[0].BF.BFL = Convert.ToUInt16(i);
-                int m = frm_Main.iGetstSetupItemSelectedIndex(frm_Main.stPrintSize[(int)frm_Main.stSet.iPrintType], frm_Main.stSet.iPrintHeight);
-                int n = frm_Main.stPrintSize[(int)frm_Main.stSet.iPrintType].iItemValue2[m] + Convert.ToUInt16(frm_Main.stSet.iPrintHeight - (frm_Main.stSet.iPrintHeight - OneSeg.iCalc_ActualPrintHeight_pixel) / 2.0);
-                if (n<0) n= 0;
-                if (n > 127) n = 127;
-                PR_Segment.BK[0].BF.BFH = Convert.ToUInt16(n);
-                if ((n - i) < 0) n = i;
+                PR_Segment.BK[0].BF.BFL = Convert.ToUInt16(iBFL);
+                int iSel = frm_Main.iGetstSetupItemSelectedIndex(frm_Main.stPrintSize[(int)frm_Main.stSet.iPrintType], frm_Main.stSet.iPrintHeight);
+                int iBFH = frm_Main.stPrintSize[(int)frm_Main.stSet.iPrintType].iItemValue2[iSel] + Convert.ToUInt16(frm_Main.stSet.iPrintHeight - (frm_Main.stSet.iPrintHeight - OneSeg.iCalc_ActualPrintHeight_pixel) / 2.0);
+                if (iBFH<0) iBFH= 0;
+                if (iBFH > 127) iBFH = 127;
+                PR_Segment.BK[0].BF.BFH = Convert.ToUInt16(iBFH);
+                if ((iBFH - iBFL) < 0) iBFH = iBFL;
                 
                 switch (OneSeg.iBorder)
                 {
@@ -526,8 +526,8 @@ namespace BriroNix
                         break;
                     case 4:
                         // The corner value BFR is a quarter of the text height for border 4 and
-                        // half of it for borders 3, 5, 6 and 7. The text offset duiy below follows
-                        // the same split.
+                        // half of it for borders 3, 5, 6 and 7. The text offset iBorderOffset below
+                        // follows the same split.
                         PR_Segment.BK[0].BF.BFR = Convert.ToUInt16((OneSeg.iCalc_ActualPrintHeight_pixel) / 4.0);
                         break;
                     case 3:
@@ -570,22 +570,20 @@ namespace BriroNix
             // CS is resized to NCS before the loop, because the loop writes CS[0..NCS-1].
             if (PR_Segment.BK[0].NCS != PR_Segment.BK[0].CS.Length)
             {
-                PR_CharString[] bbb = PR_Segment.BK[0].CS;
-                ClassResize(ref bbb, PR_Segment.BK[0].NCS);
-                PR_Segment.BK[0].CS = bbb;
+                ClassResize(ref PR_Segment.BK[0].CS, PR_Segment.BK[0].NCS);
             }
 
-            Int32 ixi = 0;
+            Int32 iAlignOffset = 0;
             if (OneSeg.iCharHV != 2)
             {
-                ixi = 0;
+                iAlignOffset = 0;
             }
             else
             {
                 switch (frm_Main.stSet.iAlign)
                 {
                     case 0:
-                        ixi = 0;
+                        iAlignOffset = 0;
                         break;
 
                     case 1:
@@ -594,7 +592,7 @@ namespace BriroNix
                             PR_Segment.BK[0].BP = Convert.ToUInt16(OneSeg.iCalc_ActualPrintLength_pixel);
                             Log.WriteFtp("Debug_Event:P001");
                         }
-                        ixi = Convert.ToUInt16((PR_Segment.BK[0].BP - OneSeg.iCalc_ActualPrintLength_pixel) / 2);
+                        iAlignOffset = Convert.ToUInt16((PR_Segment.BK[0].BP - OneSeg.iCalc_ActualPrintLength_pixel) / 2);
                         break;
 
                     case 2:
@@ -603,39 +601,39 @@ namespace BriroNix
                             PR_Segment.BK[0].BP = Convert.ToUInt16(OneSeg.iCalc_ActualPrintLength_pixel);
                             Log.WriteFtp("Debug_Event:P002");
                         }
-                        ixi = Convert.ToUInt16(PR_Segment.BK[0].BP - OneSeg.iCalc_ActualPrintLength_pixel);
+                        iAlignOffset = Convert.ToUInt16(PR_Segment.BK[0].BP - OneSeg.iCalc_ActualPrintLength_pixel);
                         break;
                 }
             }
-            Int32 totalValOfString = ixi;
+            Int32 totalValOfString = iAlignOffset;
 
-            Int32 i1 = 0;
-            Int32 ii, i2 = 0, i3, s = 0, aaa = 0;
-            String ss = null;
-            Byte[] ic;
-            String sss, rrr = "";
-            Boolean b = false;
+            Int32 iCharStart = 0;
+            Int32 ii, iLine = 0, iFontNumber, iCharLength = 0, iCharOffset = 0;
+            String sCSAttrib = null;
+            Byte[] bCSText;
+            String sCSCD, sCSText = "";
+            Boolean bNowNewLine = false;
             Int32 itj, waa, ttaa;
             for (ii = 0; ii < PR_Segment.BK[0].NCS; ii++)
             {
-                SplitCharString(OneSeg.sText, OneSeg.sTextAttrib, ref i1, ref s, ref ss, ref b);
+                SplitCharString(OneSeg.sText, OneSeg.sTextAttrib, ref iCharStart, ref iCharLength, ref sCSAttrib, ref bNowNewLine);
 
-                // b marks the start of a new text line. It moves on to the next Line entry and
-                // resets the running x offset aaa.
-                if (b)
+                // bNowNewLine marks the start of a new text line. It moves on to the next Line entry
+                // and resets the running x offset iCharOffset.
+                if (bNowNewLine)
                 {
-                    i2++;
-                    aaa = 0;
+                    iLine++;
+                    iCharOffset = 0;
                 }
 
-                i3 = frm_Main.N_FONTS - frm_Main.iGetstSetupItemSelectedIndex(frm_Main.stFontHeight, OneSeg.Line[i2].iCalc_FontHeight);
-                // An i3 of 0 means the font height was not found in stFontHeight. A message is
-                // shown, but the segment is still built.
-                if (i3 == 0)
+                iFontNumber = frm_Main.N_FONTS - frm_Main.iGetstSetupItemSelectedIndex(frm_Main.stFontHeight, OneSeg.Line[iLine].iCalc_FontHeight);
+                // An iFontNumber of 0 means the font height was not found in stFontHeight. A message
+                // is shown, but the segment is still built.
+                if (iFontNumber == 0)
                 {
                     MessageBox.Show("Error Print: FontHeight MisMatch, 可能是不同版本韌體字型大小不同，請重新啟動程式再列印!");
                 }
-                Int16 BCSOY_Ex = Convert.ToInt16(frm_Main.stFontHeight.iItemValue[frm_Main.N_FONTS - i3] - frm_Main.stFontHeight.iItemValue[frm_Main.N_FONTS - frm_Main.iSubFont_Number[i3]]);//ATT用到20211102 extend;
+                Int16 BCSOY_Ex = Convert.ToInt16(frm_Main.stFontHeight.iItemValue[frm_Main.N_FONTS - iFontNumber] - frm_Main.stFontHeight.iItemValue[frm_Main.N_FONTS - frm_Main.iSubFont_Number[iFontNumber]]);//ATT用到20211102 extend;
                 if (BCSOY_Ex < 0)
                 {
                     BCSOY_Ex = 0;
@@ -644,43 +642,43 @@ namespace BriroNix
                 UInt16 CSOY_Ex = Convert.ToUInt16(BCSOY_Ex); //ATT用到2021
 
                 PR_Segment.BK[0].CS[ii].CSB = 0;
-                rrr = OneSeg.sText.Substring(i1, s);
-                sss = "";
+                sCSText = OneSeg.sText.Substring(iCharStart, iCharLength);
+                sCSCD = "";
                 // CSCD holds the UTF-16 big-endian bytes of the run as upper-case hex, four digits
                 // per character.
-                ic = System.Text.Encoding.BigEndianUnicode.GetBytes(rrr);
-                for (Int32 j = 0; j < ic.Length; j++)
+                bCSText = System.Text.Encoding.BigEndianUnicode.GetBytes(sCSText);
+                for (Int32 j = 0; j < bCSText.Length; j++)
                 {
-                    sss += Convert.ToString(ic[j], 16).ToUpper().PadLeft(2, '0');
+                    sCSCD += Convert.ToString(bCSText[j], 16).ToUpper().PadLeft(2, '0');
                 }
-                PR_Segment.BK[0].CS[ii].CSNC = Convert.ToUInt16(rrr.Length);
-                PR_Segment.BK[0].CS[ii].CSCD = sss;
+                PR_Segment.BK[0].CS[ii].CSNC = Convert.ToUInt16(sCSText.Length);
+                PR_Segment.BK[0].CS[ii].CSCD = sCSCD;
 
-                Int32 duiy = 0;
+                Int32 iBorderOffset = 0;
                 Int32 tH = frm_Main.iFrame_GapY + frm_Main.iFrame_Width;
                 Int32 tWr = OneSeg.iCalc_ActualPrintHeight_pixel;
                 switch (OneSeg.iBorder)
                 {
                     case 0:
-                        duiy = 0;
+                        iBorderOffset = 0;
                         break;
 
                     case 1:
                     case 2:
                     case 6:
-                        duiy = tH;
+                        iBorderOffset = tH;
                         break;
 
                     case 4:
-                        Int32 HALFtWr = Convert.ToUInt16(tWr / 4.0);
-                        duiy = tH + HALFtWr;
+                        Int32 iQuarterHeight = Convert.ToUInt16(tWr / 4.0);
+                        iBorderOffset = tH + iQuarterHeight;
                         break;
 
                     case 3:
                     case 5:
                     case 7:
-                        Int32 ttHALFtWr = Convert.ToUInt16(tWr / 2.0);
-                        duiy = tH + ttHALFtWr;
+                        Int32 iHalfHeight = Convert.ToUInt16(tWr / 2.0);
+                        iBorderOffset = tH + iHalfHeight;
                         break;
                 }
                 Int32 tvH = 0;
@@ -695,51 +693,51 @@ namespace BriroNix
                     switch (frm_Main.stSet.iAlign) //1維水平直式都先對齊input左上
                     {
                         case 0:
-                            tx = Convert.ToUInt16(duiy);
+                            tx = Convert.ToUInt16(iBorderOffset);
                             break;
 
                         case 1:
                             if ((PR_Segment.BK[0].BP - OneSeg.iCalc_ActualPrintLength_pixel) < 0)
                             {
-                                PR_Segment.BK[0].BP = Convert.ToUInt16(OneSeg.Line[i2].iCalc_LineLength_pixel);
-                                tx = Convert.ToUInt16(duiy);
+                                PR_Segment.BK[0].BP = Convert.ToUInt16(OneSeg.Line[iLine].iCalc_LineLength_pixel);
+                                tx = Convert.ToUInt16(iBorderOffset);
                                 Log.WriteFtp("Debug_Event:P004");
                             }
                             tx = Convert.ToUInt16((PR_Segment.BK[0].BP - OneSeg.iCalc_ActualPrintLength_pixel) / 2.0);
-                            tx += Convert.ToUInt16(duiy);
-                            tx += Convert.ToUInt16((OneSeg.iCalc_ActualPrintLength_pixel - OneSeg.iW_Ex - OneSeg.Line[i2].iCalc_LineLength_pixel) / 2.0);
+                            tx += Convert.ToUInt16(iBorderOffset);
+                            tx += Convert.ToUInt16((OneSeg.iCalc_ActualPrintLength_pixel - OneSeg.iW_Ex - OneSeg.Line[iLine].iCalc_LineLength_pixel) / 2.0);
                             break;
 
                         case 2:
                             if ((PR_Segment.BK[0].BP - OneSeg.iCalc_ActualPrintLength_pixel) < 0)
                             {
-                                PR_Segment.BK[0].BP = Convert.ToUInt16( OneSeg.Line[i2].iCalc_LineLength_pixel);
-                                tx = Convert.ToUInt16(duiy);
+                                PR_Segment.BK[0].BP = Convert.ToUInt16( OneSeg.Line[iLine].iCalc_LineLength_pixel);
+                                tx = Convert.ToUInt16(iBorderOffset);
                                 Log.WriteFtp("Debug_Event:P005");
                             }
                             tx = Convert.ToUInt16(PR_Segment.BK[0].BP - OneSeg.iCalc_ActualPrintLength_pixel);
-                            tx += Convert.ToUInt16(duiy);
-                            tx += Convert.ToUInt16(OneSeg.iCalc_ActualPrintLength_pixel - OneSeg.iW_Ex - OneSeg.Line[i2].iCalc_LineLength_pixel);
+                            tx += Convert.ToUInt16(iBorderOffset);
+                            tx += Convert.ToUInt16(OneSeg.iCalc_ActualPrintLength_pixel - OneSeg.iW_Ex - OneSeg.Line[iLine].iCalc_LineLength_pixel);
                             break;
 
                     }
-                    PR_Segment.BK[0].CS[ii].CSOX = Convert.ToUInt16(tx + aaa);
-                    if (b || ii == 0)
+                    PR_Segment.BK[0].CS[ii].CSOX = Convert.ToUInt16(tx + iCharOffset);
+                    if (bNowNewLine || ii == 0)
                     {
                         waa = 0;
                         if (OneSeg.iCharHV == 1)
                             //水平水平文字加間距
                         {
-                            if (OneSeg.Line[i2].iFontWidth == 0)
-                                waa = Convert.ToInt32(OneSeg.Line[i2].iCalc_FontHeight * (3 / 4.0));
-                            if (OneSeg.Line[i2].iFontWidth == 1)
-                                waa = OneSeg.Line[i2].iCalc_FontHeight;
-                            if (OneSeg.Line[i2].iFontWidth == 2)
-                                waa = Convert.ToInt32(OneSeg.Line[i2].iCalc_FontHeight * (3 / 2.0));
+                            if (OneSeg.Line[iLine].iFontWidth == 0)
+                                waa = Convert.ToInt32(OneSeg.Line[iLine].iCalc_FontHeight * (3 / 4.0));
+                            if (OneSeg.Line[iLine].iFontWidth == 1)
+                                waa = OneSeg.Line[iLine].iCalc_FontHeight;
+                            if (OneSeg.Line[iLine].iFontWidth == 2)
+                                waa = Convert.ToInt32(OneSeg.Line[iLine].iCalc_FontHeight * (3 / 2.0));
                         }
                         else
                         {
-                            waa=OneSeg.Line[i2].iCalc_FontHeight;
+                            waa=OneSeg.Line[iLine].iCalc_FontHeight;
                         }
                         totalValOfString = totalValOfString + waa + Convert.ToInt32(((ii == 0) ? 0 : OneSeg.iCharVSpace ));
                     }
@@ -748,31 +746,31 @@ namespace BriroNix
                     // height 64 and text 26 give 64 − 19 = 45.
                     UInt16 tY = Convert.ToUInt16(frm_Main.stSet.iPrintHeight - (frm_Main.stSet.iPrintHeight - OneSeg.iCalc_ActualPrintHeight_pixel) / 2.0);
                     //20230228
-                    Int32 asAAA = (iYBias_Offset + tY - OneSeg.iCalc_ActualPrintHeight_pixel);
-                    asAAA += OneSeg.iCalc_ActualPrintHeight_pixel - OneSeg.iH_Ex;
-                    asAAA = asAAA - totalValOfString;
+                    Int32 iCSOY = (iYBias_Offset + tY - OneSeg.iCalc_ActualPrintHeight_pixel);
+                    iCSOY += OneSeg.iCalc_ActualPrintHeight_pixel - OneSeg.iH_Ex;
+                    iCSOY = iCSOY - totalValOfString;
 
                     if (OneSeg.iBorder != 0)
                     {
-                        asAAA += frm_Main.iFrame_GapY + frm_Main.iFrame_Width;
+                        iCSOY += frm_Main.iFrame_GapY + frm_Main.iFrame_Width;
                     }
-                    if (asAAA < 0)
+                    if (iCSOY < 0)
                     {
-                        asAAA = 0;
+                        iCSOY = 0;
                         Log.WriteFtp("Debug_Event:P006");
                     }
-                    PR_Segment.BK[0].CS[ii].CSOY = Convert.ToUInt16(asAAA);
+                    PR_Segment.BK[0].CS[ii].CSOY = Convert.ToUInt16(iCSOY);
 
                     if (OneSeg.iCharHV == 0) //水平旋轉
                     {
-                        if (ss == "U")
+                        if (sCSAttrib == "U")
                         {
                             PR_Segment.BK[0].CS[ii].CSOY += CSOY_Ex;
                         }
                     }
                     else //垂直旋轉
                     {
-                        if (ss == "D")
+                        if (sCSAttrib == "D")
                         {
                             PR_Segment.BK[0].CS[ii].CSOX += CSOY_Ex;
                         }
@@ -782,88 +780,88 @@ namespace BriroNix
                 {
                     if (ii == 0)
                     {
-                        totalValOfString = totalValOfString + duiy;
+                        totalValOfString = totalValOfString + iBorderOffset;
                     }
 
-                    if (b)
+                    if (bNowNewLine)
                     {
-                        totalValOfString = totalValOfString + (OneSeg.Line[i2 - 1].iCalc_FontHeight + OneSeg.iCharVSpace);
+                        totalValOfString = totalValOfString + (OneSeg.Line[iLine - 1].iCalc_FontHeight + OneSeg.iCharVSpace);
                     }
                     PR_Segment.BK[0].CS[ii].CSOX = Convert.ToUInt16(totalValOfString);
                     
-                    if (ss == "D")
+                    if (sCSAttrib == "D")
                     {
                         PR_Segment.BK[0].CS[ii].CSOX += CSOY_Ex;
                     }
 
                     //20230228
-                    Int32 asAAA = iYBias_Offset + (frm_Main.stSet.iPrintHeight - OneSeg.Line[i2].iCalc_LineLength_pixel) / 2 + aaa + tvH;
-                    if (asAAA<0) 
+                    Int32 iCSOY = iYBias_Offset + (frm_Main.stSet.iPrintHeight - OneSeg.Line[iLine].iCalc_LineLength_pixel) / 2 + iCharOffset + tvH;
+                    if (iCSOY<0) 
                     {
-                        asAAA = 0;
+                        iCSOY = 0;
                         Log.WriteFtp("Debug_Event:P007");
                     }
                     
-                    PR_Segment.BK[0].CS[ii].CSOY = Convert.ToUInt16(asAAA);
+                    PR_Segment.BK[0].CS[ii].CSOY = Convert.ToUInt16(iCSOY);
                 }
 
                 PR_Segment.BK[0].CS[ii].CSFT = 16;
                 // Runs marked U or D use the sub-font number, and the extra height CSOY_Ex moves
                 // them up (CSOY) or across (CSOX).
-                if ((ss == "U") || (ss == "D")) //20211102
+                if ((sCSAttrib == "U") || (sCSAttrib == "D")) //20211102
                 {
-                    i3 = frm_Main.iSubFont_Number[i3];
+                    iFontNumber = frm_Main.iSubFont_Number[iFontNumber];
                 }
-                PR_Segment.BK[0].CS[ii].CSFS = Convert.ToUInt16(i3);
+                PR_Segment.BK[0].CS[ii].CSFS = Convert.ToUInt16(iFontNumber);
                 PR_Segment.BK[0].CS[ii].CSLO = OneSeg.iCharHV;
-                PR_Segment.BK[0].CS[ii].CSLS = OneSeg.Line[i2].iCharHSpace;
-                PR_Segment.BK[0].CS[ii].CSCW = OneSeg.Line[i2].iFontWidth;
+                PR_Segment.BK[0].CS[ii].CSLS = OneSeg.Line[iLine].iCharHSpace;
+                PR_Segment.BK[0].CS[ii].CSCW = OneSeg.Line[iLine].iFontWidth;
                 PR_Segment.BK[0].CS[ii].CS69 = frm_Main.stSet.i69Mode;
 
                 //20230228
-                waa = frm_Main.stFontHeight.iItemValue[frm_Main.N_FONTS- i3];
-                ttaa=frm_Main.stFontHeight.iItemValue2[frm_Main.N_FONTS - i3];
+                waa = frm_Main.stFontHeight.iItemValue[frm_Main.N_FONTS- iFontNumber];
+                ttaa=frm_Main.stFontHeight.iItemValue2[frm_Main.N_FONTS - iFontNumber];
 
                 if (OneSeg.iCharHV != 1)//20230228
                 { 
-                    if (OneSeg.Line[i2].iFontWidth == 0)
+                    if (OneSeg.Line[iLine].iFontWidth == 0)
                     {
                         waa = Convert.ToInt32(waa * (3 / 4.0));
                         ttaa = Convert.ToInt32(ttaa * (3 / 4.0));
                     }
-                    if (OneSeg.Line[i2].iFontWidth == 2)
+                    if (OneSeg.Line[iLine].iFontWidth == 2)
                     {
                         waa = Convert.ToInt32(waa * (3 / 2.0));
                         ttaa = Convert.ToInt32(ttaa * (3 / 2.0));
                     }
-                    for (itj = 0; itj < rrr.Length; itj++)
+                    for (itj = 0; itj < sCSText.Length; itj++)
                     {
-                        Byte[] bbbbbbbb = System.Text.Encoding.Unicode.GetBytes(rrr.Substring(itj, 1));
+                        Byte[] bChar = System.Text.Encoding.Unicode.GetBytes(sCSText.Substring(itj, 1));
                         // Characters with code 126 or less advance by the narrow width ttaa, all
                         // others by waa, plus the line's character spacing.
-                        UInt16 aaaaaaaaa = Convert.ToUInt16(bbbbbbbb[1] * 256 + bbbbbbbb[0]);
-                        if (aaaaaaaaa <= 126)
+                        UInt16 iCharCode = Convert.ToUInt16(bChar[1] * 256 + bChar[0]);
+                        if (iCharCode <= 126)
                         {
-                            aaa += ttaa;
+                            iCharOffset += ttaa;
                         }
                         else
                         {
-                            aaa += waa;
+                            iCharOffset += waa;
                         }
-                        aaa += OneSeg.Line[i2].iCharHSpace;
+                        iCharOffset += OneSeg.Line[iLine].iCharHSpace;
                     }
                 }
                 else
                 {
-                    for (itj = 0; itj < rrr.Length; itj++)
+                    for (itj = 0; itj < sCSText.Length; itj++)
                     {
-                        aaa += waa;
+                        iCharOffset += waa;
                     }
                 }
 
-                // i1 moves past the s characters used, so the next SplitCharString call reads the
-                // next run.
-                i1 = i1 + s;
+                // iCharStart moves past the iCharLength characters used, so the next SplitCharString
+                // call reads the next run.
+                iCharStart = iCharStart + iCharLength;
             }
         }
 
