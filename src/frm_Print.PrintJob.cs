@@ -69,7 +69,7 @@ namespace BriroNix
 
                 if (dLrem >= 0.1)
                 {
-                    l_lbl_val[4].Text = System.Convert.ToDouble(dLrem).ToString("P1");
+                    l_lbl_val[4].Text = dLrem.ToString("P1");
                 }
                 else
                 {
@@ -220,7 +220,7 @@ namespace BriroNix
 
                     // Printing goes ahead if the MCU accepts connection request 1, or without an
                     // MCU for the group flag. Request 0 after the job releases it.
-                    if ((Common.MCU.bMCUOnline && Set_Connection_Request((byte)1)) || Common.PCID.bZenvorixGroup)
+                    if ((Common.MCU.bMCUOnline && Set_Connection_Request(1)) || Common.PCID.bZenvorixGroup)
                     {
                         if (t_InputNum.Visible)
                         {
@@ -296,7 +296,7 @@ namespace BriroNix
                         //----------------------
                         Check_Ribbon(true);
 
-                        Set_Connection_Request((byte)0);
+                        Set_Connection_Request(0);
                     }
 
                     Common.bPrinting = false;
@@ -420,7 +420,7 @@ namespace BriroNix
                 sw = new StreamWriter(Tmpfs);
             }
 
-            progressBar2.Maximum = (int)iPR_OneSet_Seg;
+            progressBar2.Maximum = iPR_OneSet_Seg;
             panel1.Visible = true;
             btn_Pause.Visible = true;
             btn_Stop.Visible = true;
@@ -442,15 +442,15 @@ namespace BriroNix
 
                 if ((Common.MCU.bMCUOnline) && !cb_NoFCBetweenSet.Checked)
                 {
-                    PrintActionContrl((byte)7);
+                    PrintActionContrl(7);
                 }
 
                 // Progress for this set starts at iPRSkipSeg, so segments skipped on a resume
                 // count as finished. The negative guard keeps the ushort conversion from throwing.
                 iMCUReplySegCtrFinish = 0;
-                if (((int)iMCUReplySegCtrFinish + iPRSkipSeg) >= 0)
+                if ((iMCUReplySegCtrFinish + iPRSkipSeg) >= 0)
                 {
-                    iMCUPRSegCtrFinish = Convert.ToUInt16((int)iMCUReplySegCtrFinish + iPRSkipSeg);
+                    iMCUPRSegCtrFinish = Convert.ToUInt16(iMCUReplySegCtrFinish + iPRSkipSeg);
                 }
                 else
                 {
@@ -693,7 +693,7 @@ namespace BriroNix
             }
             progressBar2.Refresh();
 
-            l_Progress2.Text = "列印中:  第 " + iSetPRing + "套: " + iMCUPRSegCtrFinish.ToString() + "/" + iPR_OneSet_Seg.ToString() + "段 (" + (System.Convert.ToDouble(iMCUPRSegCtrFinish) / (double)iPR_OneSet_Seg).ToString("##0%") + ")";
+            l_Progress2.Text = "列印中:  第 " + iSetPRing + "套: " + iMCUPRSegCtrFinish.ToString() + "/" + iPR_OneSet_Seg.ToString() + "段 (" + (System.Convert.ToDouble(iMCUPRSegCtrFinish) / iPR_OneSet_Seg).ToString("##0%") + ")";
             l_Progress2.Refresh();
         }
 
@@ -888,8 +888,7 @@ namespace BriroNix
                 }
                 else if (bIsQRCode(OneSeg.sText))
                 {
-                    string tmp = OneSeg.sText.Substring(3);
-                    MakeQRCode(PR_Segment, tmp);
+                    MakeQRCode(PR_Segment, OneSeg.sText.Substring(3));
                 }
                 else
                 {
