@@ -466,14 +466,14 @@ namespace BriroNix
                 {
                     bool bSegmentIsLast = (iSeg == Convert.ToInt16(l_lbl_val[1].Text) - 1) ? true : false;
                     int iNum1 = 0, iNum2 = 0, iStep = 1;
-                    bool bHex = false;
+                    bool bZeroPadding = false;
 
                     if (stSeg[iSeg].sTextAttrib.IndexOf("N") != -1)
                     {
                         iCalc_Cont_DECStartStopStep(stSeg[iSeg], ref iNum1, ref iNum2, ref iStep);
                         // A start or stop value written with a leading "0" turns on zero padding
                         // to iCalc_ContMAXDigit.
-                        bHex = (stSeg[iSeg].sContStart.Substring(0, 1) == "0" || stSeg[iSeg].sContStop.Substring(0, 1) == "0");
+                        bZeroPadding = (stSeg[iSeg].sContStart.Substring(0, 1) == "0" || stSeg[iSeg].sContStop.Substring(0, 1) == "0");
 
                         // A descending range is flipped to positive numbers so the loops can
                         // always count upward. Copy_and_ReplaceContNumber drops the sign again
@@ -498,7 +498,7 @@ namespace BriroNix
                             bool bCONTLast = (iX + iStep) > iNum2;
 
                             struct_Seg OneSeg = new struct_Seg();
-                            Copy_and_ReplaceContNumber(ref OneSeg, iSeg, iX, bHex);
+                            Copy_and_ReplaceContNumber(ref OneSeg, iSeg, iX, bZeroPadding);
 
                             // Fast path for a single-line text segment on a full run. The printer
                             // repeats it iMultiple times through one call, so the progress counter
@@ -564,7 +564,7 @@ namespace BriroNix
                             if (stSeg[iSeg].sTextAttrib.IndexOf("N") != -1 && iNum1 == iNum2)
                             {
                                 struct_Seg OneSeg = new struct_Seg();
-                                Copy_and_ReplaceContNumber(ref OneSeg, iSeg, iNum1, bHex);
+                                Copy_and_ReplaceContNumber(ref OneSeg, iSeg, iNum1, bZeroPadding);
 
                                 iSeg_Ctr++;
                                 Update_Progress();
@@ -601,7 +601,7 @@ namespace BriroNix
                                 bool bCONTLast = (iX + iStep) > iNum2;
 
                                 struct_Seg OneSeg = new struct_Seg();
-                                Copy_and_ReplaceContNumber(ref OneSeg, iSeg, iX, bHex);
+                                Copy_and_ReplaceContNumber(ref OneSeg, iSeg, iX, bZeroPadding);
                                 OneSeg.iMultiple = 1;
 
                                 iSeg_Ctr++;
