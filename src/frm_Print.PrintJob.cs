@@ -813,19 +813,19 @@ namespace BriroNix
                     // Deserialize JSON contents into PR_Segment.
                     if (sContents2.TrimStart(new char[] { ' ' }).Substring(0, 1) == "[")
                     {
-                        PR_Segment[] s1 = JsonConvert.DeserializeObject<PR_Segment[]>(sContents2);
+                        PR_Segment[] arrPR_Segment = JsonConvert.DeserializeObject<PR_Segment[]>(sContents2);
 
-                        for (int ix = 0; ix < s1.Length; ix++)
+                        for (int ix = 0; ix < arrPR_Segment.Length; ix++)
                         {
-                            string s2 = JsonConvert.SerializeObject(s1[ix]);
-                            PR_Segment = JsonConvert.DeserializeObject<PR_Segment>(s2);
+                            string sPR_Segment = JsonConvert.SerializeObject(arrPR_Segment[ix]);
+                            PR_Segment = JsonConvert.DeserializeObject<PR_Segment>(sPR_Segment);
                             // The print density always comes from the current settings and
                             // overrides whatever the file holds.
                             PR_Segment.BK[0].BDK = frm_Main.stSet.iDensity;
 
                             // ST 0 ends with the full cut and ST 1 continues. Array elements other
                             // than the last keep the ST from the file unless a stop is forced.
-                            if ((bFullCut && ix == (s1.Length - 1)) || bPrinting_ForceStop)  //必須是群組取最後一段
+                            if ((bFullCut && ix == (arrPR_Segment.Length - 1)) || bPrinting_ForceStop)  //必須是群組取最後一段
                             {
                                 PR_Segment.ST = 0;
                             }
