@@ -62,9 +62,9 @@ namespace BriroNix
                 OneSeg.sText = OneSeg.sText.Replace(sFindStr, sCalib_V);
                 OneSeg.sTextAttrib = new string('-', OneSeg.sText.Length);
             }
-            Int16 M;
-            Int16 N;
-            String S;
+            Int16 iCalibDarkness;
+            Int16 iOffsetDarkness;
+            String sDarkness;
             if(OneSeg.sText.Contains("濃度:##/##"))
             {
                 // The device configuration is refreshed only while the MCU is online. Otherwise
@@ -73,12 +73,13 @@ namespace BriroNix
                 {
                     Common.Get_Read_Device_Configuration(ref stDevConfig);
                 }
-                M = Common.ConvertSignedBytetoInt16(Common.MCU.Calib_Darkness);
-                N = Common.ConvertSignedBytetoInt16(stDevConfig.OffsetDarkness);
-                // M is written as a single hex digit and N in decimal, each with an explicit sign.
-                // For example, M = 12 and N = -2 give "濃度:+C/-2".
-                S = "濃度:" + (M <0?"-":"+") + Math.Abs(M).ToString("X1") + "/" + (N <0?"-":"+") + Math.Abs(N);
-                OneSeg.sText = OneSeg.sText.Replace("濃度:##/##", S);
+                iCalibDarkness = Common.ConvertSignedBytetoInt16(Common.MCU.Calib_Darkness);
+                iOffsetDarkness = Common.ConvertSignedBytetoInt16(stDevConfig.OffsetDarkness);
+                // iCalibDarkness is written as a single hex digit and iOffsetDarkness in decimal,
+                // each with an explicit sign. For example, iCalibDarkness = 12 and iOffsetDarkness
+                // = -2 give "濃度:+C/-2".
+                sDarkness = "濃度:" + (iCalibDarkness <0?"-":"+") + Math.Abs(iCalibDarkness).ToString("X1") + "/" + (iOffsetDarkness <0?"-":"+") + Math.Abs(iOffsetDarkness);
+                OneSeg.sText = OneSeg.sText.Replace("濃度:##/##", sDarkness);
                 if (Common.MCU.sFWID == "ET43" || Common.MCU.sFWID == "ET44")
                 {
                     OneSeg.sText = OneSeg.sText.Replace("濃度", "浓度");
