@@ -110,9 +110,7 @@ namespace BriroNix
 
             PR_Segment.BK[0].BP = System.Convert.ToUInt16(iSX);
             PR_Segment.BK[0].BM[0].BSX = System.Convert.ToUInt16(iSX);
-            PR_BitMapData[] bXD = PR_Segment.BK[0].BM[0].BXD;
-            ClassResize(ref bXD, System.Convert.ToUInt16((iSX + 7) / 8));
-            PR_Segment.BK[0].BM[0].BXD = bXD;
+            ClassResize(ref PR_Segment.BK[0].BM[0].BXD, System.Convert.ToUInt16((iSX + 7) / 8));
 
             ushort usED = PR_Segment.ED;
             // A forced stop is checked only between segments, so a segment already being sent is
@@ -135,8 +133,7 @@ namespace BriroNix
                 {
                     PR_Segment.BK[0].BP = System.Convert.ToUInt16(bpval);
                     PR_Segment.BK[0].BM[0].BSX = System.Convert.ToUInt16(bpval);
-                    ClassResize(ref bXD, System.Convert.ToUInt16((bpval + 7) / 8));
-                    PR_Segment.BK[0].BM[0].BXD = bXD;
+                    ClassResize(ref PR_Segment.BK[0].BM[0].BXD, System.Convert.ToUInt16((bpval + 7) / 8));
                 }
 
                 if (iBX == 0)

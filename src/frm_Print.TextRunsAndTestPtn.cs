@@ -134,7 +134,7 @@ namespace BriroNix
             {
                 SplitCharString(OneSeg.sText, OneSeg.sTextAttrib, ref iCharStart, ref iCharLength, ref sCSAttrib, ref bNowNewLine);
                 // The count is held in UInt16, so more than 65535 runs would wrap around.
-                iNCS = (UInt16)(iNCS + (UInt16)1);
+                iNCS = (UInt16)(iNCS + 1);
                 // A leading newline already moved iCharStart forward inside SplitCharString, so
                 // adding the run length lands on the next unread character.
                 iCharStart = iCharStart + iCharLength;
@@ -398,8 +398,7 @@ namespace BriroNix
                             iGap2 = 1;
                         }
                     }
-                    UInt16 iiBP = Convert.ToUInt16(iBP * iGap * iGap2);
-                    iWidth = iiBP;
+                    iWidth = Convert.ToUInt16(iBP * iGap * iGap2);
                 }
             }
             return iWidth;
@@ -493,9 +492,7 @@ namespace BriroNix
             PR_Segment.BK[0].BM[0].BEF = 0;
             PR_Segment.BK[0].BM[0].BXD = new PR_BitMapData[1];
             PR_Segment.BK[0].BM[0].BXD[0] = new PR_BitMapData();
-            PR_BitMapData[ ] PR_BitMapData = PR_Segment.BK[0].BM[0].BXD;
-            ClassResize<PR_BitMapData>(ref PR_BitMapData , PR_Segment.BK[0].BM[0].BSX);
-            PR_Segment.BK[0].BM[0].BXD = PR_BitMapData;
+            ClassResize<PR_BitMapData>(ref PR_Segment.BK[0].BM[0].BXD , PR_Segment.BK[0].BM[0].BSX);
             byte[ ] arrByteTestPtn = new byte[8];
             // Builds 64 source columns, and each one is written twice, giving 128 columns in
             // total. For each column, 8 bytes (64 dots) are built and then mirrored bit-reversed
@@ -594,9 +591,7 @@ namespace BriroNix
             PR_Segment.BK[0].BM[0].BEF = 0;
             PR_Segment.BK[0].BM[0].BXD = new PR_BitMapData[1];
             PR_Segment.BK[0].BM[0].BXD[0] = new PR_BitMapData();
-            PR_BitMapData[ ] PR_BitMapData = PR_Segment.BK[0].BM[0].BXD;
-            ClassResize<PR_BitMapData>(ref PR_BitMapData , PR_Segment.BK[0].BM[0].BSX);
-            PR_Segment.BK[0].BM[0].BXD = PR_BitMapData;
+            ClassResize<PR_BitMapData>(ref PR_Segment.BK[0].BM[0].BXD , PR_Segment.BK[0].BM[0].BSX);
             // Columns alternate in blocks of 8: solid columns, then columns with alternating bytes
             // set, which makes horizontal stripes. Each column holds 16 bytes, the 128 dots of BSY.
             for(int x = 0 ; x < PR_Segment.BK[0].BM[0].BSX ; x++)
@@ -740,9 +735,7 @@ namespace BriroNix
             PR_Segment.BK[0].BM[0].BEF = 3;
             PR_Segment.BK[0].BM[0].BXD = new PR_BitMapData[1];
             PR_Segment.BK[0].BM[0].BXD[0] = new PR_BitMapData();
-            PR_BitMapData[ ] PR_BitMapData = PR_Segment.BK[0].BM[0].BXD;
-            ClassResize<PR_BitMapData>(ref PR_BitMapData , PR_Segment.BK[0].BM[0].BSX);
-            PR_Segment.BK[0].BM[0].BXD = PR_BitMapData;
+            ClassResize<PR_BitMapData>(ref PR_Segment.BK[0].BM[0].BXD , PR_Segment.BK[0].BM[0].BSX);
             // Each column is written as 16 bytes, which is 128 dots.
             for(int i = 0 ; i < PR_Segment.BK[0].BM[0].BSX ; i++)
             {
@@ -820,9 +813,7 @@ namespace BriroNix
             PR_Segment.BK[0].BM[0].BEF = 0;
             PR_Segment.BK[0].BM[0].BXD = new PR_BitMapData[1];
             PR_Segment.BK[0].BM[0].BXD[0] = new PR_BitMapData();
-            PR_BitMapData[ ] PR_BitMapData = PR_Segment.BK[0].BM[0].BXD;
-            ClassResize<PR_BitMapData>(ref PR_BitMapData , PR_Segment.BK[0].BM[0].BSX);
-            PR_Segment.BK[0].BM[0].BXD =PR_BitMapData;
+            ClassResize<PR_BitMapData>(ref PR_Segment.BK[0].BM[0].BXD , PR_Segment.BK[0].BM[0].BSX);
             // Column i is dark when (i / P1) % P2 == 0. For example, P1 = 2 and P2 = 3 give 2 dark
             // columns followed by 4 blank ones. Each column holds 16 bytes, which is 128 dots.
             for(int i = 0 ; i < PR_Segment.BK[0].BM[0].BSX ; i++)
@@ -962,9 +953,7 @@ namespace BriroNix
             PR_Segment.BK[0].BM[0].BEF = 0;
             PR_Segment.BK[0].BM[0].BXD = new PR_BitMapData[1];
             PR_Segment.BK[0].BM[0].BXD[0] = new PR_BitMapData();
-            PR_BitMapData[ ] PR_BitMapData = PR_Segment.BK[0].BM[0].BXD;
-            ClassResize<PR_BitMapData>(ref PR_BitMapData , PR_Segment.BK[0].BM[0].BSX);
-            PR_Segment.BK[0].BM[0].BXD = PR_BitMapData;
+            ClassResize<PR_BitMapData>(ref PR_Segment.BK[0].BM[0].BXD , PR_Segment.BK[0].BM[0].BSX);
 
             for(int i = 0 ; i < PR_Segment.BK[0].BM[0].BSX ; i++)
             {
