@@ -358,19 +358,19 @@ namespace BriroNix
             int offY = 40 + 81;
 
             int I1, II;
-            int iST = 0, iN1 = 0;
+            int iDigit = 0, iD_X = 0;
             for (I1 = 0; I1 < iQR_len; I1++)
             {
-                iST = int.Parse(QR_txt.Substring(I1, 1));
+                iDigit = int.Parse(QR_txt.Substring(I1, 1));
                 for (II = 0; II < 7; II++)
                 {
                     for (int I5 = 0; I5 < 5; I5++)
                     {
-                        iN1 = offX+I1 * 6 + I5;
-                        int iB = offY + 6 - II;
-                        if (iB< 128 && 0 != (C57_Data[7 * iST + II] & bit_maskR[3 + I5]))
+                        iD_X = offX+I1 * 6 + I5;
+                        int iD_Y = offY + 6 - II;
+                        if (iD_Y< 128 && 0 != (C57_Data[7 * iDigit + II] & bit_maskR[3 + I5]))
                         {
-                            bOneLine[iN1, iB / 8] |= bit_mask[iB % 8];
+                            bOneLine[iD_X, iD_Y / 8] |= bit_mask[iD_Y % 8];
                         }
                     }
                 }
@@ -511,7 +511,7 @@ namespace BriroNix
             ZXing.BarcodeWriter BW = new ZXing.BarcodeWriter { Format = ZXing.BarcodeFormat.QR_CODE, Options = new ZXing.QrCode.QrCodeEncodingOptions { Height = 128, Width = 128, CharacterSet = "UTF-8" } };
             Bitmap bmp = BW.Write(sQRText);
 
-            byte s = 0;
+            byte bData = 0;
 
             for (int x = 0; x < 128; x++)
             {
@@ -525,17 +525,17 @@ namespace BriroNix
                     // bit (row % 8 == 7) is set.
                     if (0 == y % 8)
                     {
-                        s = 0x00;
+                        bData = 0x00;
                     }
 
                     if (0 == bmp.GetPixel(x, y + iSkipRow).R)
                     {
-                        s |= bit_mask[y % 8];
+                        bData |= bit_mask[y % 8];
                     }
 
                     if (0x07 == y % 8)
                     {
-                        sTemp += Convert.ToString(s, 16).ToUpper().PadLeft(2, '0');
+                        sTemp += Convert.ToString(bData, 16).ToUpper().PadLeft(2, '0');
                     }
                 }
 
@@ -544,7 +544,7 @@ namespace BriroNix
                 // bytes, while 110 rows give 13 full bytes plus this one.
                 if ((128 - iSkipRow) % 8 != 0)
                 {
-                    sTemp += Convert.ToString(s, 16).ToUpper().PadLeft(2, '0');
+                    sTemp += Convert.ToString(bData, 16).ToUpper().PadLeft(2, '0');
                 }
 
 
