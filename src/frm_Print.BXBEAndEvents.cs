@@ -96,7 +96,7 @@ namespace BriroNix
             PR_Segment.BK[0].BM[0].BOY = System.Convert.ToUInt16(iY);
             ushort usSY = System.Convert.ToUInt16(OneSeg.bmp.Height);
             // Only the first 128 rows are printed. This cap also keeps 8 columns * 16 bytes inside
-            // the 128-byte buffer b.
+            // the 128-byte buffer bBuf.
             if (usSY > 128) usSY = 128;
             PR_Segment.BK[0].BM[0].BSY = usSY;
             PR_Segment.BK[0].BM[0].BEF = 0;
@@ -145,8 +145,8 @@ namespace BriroNix
                     PR_Segment.SR = 0;
                 }
 
-                byte a = 0;
-                byte[] b = new byte[128];
+                byte bData = 0;
+                byte[] bBuf = new byte[128];
                 int iCnt_b = 0;
                 int iCnt_b8 = 0;
                 int iCnt_Send = 0;
@@ -157,28 +157,28 @@ namespace BriroNix
                     iCnt_b = 0;
                     for (int y = 0; y < usSY; y++)
                     {
-                        if (y % 8 == 0) a = 0;
+                        if (y % 8 == 0) bData = 0;
                         if (bCheckA)
                         {
                             // Rows are read bottom-up, so bit y % 8 of each byte holds row usSY -
                             // y - 1.
-                            Color c = OneSeg.bmp.GetPixel(x, usSY - y - 1);
+                            Color color = OneSeg.bmp.GetPixel(x, usSY - y - 1);
 
                             // In alpha mode a pixel is inked when A > 64; otherwise it is inked
                             // when R < 128.
-                            if (c.A > 64) a |= bit_mask[y % 8];
+                            if (color.A > 64) bData |= bit_mask[y % 8];
                             if (y % 8 == 7)
                             {
-                                b[iCnt_b8 * SDKOfs + iCnt_b++] = a;
+                                bBuf[iCnt_b8 * SDKOfs + iCnt_b++] = bData;
                             }
                         }
                         else
                         {
                             if (OneSeg.bmp.GetPixel(x, usSY - y - 1).R < 128)
-                                a |= bit_mask[y % 8];
+                                bData |= bit_mask[y % 8];
                             if (y % 8 == 7)
                             {
-                                b[iCnt_b8 * SDKOfs + iCnt_b++] = a;
+                                bBuf[iCnt_b8 * SDKOfs + iCnt_b++] = bData;
                             }
                         }
                     }
@@ -186,7 +186,7 @@ namespace BriroNix
                     // 8.
                     if (usSY % 8 != 0)
                     {
-                        b[iCnt_b8 * SDKOfs + iCnt_b++] = a;
+                        bBuf[iCnt_b8 * SDKOfs + iCnt_b++] = bData;
                     }
                     iCnt_b8++;
 
@@ -194,7 +194,7 @@ namespace BriroNix
                     if (iCnt_b8 == 8)
                     {
                         byte[] bGV = new byte[iCnt_b8 * SDKOfs];
-                        for (int i = 0; i < (iCnt_b8 * SDKOfs); i++) bGV[i] = b[i];
+                        for (int i = 0; i < (iCnt_b8 * SDKOfs); i++) bGV[i] = bBuf[i];
                         PR_Segment.BK[0].BM[0].BXD[iCnt_Send++].BXBE = iCnt_b8.ToString() + "," + SDKOfs.ToString() + "," + System.Convert.ToBase64String(bGV);
                         iCnt_b8 = 0;
                     }
@@ -204,7 +204,7 @@ namespace BriroNix
                 {
 
                     byte[] bGV = new byte[iCnt_b8 * SDKOfs];
-                    for (int i = 0; i < (iCnt_b8 * SDKOfs); i++) bGV[i] = b[i];
+                    for (int i = 0; i < (iCnt_b8 * SDKOfs); i++) bGV[i] = bBuf[i];
                     PR_Segment.BK[0].BM[0].BXD[iCnt_Send++].BXBE = iCnt_b8.ToString() + "," + SDKOfs.ToString() + "," + System.Convert.ToBase64String(bGV);
                 }
 
