@@ -21,10 +21,10 @@ namespace BriroNix
         
         public static void SendMCUOneSegment(PR_Segment PR_Segment, StreamWriter sw, Boolean bLog, double dTimeOut, Label l_Timer, Label l_TPHTemperature , Label l_Printer_Error_Status)
         {
-            Byte[] gget = new Byte[1024];
-            Byte[] get = new Byte[1024];
-            Int32 igget = 0;
-            Int32 iget = 0;
+            Byte[] bRecv = new Byte[1024];
+            Byte[] bReply = new Byte[1024];
+            Int32 iRecvLength = 0;
+            Int32 iReplyLength = 0;
 
             //T:5n 61 n1 n2 n3 n4 n5 n0
             //R:62 n1 n2 Data1.n Data2 Data3 Data4
@@ -102,24 +102,24 @@ namespace BriroNix
                         // During a forced stop or a pause the reply wait has a zero timeout, so
                         // the loop keeps polling without raising the timeout message.
                         Double dI_TimeOut = ((bPrinting_ForceStop) || (bPrinting_Pause)) ? 0 : dTimeOut_One; //原為  Printing_Pause 因改作硬體暫停
-                        // bGetReply returns false when a frame arrived. In get, byte 3 is the
+                        // bGetReply returns false when a frame arrived. In bReply, byte 3 is the
                         // payload length and byte 4 the reply command code.
-                        if (!Common.bGetReply(Common.MCU.COMport,ref gget, ref igget, ref get, ref iget, dI_TimeOut, sw, null))
+                        if (!Common.bGetReply(Common.MCU.COMport,ref bRecv, ref iRecvLength, ref bReply, ref iReplyLength, dI_TimeOut, sw, null))
                         {
                             if (t_TxRx != null && t_TxRx.Visible)
                             {
                                 String sReply="R:";
-                                for (Int32 i = 0; i < get[3]; i++)
+                                for (Int32 i = 0; i < bReply[3]; i++)
                                 {
-                                    sReply = sReply + ((get[4 + i] < 16) ? "0" : "") + get[4 + i].ToString("X") + " ";
+                                    sReply = sReply + ((bReply[4 + i] < 16) ? "0" : "") + bReply[4 + i].ToString("X") + " ";
                                 }
                                 t_TxRx.AppendText(sReply + System.Environment.NewLine);
                             }
 
-                            switch ((MCUCMD)get[4])
+                            switch ((MCUCMD)bReply[4])
                             {
                                 case MCUCMD.Reply_Printing_State:
-                                    switch ((Reply_Printing_State)get[5])
+                                    switch ((Reply_Printing_State)bReply[5])
                                     {
                                         case Reply_Printing_State.Reply_Printing_01:
                                             break;
@@ -156,7 +156,7 @@ namespace BriroNix
                                 case MCUCMD.Report_Repeating_Schedule:
                                     // The counter comes big-endian in bytes 5–6. Adding iPRSkipSeg
                                     // gives a segment number that counts the skipped segments too.
-                                    iMCUReplySegCtrFinish = Convert.ToUInt16(get[5] * 256 + get[6]);
+                                    iMCUReplySegCtrFinish = Convert.ToUInt16(bReply[5] * 256 + bReply[6]);
                                     if ((iMCUReplySegCtrFinish + iPRSkipSeg) >= 1)
                                     {
                                         iMCUPRSegCtrFinish = Convert.ToUInt16(iMCUReplySegCtrFinish + iPRSkipSeg);
@@ -200,7 +200,7 @@ namespace BriroNix
                                     // A zero status clears the error label and re-enables Pause,
                                     // unless a forced stop is running. A manual pause keeps its
                                     // own message and keeps the timeout off.
-                                    if (get[5] == 0)
+                                    if (bReply[5] == 0)
                                     {
                                         if (!bPrinting_ForceStop)
                                         {
@@ -219,7 +219,7 @@ namespace BriroNix
                                         }
                                     }
 
-                                    if (get[5] != 0)
+                                    if (bReply[5] != 0)
                                     {
                                         //state 2 001b Ribbon out 色帶用完
                                         //state 4 101b Ribbon breakage 色帶斷裂
@@ -227,7 +227,7 @@ namespace BriroNix
                                         //state 8 011b High temperature of printing head 高溫橫印停止
                                         //state 16 100b Top cover is open 上蓋打開
 
-                                        if ((get[5] & 2) != 0)
+                                        if ((bReply[5] & 2) != 0)
                                         {
                                             l_Printer_Error_Status.Text = "色帶用完...";
                                             l_Printer_Error_Status.Visible = true;
@@ -238,7 +238,7 @@ namespace BriroNix
                                                 // not taken as answers to the resume.
                                                 while (Common.MCU.COMport.BytesToRead != 0)
                                                 {
-                                                    igget = Common.MCU.COMport.Read(gget, 0, gget.Length);
+                                                    iRecvLength = Common.MCU.COMport.Read(bRecv, 0, bRecv.Length);
                                                 }
                                                 PrintActionContrl(5);
                                             }
@@ -250,7 +250,7 @@ namespace BriroNix
                                             }
                                         }
 
-                                        if ((get[5] & 4) != 0)
+                                        if ((bReply[5] & 4) != 0)
                                         {
                                             l_Printer_Error_Status.Text = "色帶斷裂...";
                                             l_Printer_Error_Status.Visible = true;
@@ -258,7 +258,7 @@ namespace BriroNix
                                             {
                                                 while (Common.MCU.COMport.BytesToRead != 0)
                                                 {
-                                                    igget = Common.MCU.COMport.Read(gget, 0, gget.Length);
+                                                    iRecvLength = Common.MCU.COMport.Read(bRecv, 0, bRecv.Length);
                                                 }
                                                 PrintActionContrl(5);
                                             }
@@ -274,15 +274,15 @@ namespace BriroNix
                                         // does so without a dialog, because printing goes on by
                                         // itself once the fault is cleared. The timeout is turned
                                         // off until a zero status comes back.
-                                        if ((get[5] & 1) != 0 || (get[5] & 8) != 0 || (get[5] & 16) != 0 || (get[5] & 32) != 0)
+                                        if ((bReply[5] & 1) != 0 || (bReply[5] & 8) != 0 || (bReply[5] & 16) != 0 || (bReply[5] & 32) != 0)
                                         {
                                             if (Common.MCU.iFWIDClass == FWIDClass.ME_1_Series)
                                             {
                                                 l_Printer_Error_Status.Text = "";
-                                                if ((get[5] & 1) != 0) l_Printer_Error_Status.Text += "  材料用完！";
-                                                if ((get[5] & 8) != 0) l_Printer_Error_Status.Text += "  印字頭過熱！";
-                                                if ((get[5] & 16) != 0) l_Printer_Error_Status.Text += "  上蓋打開！";
-                                                if ((get[5] & 32) != 0) l_Printer_Error_Status.Text += "  色帶卡匣錯誤！";
+                                                if ((bReply[5] & 1) != 0) l_Printer_Error_Status.Text += "  材料用完！";
+                                                if ((bReply[5] & 8) != 0) l_Printer_Error_Status.Text += "  印字頭過熱！";
+                                                if ((bReply[5] & 16) != 0) l_Printer_Error_Status.Text += "  上蓋打開！";
+                                                if ((bReply[5] & 32) != 0) l_Printer_Error_Status.Text += "  色帶卡匣錯誤！";
                                                 if (l_Printer_Error_Status.Text.Length != 0)
                                                 {
                                                     l_Printer_Error_Status.Text += "  (復原後會繼續)";
@@ -299,22 +299,22 @@ namespace BriroNix
                                 case MCUCMD.Report_Machine_Status:
                                     // Bytes 10–11 hold the head temperature in tenths of a degree,
                                     // big-endian. Example: 0x01 0x2C is 300, which is 30.0 ℃.
-                                    dTPHTemperature = (get[10] * 256 + get[11]) / 10f;
+                                    dTPHTemperature = (bReply[10] * 256 + bReply[11]) / 10f;
                                     break;
                                     
                                 case MCUCMD.Reply_Sensor_State:
-                                    if (get[4] == (byte)MCUCMD.Reply_Sensor_State)
+                                    if (bReply[4] == (byte)MCUCMD.Reply_Sensor_State)
                                     {
-                                        Common.MCU.Sensor_State = get[5];
-                                        Common.MCU.Ribbon_State = get[6];
+                                        Common.MCU.Sensor_State = bReply[5];
+                                        Common.MCU.Ribbon_State = bReply[6];
                                         // Bytes 7–8 hold the head temperature in tenths of a
                                         // degree, big-endian.
-                                        Common.MCU.Thermal_Head_T_Mul10 = Convert.ToUInt16(get[7] * 256 + get[8]);
+                                        Common.MCU.Thermal_Head_T_Mul10 = Convert.ToUInt16(bReply[7] * 256 + bReply[8]);
                                         dTPHTemperature = Common.MCU.Thermal_Head_T_Mul10 / 10f;
 
                                         // The hot-head "Pause" box is a debug aid, shown only
                                         // with the Tx/Rx debug display on.
-                                        if(get[7]>2 && b_Show_t_TxRx)
+                                        if(bReply[7]>2 && b_Show_t_TxRx)
                                         { 
                                             MessageBox.Show("Pause");
                                         }
@@ -327,9 +327,9 @@ namespace BriroNix
                                     else
                                     {
                                         String s1 = "不合理 R:";
-                                        for (Int32 i = 0; i < get[3]; i++)
+                                        for (Int32 i = 0; i < bReply[3]; i++)
                                         {
-                                            s1 = s1 + get[4 + i].ToString("X02") + " ";
+                                            s1 = s1 + bReply[4 + i].ToString("X02") + " ";
                                         }
                                         // An unexpected reply here sends action code 6, which
                                         // forces printing to stop.
@@ -345,9 +345,9 @@ namespace BriroNix
 
                             }
 
-                            // iget is reset so the next bGetReply starts a new frame and does not
-                            // add to the one just handled.
-                            iget = 0;
+                            // iReplyLength is reset so the next bGetReply starts a new frame and does
+                            // not add to the one just handled.
+                            iReplyLength = 0;
                         }
                         else
                         {
