@@ -326,10 +326,10 @@ namespace BriroNix
                                     }
                                     else
                                     {
-                                        String s1 = "不合理 R:";
+                                        String sReply = "不合理 R:";
                                         for (Int32 i = 0; i < bReply[3]; i++)
                                         {
-                                            s1 = s1 + bReply[4 + i].ToString("X02") + " ";
+                                            sReply = sReply + bReply[4 + i].ToString("X02") + " ";
                                         }
                                         // An unexpected reply here sends action code 6, which
                                         // forces printing to stop.
