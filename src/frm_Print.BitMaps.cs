@@ -220,7 +220,7 @@ namespace BriroNix
             }
 
 
-            int iOffX = MAX_SEG_LENGTH;
+            int iOffX = 21;
             int Ybias = 1;
             int[] iNumber = new int[3];
             // A full-length marker line is drawn every 10 dots starting at iPattern, e.g. 0, 10,

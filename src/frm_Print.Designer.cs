@@ -121,7 +121,7 @@ namespace BriroNix
             this.LB1.Font = new System.Drawing.Font("新細明體", 12F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(136)));
             this.LB1.Location = new System.Drawing.Point(311, 12);
             this.LB1.Name = "LB1";
-            this.LB1.Size = new System.Drawing.Size(102, MAX_SEG_LENGTH);
+            this.LB1.Size = new System.Drawing.Size(102, 21);
             this.LB1.TabIndex = 23;
             this.LB1.Text = "TimeOut(Sec):";
             this.LB1.Visible = false;
@@ -133,7 +133,7 @@ namespace BriroNix
             this.com_ComPortName.Location = new System.Drawing.Point(255, 6);
             this.com_ComPortName.Name = "com_ComPortName";
             this.com_ComPortName.Size = new System.Drawing.Size(77, 24);
-            this.com_ComPortName.TabIndex = MAX_SEG_LENGTH;
+            this.com_ComPortName.TabIndex = 21;
             this.com_ComPortName.Visible = false;
             // 
             // l_Timer
@@ -152,7 +152,7 @@ namespace BriroNix
             this.l_TPHTemperature.Font = new System.Drawing.Font("新細明體", 12F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(136)));
             this.l_TPHTemperature.Location = new System.Drawing.Point(189, 9);
             this.l_TPHTemperature.Name = "l_TPHTemperature";
-            this.l_TPHTemperature.Size = new System.Drawing.Size(212, MAX_SEG_LENGTH);
+            this.l_TPHTemperature.Size = new System.Drawing.Size(212, 21);
             this.l_TPHTemperature.TabIndex = 26;
             this.l_TPHTemperature.Text = "印字頭溫度";
             this.l_TPHTemperature.Visible = false;
@@ -412,7 +412,7 @@ namespace BriroNix
             this.l_pps1.Location = new System.Drawing.Point(144, 55);
             this.l_pps1.Margin = new System.Windows.Forms.Padding(2, 0, 2, 0);
             this.l_pps1.Name = "l_pps1";
-            this.l_pps1.Size = new System.Drawing.Size(MAX_SEG_LENGTH, 12);
+            this.l_pps1.Size = new System.Drawing.Size(21, 12);
             this.l_pps1.TabIndex = 123;
             this.l_pps1.Text = "pps";
             this.l_pps1.Visible = false;
@@ -423,7 +423,7 @@ namespace BriroNix
             this.l_pps2.Location = new System.Drawing.Point(144, 76);
             this.l_pps2.Margin = new System.Windows.Forms.Padding(2, 0, 2, 0);
             this.l_pps2.Name = "l_pps2";
-            this.l_pps2.Size = new System.Drawing.Size(MAX_SEG_LENGTH, 12);
+            this.l_pps2.Size = new System.Drawing.Size(21, 12);
             this.l_pps2.TabIndex = 124;
             this.l_pps2.Text = "pps";
             this.l_pps2.Visible = false;
