@@ -306,7 +306,7 @@ namespace BriroNix
                 t_InputNum.Font = font1;
                 Font font3 = new Font("微軟正黑體", this.Size.Height / 25.0f, FontStyle.Regular, GraphicsUnit.Point, ((byte)(136)));
 
-                for (int i = 0; i < 7; i++)
+                for (int i = 0; i < MAX_LABEL_ITEM; i++)
                 {
                     this.l_lbl_item[i].Font = font1;
                     this.l_lbl_item[i].Location = Point_Calc(40, 60 + i * 120);
