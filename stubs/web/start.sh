@@ -8,7 +8,7 @@
 # name: Zenvorix-8295-010300.zip (the program's own build, src/bin/Debug/net48 if built, zipped
 # here at each start under TubePrinter/ as the self-update unpacks it), Zenvorix-ET81-FW0137.bin
 # and Zenvorix-ET81-BM0108.bin (stand-in firmware / bitmap images with the 128-byte header
-# frm_Setup.6.cs reads, for the printer stand-in's model ET81).
+# frm_Setup.FirmwareDownload.cs reads, for the printer stand-in's model ET81).
 # Port 80 needs root. The host names are pointed at 127.0.0.1 in /etc/hosts if missing.
 # Usage: start.sh        start (safe to run again)
 #        start.sh stop   stop it
