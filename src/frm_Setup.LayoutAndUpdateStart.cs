@@ -63,8 +63,8 @@ namespace BriroNix
         // Converts the half-cut value from a signed byte and offsets it by 3 to get the marker
         // position, so a value of -3 gives position 0. The full-cut marker on the next line uses
         // the same offset.
-        this.Set_CutdepthMSG_Location((int) Common.ConvertSignedBytetoInt16(Common.MCU.Cali[(int) this.MT][(int) this.MS].bHalf_Cut) + 3, true);
-        this.Set_CutdepthMSG_Location((int) Common.ConvertSignedBytetoInt16(Common.MCU.Cali[(int) this.MT][(int) this.MS].bFull_Cut) + 3, false);
+        this.Set_CutdepthMSG_Location(Common.ConvertSignedBytetoInt16(Common.MCU.Cali[this.MT][this.MS].bHalf_Cut) + 3, true);
+        this.Set_CutdepthMSG_Location(Common.ConvertSignedBytetoInt16(Common.MCU.Cali[this.MT][this.MS].bFull_Cut) + 3, false);
       }
       this.button_SelectFile.Font = fFontNormal;
       this.button_SelectFile.Location = this.Point_Calc(0, 0);
@@ -110,14 +110,14 @@ namespace BriroNix
       this.l_Line.Size = this.Size_Calc(53, 45);
       this.l_Line.Font = Common.iLanguage != 2 ? fFontNormal : fFontSuperSmall;
       this.l_Line.Text = "Setup_Line".Lang();
-      for (ushort index = 0; (int) index < this.iMax_LineBTN; ++index)
+      for (ushort index = 0; index < this.iMax_LineBTN; ++index)
       {
-        this.b_L[(int) index].Location = this.Point_Calc(750 + ((int) index + 1) * 55, this.iH_Pitch + this.iH_Offset_Right);
-        this.b_L[(int) index].Size = this.Size_Calc(53, 45);
+        this.b_L[index].Location = this.Point_Calc(750 + (index + 1) * 55, this.iH_Pitch + this.iH_Offset_Right);
+        this.b_L[index].Size = this.Size_Calc(53, 45);
         if (Common.iLanguage != 2)
-          this.b_L[(int) index].Font = fFontNormal;
+          this.b_L[index].Font = fFontNormal;
         else
-          this.b_L[(int) index].Font = (int) index >= 1 ? fFontNormal : fFontSuperSmall;
+          this.b_L[index].Font = index >= 1 ? fFontNormal : fFontSuperSmall;
       }
       this.pic_Back.Size = this.Size_Calc(43, 38);
       this.l_SegLength.Font = fFontNormal;
@@ -237,11 +237,11 @@ namespace BriroNix
       this.b_RestoreSetUp_FW.Location = this.Point_Calc(30, 260);
       this.b_RestoreSetUp_FW.Size = this.Size_Calc(400, LBL_HEIGHT);
       this.b_RestoreSetUp_FW.Font = fFontNormal;
-      for (ushort index = 0; (int) index < 8; ++index)
+      for (ushort index = 0; index < 8; ++index)
       {
-        this.l_TubePrinterInfo[(int) index].Location = this.Point_Calc(30, 20 + (int) index * LBL_HEIGHT);
-        this.l_TubePrinterInfo[(int) index].Size = this.Size_Calc(510, LBL_HEIGHT);
-        this.l_TubePrinterInfo[(int) index].Font = fFontNormal;
+        this.l_TubePrinterInfo[index].Location = this.Point_Calc(30, 20 + index * LBL_HEIGHT);
+        this.l_TubePrinterInfo[index].Size = this.Size_Calc(510, LBL_HEIGHT);
+        this.l_TubePrinterInfo[index].Font = fFontNormal;
       }
       this.rb_TP_Alias[0].Location = this.Point_Calc(10, 50);
       this.rb_TP_Alias[0].Size = this.Size_Calc(400, LBL_HEIGHT);
@@ -262,7 +262,7 @@ namespace BriroNix
     /// </summary>
     private void Reselectitem()
     {
-      switch ((int) stS[iSetupPage].stIT[stS[iSetupPage].iSelectIndex].iEditLineType)
+      switch (stS[iSetupPage].stIT[stS[iSetupPage].iSelectIndex].iEditLineType)
       {
         case 0:
           this.l_Range.Visible = false;
@@ -289,14 +289,14 @@ namespace BriroNix
           this.SetLineActive(!this.b_LineDataSame(iSetupPage, stS[iSetupPage].iSelectIndex) ? 1 : 0, this.iMax_LineBTN);
           break;
       }
-      for (ushort index = 0; (int) index < 10; ++index)
+      for (ushort index = 0; index < 10; ++index)
       {
-        this.l_lbl_selectitem[(int) index].Font = fFontNormal;
-        this.l_lbl_selectitem[(int) index].Location = this.Point_Calc(26, this.iH_Pitch * (int) index);
-        this.l_lbl_selectitem[(int) index].Size = this.Size_Calc(350, LBL_HEIGHT);
+        this.l_lbl_selectitem[index].Font = fFontNormal;
+        this.l_lbl_selectitem[index].Location = this.Point_Calc(26, this.iH_Pitch * index);
+        this.l_lbl_selectitem[index].Size = this.Size_Calc(350, LBL_HEIGHT);
       }
       for (int index = 0; index < MAX_ITEM_PANEL; ++index)
-        this.p_I[index].Location = this.Point_Calc(SETUP_PANEL_WIDTH, this.iselectitem_H_Offset[(int) stS[iSetupPage].stIT[stS[iSetupPage].iSelectIndex].iEditLineType] + this.iH_Offset_Right);
+        this.p_I[index].Location = this.Point_Calc(SETUP_PANEL_WIDTH, this.iselectitem_H_Offset[stS[iSetupPage].stIT[stS[iSetupPage].iSelectIndex].iEditLineType] + this.iH_Offset_Right);
     }
 
     private Point Point_Calc(int X, int Y)
@@ -337,7 +337,7 @@ namespace BriroNix
         this.button_Active.Enabled = true;
         // Starts the update by invoking the button handler directly. The button text must still be
         // the start text, otherwise this call sets the manual-stop flag instead.
-        this.button_Active_Click((object) null, (EventArgs) null);
+        this.button_Active_Click(null, null);
       }
       else
         MessageBox.Show("自動更新韌體，但找不到檔案!");
@@ -354,28 +354,28 @@ namespace BriroNix
       this.button_SelectFile.Text = "btn_SelectFirmwareFile".Lang();
       this.button_SelectFile.UseVisualStyleBackColor = true;
       this.button_SelectFile.Click += new EventHandler(this.button_SelectFile_Click);
-      this.p_I[3].Controls.Add((Control) this.button_SelectFile);
+      this.p_I[3].Controls.Add(this.button_SelectFile);
       this.l_FirmwareFileName = new Label();
       this.l_FirmwareFileName.AutoSize = true;
       this.l_FirmwareFileName.Margin = new Padding(4, 0, 4, 0);
       this.l_FirmwareFileName.Name = "l_FirmwareFileName";
       this.l_FirmwareFileName.TabIndex = 5;
       this.l_FirmwareFileName.Text = "";
-      this.p_I[3].Controls.Add((Control) this.l_FirmwareFileName);
+      this.p_I[3].Controls.Add(this.l_FirmwareFileName);
       this.l_FirmwareUpdateStatus = new Label();
       this.l_FirmwareUpdateStatus.AutoSize = true;
       this.l_FirmwareUpdateStatus.Margin = new Padding(4, 0, 4, 0);
       this.l_FirmwareUpdateStatus.Name = "l_FirmwareUpdateStatus";
       this.l_FirmwareUpdateStatus.TabIndex = 5;
       this.l_FirmwareUpdateStatus.Text = "";
-      this.p_I[3].Controls.Add((Control) this.l_FirmwareUpdateStatus);
+      this.p_I[3].Controls.Add(this.l_FirmwareUpdateStatus);
       this.l_FirmwareDontPowerOffMessage = new Label();
       this.l_FirmwareDontPowerOffMessage.AutoSize = true;
       this.l_FirmwareDontPowerOffMessage.Margin = new Padding(4, 0, 4, 0);
       this.l_FirmwareDontPowerOffMessage.Name = "l_FirmwareDontPowerOffMessage";
       this.l_FirmwareDontPowerOffMessage.TabIndex = 5;
       this.l_FirmwareDontPowerOffMessage.Text = "";
-      this.p_I[3].Controls.Add((Control) this.l_FirmwareDontPowerOffMessage);
+      this.p_I[3].Controls.Add(this.l_FirmwareDontPowerOffMessage);
       this.button_Active = new Button();
       this.button_Active.Margin = new Padding(3, 4, 3, 4);
       this.button_Active.Name = "button_Active";
@@ -385,7 +385,7 @@ namespace BriroNix
       this.button_Active.Enabled = false;
       this.button_Active.UseVisualStyleBackColor = true;
       this.button_Active.Click += new EventHandler(this.button_Active_Click);
-      this.p_I[3].Controls.Add((Control) this.button_Active);
+      this.p_I[3].Controls.Add(this.button_Active);
       this.progressBar_Download = new ProgressBar();
       this.progressBar_Download.Margin = new Padding(3, 4, 3, 4);
       // Progress runs from 0 to 1000, so each unit is a tenth of a percent.
@@ -393,7 +393,7 @@ namespace BriroNix
       this.progressBar_Download.Name = "progressBar_Download";
       this.progressBar_Download.Step = 1000;
       this.progressBar_Download.TabIndex = 47;
-      this.p_I[3].Controls.Add((Control) this.progressBar_Download);
+      this.p_I[3].Controls.Add(this.progressBar_Download);
       // Command codes for the two protocol variants: index 0 runs from 48 to 53 and index 1 runs
       // from 56 to 61, in step order from the update request to writing flash.
       this.UPDATE_REQUEST[0] = (byte) 48;
@@ -591,7 +591,7 @@ namespace BriroNix
           catch (Exception ex)
           {
             // If opening the port fails, the controls disabled earlier are enabled again.
-            MessageBox.Show("This port has been occupied, please check it again.\r\n" + (object) ex, "Error");
+            MessageBox.Show("This port has been occupied, please check it again.\r\n" + ex, "Error");
             this.EnableComponentWhenNotActive();
           }
         }
