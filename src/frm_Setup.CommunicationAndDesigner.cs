@@ -369,8 +369,8 @@ namespace BriroNix
             // dLength can be at most 506.
             packet = new byte[0x200];
 
-            packet[index++] = 0xFE;
-            packet[index++] = 0x55;
+            packet[index++] = COMMAND_START_CODE_1;
+            packet[index++] = COMMAND_START_CODE_2;
             packet[index++] = 0x00; // data length
             packet[index++] = 0x00;
             packet[index++] = commandId;
@@ -431,11 +431,11 @@ namespace BriroNix
                         switch (SerialRxCB.srcbState)
                         {
                             case SRCBState.SRCBStateIdle:         // 檢查起始碼為 0xFE
-                                if (data == 0xFE)     // M188 header
+                                if (data == COMMAND_START_CODE_1)     // M188 header
                                     SerialRxCB.srcbState = SRCBState.SRCBStateWaitStart2;
                                 break;
                             case SRCBState.SRCBStateWaitStart2:   // 檢查起始碼為 0x55
-                                if (data == 0x55)
+                                if (data == COMMAND_START_CODE_2)
                                 {
                                     SerialRxCB.srcbState = SRCBState.SRCBStateWaitLength1;
                                     SerialRxCB.srcbRxLength = 0;
@@ -449,8 +449,8 @@ namespace BriroNix
                                 // are written again for each frame.
                                 if (SerialRxCB.srcbRxPacket == null)
                                     SerialRxCB.srcbRxPacket = new byte[0x200];
-                                SerialRxCB.srcbRxPacket[0] = 0xFE;
-                                SerialRxCB.srcbRxPacket[1] = 0x55;
+                                SerialRxCB.srcbRxPacket[0] = COMMAND_START_CODE_1;
+                                SerialRxCB.srcbRxPacket[1] = COMMAND_START_CODE_2;
                                 SerialRxCB.srcbRxLength = 2;
                                 SerialRxCB.srcbRxPacket[SerialRxCB.srcbRxLength++] = data;
                                 SerialRxCB.srcbState = SRCBState.SRCBStateWaitLength2;
@@ -515,7 +515,7 @@ namespace BriroNix
             try
             {
                 mySerialPort.Open();
-                AndroidSendCommand(0x15, 0, null);
+                AndroidSendCommand(COMMAND_ID_READ_MCU_INFO, 0, null);
             }
             catch (Exception ex) { MessageBox.Show("This port has been occupied, please check it again.\r\n" + ex.ToString(), "Error"); }
 
@@ -532,7 +532,7 @@ namespace BriroNix
                     // Command 0x15 is answered with command id 0x85 at offset 4. Bytes 25 and 26
                     // are the version and bytes 27 to 31 the date, with the year read big-endian
                     // from 27 and 28.
-                    if (myRxBuffer[4] == 0x85)
+                    if (myRxBuffer[4] == COMMAND_ID_REPLY_MCU_INFO)
                     {
                         string sTemp = "V" + myRxBuffer[25].ToString("D2") + "." + myRxBuffer[26].ToString("D2");
                         sTemp += " - " + (myRxBuffer[27] * 256 + myRxBuffer[28]).ToString("D4") + "/" + myRxBuffer[29].ToString("D2") + "/" + myRxBuffer[30].ToString("D2");

@@ -278,7 +278,7 @@ namespace BriroNix
                 case 1:
                     if (AndroidRxMessage(ref rxBuffer))
                     {
-                        if (rxBuffer[4] == 0xa0)
+                        if (rxBuffer[4] == COMMAND_ID_ACK_UPDATE)
                         {
                             if (rxBuffer[5] == 0)
                             {
@@ -339,7 +339,7 @@ namespace BriroNix
                 case 1:
                     if (AndroidRxMessage(ref rxBuffer))
                     {
-                        if (rxBuffer[4] == 0xa0)
+                        if (rxBuffer[4] == COMMAND_ID_ACK_UPDATE)
                         {
                             if (rxBuffer[5] == 0)
                             {
@@ -414,7 +414,7 @@ namespace BriroNix
                 case 1:
                     if (AndroidRxMessage(ref rxBuffer))
                     {
-                        if (rxBuffer[4] == 0xa0)
+                        if (rxBuffer[4] == COMMAND_ID_ACK_UPDATE)
                         {
                             if (rxBuffer[5] == 0)
                             {
@@ -524,7 +524,7 @@ namespace BriroNix
                 case 1:
                     if (AndroidRxMessage(ref rxBuffer))
                     {
-                        if (rxBuffer[4] == 0xa0)
+                        if (rxBuffer[4] == COMMAND_ID_ACK_UPDATE)
                         {
                             if (rxBuffer[5] == 0)
                             {
@@ -678,7 +678,7 @@ namespace BriroNix
                 case 1:
                     if (AndroidRxMessage(ref rxBuffer))
                     {
-                        if (rxBuffer[4] == 0xa0)
+                        if (rxBuffer[4] == COMMAND_ID_ACK_UPDATE)
                         {
                             if (rxBuffer[5] == 0)
                             {
@@ -757,7 +757,7 @@ namespace BriroNix
                 case 1:
                     if (AndroidRxMessage(ref rxBuffer))
                     {
-                        if (rxBuffer[4] == 0xa0)
+                        if (rxBuffer[4] == COMMAND_ID_ACK_UPDATE)
                         {
                             if (rxBuffer[5] == 0)
                             {
@@ -826,7 +826,7 @@ namespace BriroNix
                     {
                         // 0x80 in byte 4 is the heartbeat frame. All the other states expect 0xa0
                         // as the reply marker.
-                        if (rxBuffer[4] == 0x80)
+                        if (rxBuffer[4] == COMMAND_ID_RESET_COMPLETELY)
                         {
                             UpdateSuccessful = true;
                             DownloadCB.dcbSubState = 0;

@@ -396,18 +396,18 @@ namespace BriroNix
       this.p_I[3].Controls.Add(this.progressBar_Download);
       // Command codes for the two protocol variants: index 0 runs from 48 to 53 and index 1 runs
       // from 56 to 61, in step order from the update request to writing flash.
-      this.UPDATE_REQUEST[0] = (byte) 48;
-      this.CHECK_STORAGE[0] = (byte) 49;
-      this.SEND_FILE_INFO[0] = (byte) 50;
-      this.SEND_FILE_PACKET[0] = (byte) 51;
-      this.CHECK_CORRECT[0] = (byte) 52;
-      this.WRITE_FLASH[0] = (byte) 53;
-      this.UPDATE_REQUEST[1] = (byte) 56;
-      this.CHECK_STORAGE[1] = (byte) 57;
-      this.SEND_FILE_INFO[1] = (byte) 58;
-      this.SEND_FILE_PACKET[1] = (byte) 59;
-      this.CHECK_CORRECT[1] = (byte) 60;
-      this.WRITE_FLASH[1] = (byte) 61;
+      this.UPDATE_REQUEST[0] = COMMAND_ID_FW_UPDATE_REQUEST;
+      this.CHECK_STORAGE[0] = COMMAND_ID_FW_CHECK_STORAGE;
+      this.SEND_FILE_INFO[0] = COMMAND_ID_FW_SEND_FILE_INFO;
+      this.SEND_FILE_PACKET[0] = COMMAND_ID_FW_SEND_FILE_PACKET;
+      this.CHECK_CORRECT[0] = COMMAND_ID_FW_CHECK_CORRECT;
+      this.WRITE_FLASH[0] = COMMAND_ID_FW_WRITE_FLASH;
+      this.UPDATE_REQUEST[1] = COMMAND_ID_BMP_UPDATE_REQUEST;
+      this.CHECK_STORAGE[1] = COMMAND_ID_BMP_CHECK_STORAGE;
+      this.SEND_FILE_INFO[1] = COMMAND_ID_BMP_SEND_FILE_INFO;
+      this.SEND_FILE_PACKET[1] = COMMAND_ID_BMP_SEND_FILE_PACKET;
+      this.CHECK_CORRECT[1] = COMMAND_ID_BMP_CHECK_CORRECT;
+      this.WRITE_FLASH[1] = COMMAND_ID_BMP_WRITE_FLASH;
     }
 
     /// <summary>
