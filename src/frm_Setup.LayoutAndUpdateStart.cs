@@ -140,38 +140,38 @@ namespace BriroNix
       this.l_SegLengthRange.Size = this.Size_Calc(250, 75);
       // Base Y coordinate for the calibration panel; the vertical rows sit 230 units below the
       // horizontal rows.
-      int num1 = 220;
-      this.l_Calibration_Title_MTMS.Location = this.Point_Calc(10, num1 - 170);
+      int iCaliBaseY = 220;
+      this.l_Calibration_Title_MTMS.Location = this.Point_Calc(10, iCaliBaseY - 170);
       this.l_Calibration_Title_MTMS.Size = this.Size_Calc(440, LBL_HEIGHT);
       this.l_Calibration_Title_MTMS.Font = fFontLarge;
-      this.l_Horizontal_Title.Location = this.Point_Calc(30, num1 - LBL_HEIGHT);
+      this.l_Horizontal_Title.Location = this.Point_Calc(30, iCaliBaseY - LBL_HEIGHT);
       this.l_Horizontal_Title.Size = this.Size_Calc(400, 40);
       this.l_Horizontal_Title.Font = fFontNormal;
-      this.l_Vertical_Title.Location = this.Point_Calc(30, num1 + 230 - LBL_HEIGHT);
+      this.l_Vertical_Title.Location = this.Point_Calc(30, iCaliBaseY + 230 - LBL_HEIGHT);
       this.l_Vertical_Title.Size = this.Size_Calc(400, 40);
       this.l_Vertical_Title.Font = fFontNormal;
-      this.l_Horizontal.Location = this.Point_Calc(155, num1);
+      this.l_Horizontal.Location = this.Point_Calc(155, iCaliBaseY);
       this.l_Horizontal.Size = this.Size_Calc(155, 40);
       this.l_Horizontal.Font = fFontNormal;
-      this.l_Vertical.Location = this.Point_Calc(155, num1 + 230);
+      this.l_Vertical.Location = this.Point_Calc(155, iCaliBaseY + 230);
       this.l_Vertical.Size = this.Size_Calc(155, 40);
       this.l_Vertical.Font = fFontNormal;
-      this.l_Horizontal_MEMO.Location = this.Point_Calc(5, num1 + LBL_HEIGHT);
+      this.l_Horizontal_MEMO.Location = this.Point_Calc(5, iCaliBaseY + LBL_HEIGHT);
       this.l_Horizontal_MEMO.Size = this.Size_Calc(450, 40);
       this.l_Horizontal_MEMO.Font = fFontNormal;
-      this.l_Vertical_MEMO.Location = this.Point_Calc(5, num1 + 230 + LBL_HEIGHT);
+      this.l_Vertical_MEMO.Location = this.Point_Calc(5, iCaliBaseY + 230 + LBL_HEIGHT);
       this.l_Vertical_MEMO.Size = this.Size_Calc(450, 40);
       this.l_Vertical_MEMO.Font = fFontNormal;
-      this.l_InfoLine1.Location = this.Point_Calc(5, num1 + 400);
+      this.l_InfoLine1.Location = this.Point_Calc(5, iCaliBaseY + 400);
       this.l_InfoLine1.Size = this.Size_Calc(530, 30);
       this.l_InfoLine1.Font = fFontSmall;
-      this.l_InfoLine2.Location = this.Point_Calc(5, num1 + 440);
+      this.l_InfoLine2.Location = this.Point_Calc(5, iCaliBaseY + 440);
       this.l_InfoLine2.Size = this.Size_Calc(530, 30);
       this.l_InfoLine2.Font = fFontSmall;
-      this.b_Horizontal_Minus.Location = this.Point_Calc(130, num1 - 6);
-      this.b_Horizontal_Plus.Location = this.Point_Calc(280, num1 - 6);
-      this.b_Vertical_Minus.Location = this.Point_Calc(130, num1 + 230 - 6);
-      this.b_Vertical_Plus.Location = this.Point_Calc(280, num1 + 230 - 6);
+      this.b_Horizontal_Minus.Location = this.Point_Calc(130, iCaliBaseY - 6);
+      this.b_Horizontal_Plus.Location = this.Point_Calc(280, iCaliBaseY - 6);
+      this.b_Vertical_Minus.Location = this.Point_Calc(130, iCaliBaseY + 230 - 6);
+      this.b_Vertical_Plus.Location = this.Point_Calc(280, iCaliBaseY + 230 - 6);
       this.b_Horizontal_Minus.Size = this.Size_Calc(51, 51);
       this.b_Horizontal_Plus.Size = this.Size_Calc(51, 51);
       this.b_Vertical_Minus.Size = this.Size_Calc(51, 51);
@@ -325,15 +325,15 @@ namespace BriroNix
       this.InitializeModelSelectList();
       if (!frm_Main.stAutoUpdateFirmware.bActive)
         return;
-      string str = frm_Main.stAutoUpdateFirmware.sPath + "\\" + frm_Main.stAutoUpdateFirmware.sFileName;
-      if (System.IO.File.Exists(str))
+      string sFileFullName = frm_Main.stAutoUpdateFirmware.sPath + "\\" + frm_Main.stAutoUpdateFirmware.sFileName;
+      if (System.IO.File.Exists(sFileFullName))
       {
         // A file name with "BM" anywhere in it, its start included, is labelled as part 2.
         if (frm_Main.stAutoUpdateFirmware.sFileName.IndexOf("BM") >= 0)
           this.l_FirmwareFileName.Text = "Firmware, Part #2";
         else
           this.l_FirmwareFileName.Text = "Firmware, Part #1";
-        this.sFirmwareFullName = str;
+        this.sFirmwareFullName = sFileFullName;
         this.button_Active.Enabled = true;
         // Starts the update by invoking the button handler directly. The button text must still be
         // the start text, otherwise this call sets the manual-stop flag instead.
