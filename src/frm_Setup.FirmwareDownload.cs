@@ -172,18 +172,18 @@ namespace BriroNix
             {
                 // Only words 2 and 3 of the entry sequence change with the image type and firmware
                 // ID. The other words come from MachineParameter as they are.
-                MachineParameter[0].mmpUpdateEntrySequence[2] = (UInt16)34419;
+                MachineParameter[0].mmpUpdateEntrySequence[2] = 34419;
             }
             else
             {
-                MachineParameter[0].mmpUpdateEntrySequence[2] = (UInt16)34420;
+                MachineParameter[0].mmpUpdateEntrySequence[2] = 34420;
 
                 if (
                     (Common.MCU.sFWID == "ET81") || (Common.MCU.sFWID == "ET83") ||
                     (Common.MCU.sFWID == "ET41") || (Common.MCU.sFWID == "ET43") 
                 )
                 {
-                    MachineParameter[0].mmpUpdateEntrySequence[3] = (UInt16)2082;
+                    MachineParameter[0].mmpUpdateEntrySequence[3] = 2082;
                 }
 
                 if (
@@ -191,7 +191,7 @@ namespace BriroNix
                     (Common.MCU.sFWID == "ET42") || (Common.MCU.sFWID == "ET44") 
                 )
                 {
-                    MachineParameter[0].mmpUpdateEntrySequence[3] = (UInt16)2083;
+                    MachineParameter[0].mmpUpdateEntrySequence[3] = 2083;
                 }
             }
 
@@ -207,9 +207,9 @@ namespace BriroNix
 
                 // The 128-byte header is big-endian: bytes 0..3 give fileLength, 4..5 packetSize,
                 // 6..7 totalPacket. For example, bytes 00 00 10 00 give 4096.
-                fileLength = (int)downloadData[0] * 16777216 + (int)(downloadData[1] << 16) + (int)(downloadData[2] << 8) + (int)downloadData[3];
-                packetSize = (int)downloadData[4] * 256 + (int)(downloadData[5]);
-                totalPacket = (int)downloadData[6] * 256 + (int)(downloadData[7]);
+                fileLength = downloadData[0] * 16777216 + (downloadData[1] << 16) + (downloadData[2] << 8) + downloadData[3];
+                packetSize = downloadData[4] * 256 + downloadData[5];
+                totalPacket = downloadData[6] * 256 + downloadData[7];
 
                 // A packet is read whole, with its 4 extra bytes, into downloadData, so a packetSize
                 // in the header that leaves no room for them in that buffer is rejected.
@@ -541,7 +541,7 @@ namespace BriroNix
                                 }
                                 // Maximum is treated as tenths of a percent, so a value of 250
                                 // shows as 25.0%.
-                                l_FirmwareUpdateStatus.Text = "SendPacket (" + ((float)((float)progressValue / (float)10.0)).ToString("##.0") + "%)";
+                                l_FirmwareUpdateStatus.Text = "SendPacket (" + ((float)progressValue / 10).ToString("##.0") + "%)";
                                 progressBar_Download.Value = progressValue;
                                 if (progressValue == 0)
                                 {
@@ -557,7 +557,7 @@ namespace BriroNix
                                     // Remaining time is the average time per unit so far
                                     // multiplied by the units left. For example, 100 s over 250
                                     // units with 750 left gives 300 s, shown as 5:00.
-                                    int iRemainSecond = (int)((ts.TotalSeconds / (double)progressValue) * (progressBar_Download.Maximum - progressValue));
+                                    int iRemainSecond = (int)((ts.TotalSeconds / progressValue) * (progressBar_Download.Maximum - progressValue));
                                     int iRemainMinute;
 
                                     // Early estimates are rounded more coarsely so the display
@@ -595,12 +595,12 @@ namespace BriroNix
                                     }
                                     DownloadCB.dcbState = DCBState.DCBStateReadResult;
                                     DownloadCB.dcbT10mCounter = 0;
-                                    DownloadCB.dcbSubState = (int)0;
+                                    DownloadCB.dcbSubState = 0;
                                     DownloadCB.dcbRetryCounter = 0;
                                 }
                                 else
                                 {
-                                    DownloadCB.dcbSubState = (int)0;
+                                    DownloadCB.dcbSubState = 0;
                                     DownloadCB.dcbState = DCBState.DCBStateSendPacket;
                                 }
                             }
@@ -739,7 +739,7 @@ namespace BriroNix
                         }
 
                         // A fixed 16-bit code is sent big-endian as the flash-write confirmation.
-                        MachineParameter[0].mmpCodeDoWrite = (UInt16)43690;
+                        MachineParameter[0].mmpCodeDoWrite = 43690;
 
                         int i, j;
                         byte[] sendBuffer = new byte[512];
@@ -966,7 +966,7 @@ namespace BriroNix
                 {
                     if (Common.MCU.sFWBMPUpdateMsgWriteBack != null)
                     {
-                        Common.SQL_MSGLOG((object)Common.MCU.sFWBMPUpdateMsgWriteBack);
+                        Common.SQL_MSGLOG(Common.MCU.sFWBMPUpdateMsgWriteBack);
                         Common.MCU.sFWBMPUpdateMsgWriteBack = null;
                     }
                 }
@@ -979,7 +979,7 @@ namespace BriroNix
             // Each step sleeps 100 ms, and the label shows whole seconds left, i = 30 giving 3.
             for (int i = progressBar_Download.Maximum; i >= 0; i--)
             {
-                l_FirmwareDontPowerOffMessage.Text = MyExtensions.Lang("lbl_DontTurnPowerOff") + " " + Convert.ToInt16((double)i / 10.0);
+                l_FirmwareDontPowerOffMessage.Text = MyExtensions.Lang("lbl_DontTurnPowerOff") + " " + Convert.ToInt16(i / 10.0);
                 progressBar_Download.Value = i;
                 System.Windows.Forms.Application.DoEvents();
                 Thread.Sleep(100);
