@@ -235,9 +235,8 @@ namespace BriroNix
             // thread starts.
             sRunArg = sArg;
             Thread x = new Thread(run);
-            object arg = Application.ExecutablePath;
             Thread.Sleep(1000);
-            x.Start(arg);
+            x.Start(Application.ExecutablePath);
         }
         /// <summary>
         /// 執行程式檔
@@ -245,9 +244,8 @@ namespace BriroNix
         /// <param name="obj"></param>
         private void run(object obj)
         {
-            string file = obj.ToString();
             Process p = new Process();
-            p.StartInfo.FileName = file;
+            p.StartInfo.FileName = obj.ToString();
             p.StartInfo.Arguments = sRunArg;
             p.Start();
         }
@@ -569,9 +567,7 @@ namespace BriroNix
 
             // The file name joins iPrintType and MS directly after "CALI", for example type 1 with
             // MS "A" gives "CALI1A.Json".
-            string s = @"^F:dat/CALI/CALI" + frm_Main.stSet.iPrintType + frm_Main.stSet.MS + ".Json";
-
-            stTemp.sText = s;
+            stTemp.sText = @"^F:dat/CALI/CALI" + frm_Main.stSet.iPrintType + frm_Main.stSet.MS + ".Json";
             stTemp.iCalc_nLine = 1;
             stTemp.Line = new struct_SegLine[stTemp.iCalc_nLine];
 
