@@ -234,20 +234,20 @@ namespace BriroNix
             // Process.Start reads sRunArg on the new thread, so sRunArg must be set before the
             // thread starts.
             sRunArg = sArg;
-            Thread x = new Thread(run);
+            Thread runThread = new Thread(run);
             Thread.Sleep(1000);
-            x.Start(Application.ExecutablePath);
+            runThread.Start(Application.ExecutablePath);
         }
         /// <summary>
         /// 執行程式檔
         /// </summary>
-        /// <param name="obj"></param>
-        private void run(object obj)
+        /// <param name="exePath"></param>
+        private void run(object exePath)
         {
-            Process p = new Process();
-            p.StartInfo.FileName = obj.ToString();
-            p.StartInfo.Arguments = sRunArg;
-            p.Start();
+            Process proc = new Process();
+            proc.StartInfo.FileName = exePath.ToString();
+            proc.StartInfo.Arguments = sRunArg;
+            proc.Start();
         }
         #endregion
 
@@ -410,12 +410,12 @@ namespace BriroNix
 
             int i, j, k = 0;
             int iReceiveCount = 0;
-            byte[] y = new byte[0x200];
+            byte[] readBuffer = new byte[0x200];
             bool returnFlag = false;
 
             try
             {
-                iReceiveCount = mySerialPort.Read(y, 0, y.Length);
+                iReceiveCount = mySerialPort.Read(readBuffer, 0, readBuffer.Length);
 
                 if (iReceiveCount > 0)
                 {
@@ -423,7 +423,7 @@ namespace BriroNix
                     // same read are not kept for the next call.
                     while ((k < iReceiveCount) && (returnFlag == false))
                     {
-                        byte data = y[k++];
+                        byte data = readBuffer[k++];
                         // SerialRxCB keeps its state between calls, so a frame split across
                         // several reads is finished on a later call.
                         switch (SerialRxCB.srcbState)
