@@ -71,7 +71,7 @@ namespace BriroNix
                 var _INIFile = new IniManager(frm_Main.sAppDataPath + "\\TP20.ini");
                 bool b_DisableClick = false;
                 int i;
-                System.UInt16 j = frm_Main.iCurrentSegPtr;
+                System.UInt16 seg = frm_Main.iCurrentSegPtr;
                 string sMsg ;
 
                 switch (iSetupPage)
@@ -120,12 +120,12 @@ namespace BriroNix
                                 {
                                     if (iLineSelectedIndex == 0)
                                     {
-                                        for (i = 0; i < frm_Main.stSeg[j].Line.Length; i++)
+                                        for (i = 0; i < frm_Main.stSeg[seg].Line.Length; i++)
                                         {
-                                            frm_Main.stSeg[j].Line[i].iFontHeight = frm_Main.stFontHeight.iItemValue[index];
+                                            frm_Main.stSeg[seg].Line[i].iFontHeight = frm_Main.stFontHeight.iItemValue[index];
                                             // The font code runs inverse to the list position:
                                             // CSFS = N_FONTS - index.
-                                            frm_Main.stSeg[j].Line[i].CSFS = Convert.ToUInt16(frm_Main.N_FONTS - index);
+                                            frm_Main.stSeg[seg].Line[i].CSFS = Convert.ToUInt16(frm_Main.N_FONTS - index);
                                         }
                                     }
                                     else
@@ -133,33 +133,33 @@ namespace BriroNix
                                         // Lines still on auto height (0) get their calculated
                                         // height fixed first. Changing one line then does not
                                         // reflow the others.
-                                        for (i = 0; i < frm_Main.stSeg[j].Line.Length; i++)
-                                            if (frm_Main.stSeg[j].Line[i].iFontHeight == 0)
+                                        for (i = 0; i < frm_Main.stSeg[seg].Line.Length; i++)
+                                            if (frm_Main.stSeg[seg].Line[i].iFontHeight == 0)
                                             {
-                                                frm_Main.stSeg[j].Line[i].iFontHeight = frm_Main.stSeg[j].Line[i].iCalc_FontHeight;
-                                                int k = frm_Main.N_FONTS - frm_Main.iGetstSetupItemSelectedIndex(frm_Main.stFontHeight, frm_Main.stSeg[j].Line[i].iFontHeight);
-                                                // If the calculated height is not in the list, k
+                                                frm_Main.stSeg[seg].Line[i].iFontHeight = frm_Main.stSeg[seg].Line[i].iCalc_FontHeight;
+                                                int iCSFS = frm_Main.N_FONTS - frm_Main.iGetstSetupItemSelectedIndex(frm_Main.stFontHeight, frm_Main.stSeg[seg].Line[i].iFontHeight);
+                                                // If the calculated height is not in the list, iCSFS
                                                 // goes negative and 3 is used instead.
-                                                frm_Main.stSeg[j].Line[i].CSFS = Convert.ToByte(k < 0 ? 3 : k);
+                                                frm_Main.stSeg[seg].Line[i].CSFS = Convert.ToByte(iCSFS < 0 ? 3 : iCSFS);
                                             }
 
                                         // Line button n edits Line[n-1], because button 0 stands
                                         // for all lines.
-                                        frm_Main.stSeg[j].Line[iLineSelectedIndex - 1].iFontHeight = frm_Main.stFontHeight.iItemValue[index];
-                                        frm_Main.stSeg[j].Line[iLineSelectedIndex - 1].CSFS = Convert.ToUInt16(frm_Main.N_FONTS - index);
+                                        frm_Main.stSeg[seg].Line[iLineSelectedIndex - 1].iFontHeight = frm_Main.stFontHeight.iItemValue[index];
+                                        frm_Main.stSeg[seg].Line[iLineSelectedIndex - 1].CSFS = Convert.ToUInt16(frm_Main.N_FONTS - index);
 
                                     }
                                     // Only line 0's value is written to the settings file, even
                                     // when single lines differ.
-                                    _INIFile.WriteIniFile("Setup", stS[iSetupPage].stIT[stS[iSetupPage].iSelectIndex].sINIFieldName, frm_Main.stSeg[j].Line[0].CSFS.ToString());
+                                    _INIFile.WriteIniFile("Setup", stS[iSetupPage].stIT[stS[iSetupPage].iSelectIndex].sINIFieldName, frm_Main.stSeg[seg].Line[0].CSFS.ToString());
                                 }
                                 break;
                             case 3://Font_Width
                                 if (iLineSelectedIndex == 0)
-                                { for (i = 0; i < frm_Main.stSeg[j].Line.Length; i++) { frm_Main.stSeg[j].Line[i].iFontWidth = frm_Main.stFontWidth.iItemValue[index]; } }
+                                { for (i = 0; i < frm_Main.stSeg[seg].Line.Length; i++) { frm_Main.stSeg[seg].Line[i].iFontWidth = frm_Main.stFontWidth.iItemValue[index]; } }
                                 else
-                                { frm_Main.stSeg[j].Line[iLineSelectedIndex - 1].iFontWidth = frm_Main.stFontWidth.iItemValue[index]; }
-                                _INIFile.WriteIniFile("Setup", stS[iSetupPage].stIT[stS[iSetupPage].iSelectIndex].sINIFieldName, frm_Main.stSeg[j].Line[0].iFontWidth.ToString());
+                                { frm_Main.stSeg[seg].Line[iLineSelectedIndex - 1].iFontWidth = frm_Main.stFontWidth.iItemValue[index]; }
+                                _INIFile.WriteIniFile("Setup", stS[iSetupPage].stIT[stS[iSetupPage].iSelectIndex].sINIFieldName, frm_Main.stSeg[seg].Line[0].iFontWidth.ToString());
                                 break;
                             case 4://切刀深度(半切)
                                 // The list value minus 3 is the signed cut-depth offset. For
@@ -181,23 +181,23 @@ namespace BriroNix
                                 else
                                 {
                                     if (iLineSelectedIndex == 0)
-                                    { for (i = 0; i < frm_Main.stSeg[j].Line.Length; i++) { frm_Main.stSeg[j].Line[i].iCharHSpace = frm_Main.stCharHSpace.iItemValue[index]; } }
+                                    { for (i = 0; i < frm_Main.stSeg[seg].Line.Length; i++) { frm_Main.stSeg[seg].Line[i].iCharHSpace = frm_Main.stCharHSpace.iItemValue[index]; } }
                                     else
-                                    { frm_Main.stSeg[j].Line[iLineSelectedIndex - 1].iCharHSpace = frm_Main.stCharHSpace.iItemValue[index]; }
-                                    _INIFile.WriteIniFile("Setup", stS[iSetupPage].stIT[stS[iSetupPage].iSelectIndex].sINIFieldName, frm_Main.stSeg[j].Line[0].iCharHSpace.ToString());
+                                    { frm_Main.stSeg[seg].Line[iLineSelectedIndex - 1].iCharHSpace = frm_Main.stCharHSpace.iItemValue[index]; }
+                                    _INIFile.WriteIniFile("Setup", stS[iSetupPage].stIT[stS[iSetupPage].iSelectIndex].sINIFieldName, frm_Main.stSeg[seg].Line[0].iCharHSpace.ToString());
                                 }
                                 break;
                             case 7:
-                                frm_Main.stSeg[j].iCharVSpace = frm_Main.stCharVSpace.iItemValue[index];
-                                _INIFile.WriteIniFile("Setup", stS[iSetupPage].stIT[stS[iSetupPage].iSelectIndex].sINIFieldName, frm_Main.stSeg[j].iCharVSpace.ToString());
+                                frm_Main.stSeg[seg].iCharVSpace = frm_Main.stCharVSpace.iItemValue[index];
+                                _INIFile.WriteIniFile("Setup", stS[iSetupPage].stIT[stS[iSetupPage].iSelectIndex].sINIFieldName, frm_Main.stSeg[seg].iCharVSpace.ToString());
                                 break;
                             case 8:
-                                frm_Main.stSeg[j].iCharHV = frm_Main.stCharHV.iItemValue[index];
-                                _INIFile.WriteIniFile("Setup", stS[iSetupPage].stIT[stS[iSetupPage].iSelectIndex].sINIFieldName, frm_Main.stSeg[j].iCharHV.ToString());
+                                frm_Main.stSeg[seg].iCharHV = frm_Main.stCharHV.iItemValue[index];
+                                _INIFile.WriteIniFile("Setup", stS[iSetupPage].stIT[stS[iSetupPage].iSelectIndex].sINIFieldName, frm_Main.stSeg[seg].iCharHV.ToString());
                                 break;
                             case 9:
-                                frm_Main.stSeg[j].iBorder = frm_Main.stBorder.iItemValue[index];
-                                _INIFile.WriteIniFile("Setup", stS[iSetupPage].stIT[stS[iSetupPage].iSelectIndex].sINIFieldName, frm_Main.stSeg[j].iBorder.ToString());
+                                frm_Main.stSeg[seg].iBorder = frm_Main.stBorder.iItemValue[index];
+                                _INIFile.WriteIniFile("Setup", stS[iSetupPage].stIT[stS[iSetupPage].iSelectIndex].sINIFieldName, frm_Main.stSeg[seg].iBorder.ToString());
                                 break;
 
                         }
@@ -327,10 +327,10 @@ namespace BriroNix
             {
                 SetLineActive(index, iMax_LineBTN);
                 
-                // Button 0 means all lines, so j is clamped and line 0's values are shown.
-                int j = index - 1;
-                if (j < 0)
-                    j = 0;
+                // Button 0 means all lines, so iLine is clamped and line 0's values are shown.
+                int iLine = index - 1;
+                if (iLine < 0)
+                    iLine = 0;
 
                 SetLabelSelectItemDeActive(stS[iSetupPage].stIT[stS[iSetupPage].iSelectIndex].iSelectedIndex);
                 switch (iSetupPage)
@@ -339,7 +339,7 @@ namespace BriroNix
                     switch (stS[iSetupPage].iSelectIndex)
                         {
                             case 2://Font Size
-                                stS[iSetupPage].stIT[2].iSelectedIndex = frm_Main.iGetstSetupItemSelectedIndex(frm_Main.stFontHeight, frm_Main.stSeg[frm_Main.iCurrentSegPtr].Line[j].iFontHeight);
+                                stS[iSetupPage].stIT[2].iSelectedIndex = frm_Main.iGetstSetupItemSelectedIndex(frm_Main.stFontHeight, frm_Main.stSeg[frm_Main.iCurrentSegPtr].Line[iLine].iFontHeight);
                                 // A single line cannot choose the last height entry, so it is
                                 // hidden. When the line's height is 0, its calculated height is
                                 // shown as the selection.
@@ -347,8 +347,8 @@ namespace BriroNix
                                 {
                                     l_lbl_selectitem[frm_Main.stFontHeight.iItemValue.Length - 1].Visible = false;
                                     
-                                    if (frm_Main.stSeg[frm_Main.iCurrentSegPtr].Line[j].iFontHeight == 0)
-                                    { stS[iSetupPage].stIT[2].iSelectedIndex = frm_Main.iGetstSetupItemSelectedIndex(frm_Main.stFontHeight, frm_Main.stSeg[frm_Main.iCurrentSegPtr].Line[j].iCalc_FontHeight); }
+                                    if (frm_Main.stSeg[frm_Main.iCurrentSegPtr].Line[iLine].iFontHeight == 0)
+                                    { stS[iSetupPage].stIT[2].iSelectedIndex = frm_Main.iGetstSetupItemSelectedIndex(frm_Main.stFontHeight, frm_Main.stSeg[frm_Main.iCurrentSegPtr].Line[iLine].iCalc_FontHeight); }
 
                                 }
                                 else
@@ -360,10 +360,10 @@ namespace BriroNix
                                 }
                                 break;
                             case 3://Font Width
-                                stS[iSetupPage].stIT[3].iSelectedIndex = frm_Main.iGetstSetupItemSelectedIndex(frm_Main.stFontWidth, frm_Main.stSeg[frm_Main.iCurrentSegPtr].Line[j].iFontWidth);
+                                stS[iSetupPage].stIT[3].iSelectedIndex = frm_Main.iGetstSetupItemSelectedIndex(frm_Main.stFontWidth, frm_Main.stSeg[frm_Main.iCurrentSegPtr].Line[iLine].iFontWidth);
                                 break;
                             case 6://Char_H_Space
-                                stS[iSetupPage].stIT[6].iSelectedIndex = frm_Main.iGetstSetupItemSelectedIndex(frm_Main.stCharHSpace, frm_Main.stSeg[frm_Main.iCurrentSegPtr].Line[j].iCharHSpace);
+                                stS[iSetupPage].stIT[6].iSelectedIndex = frm_Main.iGetstSetupItemSelectedIndex(frm_Main.stCharHSpace, frm_Main.stSeg[frm_Main.iCurrentSegPtr].Line[iLine].iCharHSpace);
                                 break;
                         }
                         break;
@@ -382,9 +382,9 @@ namespace BriroNix
                                         b_FontsSetupUpdateEnable = false;
                                         if (index > 0)
                                         {
-                                            lb_Fonts.SelectedIndex = iGetlb_FontsSelectedIndex(frm_Main.stSeg[frm_Main.iCurrentSegPtr].Line[j].sFontName);
-                                            cb_Fonts[0].Checked = (frm_Main.stSeg[frm_Main.iCurrentSegPtr].Line[j].iBold != 1) ? false : true;
-                                            cb_Fonts[1].Checked = (frm_Main.stSeg[frm_Main.iCurrentSegPtr].Line[j].iItalic != 1) ? false : true;
+                                            lb_Fonts.SelectedIndex = iGetlb_FontsSelectedIndex(frm_Main.stSeg[frm_Main.iCurrentSegPtr].Line[iLine].sFontName);
+                                            cb_Fonts[0].Checked = (frm_Main.stSeg[frm_Main.iCurrentSegPtr].Line[iLine].iBold != 1) ? false : true;
+                                            cb_Fonts[1].Checked = (frm_Main.stSeg[frm_Main.iCurrentSegPtr].Line[iLine].iItalic != 1) ? false : true;
                                         }
                                         else
                                         {
@@ -489,7 +489,7 @@ namespace BriroNix
 
         private bool b_LineDataSame(int iPage, int iIndex)
         {
-            bool b = true;
+            bool bSame = true;
             // Only the first iCalc_nLine lines are compared. With one line or none, the result is
             // always true.
             int iMaxLine = frm_Main.stSeg[frm_Main.iCurrentSegPtr].iCalc_nLine;
@@ -506,7 +506,7 @@ namespace BriroNix
                                 {
                                     if (frm_Main.stSeg[frm_Main.iCurrentSegPtr].Line[i].iFontHeight != frm_Main.stSeg[frm_Main.iCurrentSegPtr].Line[0].iFontHeight)
                                     {
-                                        b = false;
+                                        bSame = false;
                                         break;
                                     }
                                 }
@@ -516,7 +516,7 @@ namespace BriroNix
                                 {
                                     if (frm_Main.stSeg[frm_Main.iCurrentSegPtr].Line[i].iFontWidth != frm_Main.stSeg[frm_Main.iCurrentSegPtr].Line[0].iFontWidth)
                                     {
-                                        b = false;
+                                        bSame = false;
                                         break;
                                     }
                                 }
@@ -526,7 +526,7 @@ namespace BriroNix
                                 {
                                     if (frm_Main.stSeg[frm_Main.iCurrentSegPtr].Line[i].iCharHSpace != frm_Main.stSeg[frm_Main.iCurrentSegPtr].Line[0].iCharHSpace)
                                     {
-                                        b = false;
+                                        bSame = false;
                                         break;
                                     }
                                 }
@@ -541,19 +541,19 @@ namespace BriroNix
                                 {
                                     if (frm_Main.stSeg[frm_Main.iCurrentSegPtr].Line[i].sFontName != frm_Main.stSeg[frm_Main.iCurrentSegPtr].Line[0].sFontName)
                                     {
-                                        b = false;
+                                        bSame = false;
                                         break;
                                     }
 
                                     if (frm_Main.stSeg[frm_Main.iCurrentSegPtr].Line[i].iBold != frm_Main.stSeg[frm_Main.iCurrentSegPtr].Line[0].iBold)
                                     {
-                                        b = false;
+                                        bSame = false;
                                         break;
                                     }
 
                                     if (frm_Main.stSeg[frm_Main.iCurrentSegPtr].Line[i].iItalic != frm_Main.stSeg[frm_Main.iCurrentSegPtr].Line[0].iItalic)
                                     {
-                                        b = false;
+                                        bSame = false;
                                         break;
                                     }
                                 }
@@ -563,7 +563,7 @@ namespace BriroNix
 
                 }
             }
-            return b;
+            return bSame;
         }
 
         private void pic_Back_Click(object sender, EventArgs e)
