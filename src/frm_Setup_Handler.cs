@@ -90,8 +90,8 @@ namespace BriroNix
 
                                     if (Common.MCU.bMCUOnline)
                                     {
-                                        MT = (ushort)frm_Main.stSet.iPrintType;
-                                        MS = (ushort)frm_Main.stSet.MS;
+                                        MT = frm_Main.stSet.iPrintType;
+                                        MS = frm_Main.stSet.MS;
                                         // The calibration for the new type and size pair is read
                                         // from the controller before the cut depths are displayed.
                                         Common.Get_Read_Adjustment_Data(MT, MS, Common.MCU.Cali[MT][MS]);
@@ -223,7 +223,7 @@ namespace BriroNix
                                     {
                                         // Density is sent to the controller as a signed offset,
                                         // item value minus 3.
-                                        stDevConfig.OffsetDarkness = (Byte)Common.ConvertSignedInttoByte((frm_Main.stDensity.iItemValue[index] - 3));
+                                        stDevConfig.OffsetDarkness = Common.ConvertSignedInttoByte((frm_Main.stDensity.iItemValue[index] - 3));
                                         Common.Set_Set_Device_Configuration(stDevConfig);
                                     }
                                     _INIFile.WriteIniFile("Setup", stS[iSetupPage].stIT[stS[iSetupPage].iSelectIndex].sINIFieldName, frm_Main.stSet.iDensity.ToString());
