@@ -75,7 +75,7 @@ namespace BriroNix
                 }
                 switch (stS[iSetupPage].stIT[index].iType)
                 {
-                    case 0: //單選項
+                    case SetupItem.SELECT: //單選項
                         if (iSetupPage == mPage0SPST && index == 2)
                             Set_selectitemEnableDisableColor();
                         else
@@ -131,12 +131,12 @@ namespace BriroNix
                             Common.ConvertSignedBytetoInt16(Common.MCU.Cali[MT][MS].bFull_Cut) + 3,false);
                         }
                         break;
-                    case 1: //數字輸入區
+                    case SetupItem.NUMBER: //數字輸入區
                         SetEditSegLength(true);
                         break;
-                    case 2: //序號輸出區
+                    case SetupItem.INFO: //序號輸出區
                         break;
-                    case 3: //其他
+                    case SetupItem.PROGRAM_UPD: //其他
                         button_SelectFile.Enabled = Common.MCU.bMCUOnline;
                         if (Common.MCU.bMCUOnline)
                         {
@@ -179,7 +179,7 @@ namespace BriroNix
                             l_CALI3.BackColor = Color.LightGray;
                         }
                         break;
-                    case 6: //列印水平位置
+                    case SetupItem.PRINTPOSITION: //列印水平位置
                         if (Common.MCU.bMCUOnline)
                         {
                             l_Calibration_Title_MTMS.BackColor = Color.LightGreen;
@@ -218,7 +218,7 @@ namespace BriroNix
                             l_Vertical_MEMO.Text = "";
                         }
                         break;
-                    case 7: //半段刀
+                    case SetupItem.SELECT_SPL: //半段刀
                         l_HalfCut_Title_MTMS.BackColor = Color.LightGreen;
                         l_HalfCut_Title_MTMS.Text = frm_Main.stPrintType.sItemName[frm_Main.stSet.iPrintType];
                         l_HalfCut_Title.BackColor = Color.LightCyan;
@@ -231,7 +231,7 @@ namespace BriroNix
 
                         HalfCut_Refresh(false);
                         break;
-                    case 8: //全斷刀
+                    case SetupItem.SELECT_SPL2: //全斷刀
                         l_FullCut_Title_MTMS.BackColor = Color.LightGreen;
                         l_FullCut_Title_MTMS.Text = frm_Main.stPrintType.sItemName[frm_Main.stSet.iPrintType];
                         l_FullCut_Title.BackColor = Color.LightCyan;
@@ -245,7 +245,7 @@ namespace BriroNix
 
                         FullCut_Refresh(false);
                         break;
-                    case 10:
+                    case SetupItem.STST_LABEL:
                         if (Common.MCU.bMCUOnline)
                         {
                             Common.Get_Read_Statistics_Summary();

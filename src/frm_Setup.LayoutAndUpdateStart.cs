@@ -264,21 +264,21 @@ namespace BriroNix
     {
       switch (stS[iSetupPage].stIT[stS[iSetupPage].iSelectIndex].iEditLineType)
       {
-        case 0:
+        case SetupItem.CURRENT_INDIV:
           this.l_Range.Visible = false;
           this.b_Range.Visible = false;
           this.l_Line.Visible = false;
           for (int index = 0; index < this.iMax_LineBTN; ++index)
             this.b_L[index].Visible = false;
           break;
-        case 1:
+        case SetupItem.CURRENT:
           this.l_Range.Visible = true;
           this.b_Range.Visible = true;
           this.l_Line.Visible = false;
           for (int index = 0; index < this.iMax_LineBTN; ++index)
             this.b_L[index].Visible = false;
           break;
-        case 2:
+        case SetupItem.CURRENT_QUICK:
           this.l_Range.Visible = true;
           this.b_Range.Visible = true;
           this.l_Line.Visible = true;

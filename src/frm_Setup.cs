@@ -406,7 +406,7 @@ namespace BriroNix
 
             // The selected row's type is looked up in the basic array, whatever page iSetupPage
             // points to at this moment.
-            if (sSetupBasic[stS[iSetupPage].iSelectIndex].iType == 0)
+            if (sSetupBasic[stS[iSetupPage].iSelectIndex].iType == SetupItem.SELECT)
             {
                 SetLabelActive(stS[iSetupPage].iSelectIndex);
                 SetLabelSelectItemActive(sSetupBasic[stS[iSetupPage].iSelectIndex].iSelectedIndex);

@@ -284,7 +284,7 @@ namespace BriroNix
                 }
 
                 // Only list items (iType 0) have their value label and highlight refreshed here.
-                if (stS[iSetupPage].stIT[stS[iSetupPage].iSelectIndex].iType==0)
+                if (stS[iSetupPage].stIT[stS[iSetupPage].iSelectIndex].iType==SetupItem.SELECT)
                 {
                     if ((!b_DisableClick))
                     {
@@ -292,7 +292,7 @@ namespace BriroNix
                         stS[iSetupPage].stIT[stS[iSetupPage].iSelectIndex].iSelectedIndex = index;
                         // For per-line items, "-----" is shown when the lines hold different
                         // values.
-                        if (stS[iSetupPage].stIT[stS[iSetupPage].iSelectIndex].iEditLineType == 2)
+                        if (stS[iSetupPage].stIT[stS[iSetupPage].iSelectIndex].iEditLineType == SetupItem.CURRENT_QUICK)
                         {
                             if (b_LineDataSame(iSetupPage, stS[iSetupPage].iSelectIndex))
                                 stS[iSetupPage].stIT[stS[iSetupPage].iSelectIndex].sVal = stS[iSetupPage].stIT[stS[iSetupPage].iSelectIndex].sItems[stS[iSetupPage].stIT[stS[iSetupPage].iSelectIndex].iSelectedIndex];
