@@ -521,9 +521,9 @@ namespace BriroNix
 
             delayCounter = 0;
             // Each pass is one Read call, so the wait depends on the port read timeout, and
-            // Cali_Horizontal_UPPER only caps the number of attempts. If Open failed, every Read
+            // the limit of 50 only caps the number of attempts. If Open failed, every Read
             // throws into the catch and the loop just counts down.
-            while (delayCounter < Cali_Horizontal_UPPER)
+            while (delayCounter < 50)
             {
                 if (AndroidRxMessage(ref myRxBuffer) == true)
                 {
@@ -543,7 +543,7 @@ namespace BriroNix
                 }
                 delayCounter++;
             }
-            if (delayCounter >= Cali_Horizontal_UPPER)
+            if (delayCounter >= 50)
                 l_FirmwareUpdateStatus.Text = "Device link error! (timeDelay >= 50)";
 
             // Dispose closes the port, so this loop normally runs once and leaves the port closed

@@ -316,9 +316,9 @@ namespace BriroNix
         private void Set_CutdepthMSG_Location(int iIndex, bool bHalf)
         {
             if (bHalf)
-                p_IMSG_1a.Location = Point_Calc(150 + (iIndex * 10), Cali_Vertical_UPPER);
+                p_IMSG_1a.Location = Point_Calc(150 + (iIndex * 10), 15);
             else
-                p_IMSG_2a.Location = Point_Calc(150 + (iIndex * 10), Cali_Vertical_UPPER);
+                p_IMSG_2a.Location = Point_Calc(150 + (iIndex * 10), 15);
         }
 
         private void b_L_Click(int index)
@@ -605,7 +605,7 @@ namespace BriroNix
             l_lbl_item[index].Font = fFontNormal;
             l_lbl_item[index].ForeColor = Color.Black;
             l_lbl_item[index].BackColor = Color.Transparent;
-            l_lbl_item[index].Location = Point_Calc(Cali_Horizontal_UPPER, iH_Offset_Left + iH_Pitch * index);
+            l_lbl_item[index].Location = Point_Calc(50, iH_Offset_Left + iH_Pitch * index);
             l_lbl_val[index].Font = l_lbl_item[index].Font;
             l_lbl_val[index].ForeColor = l_lbl_item[index].ForeColor;
             l_lbl_val[index].BackColor = Color.Transparent;
