@@ -160,12 +160,12 @@ namespace BriroNix
                             // Maps the stored position onto a 0..6 button index, where the center
                             // is button 3. For example, a value of center + 2 × step selects
                             // button 5.
-                            int i1 =
+                            int iBtnIndex =
                             (Common.MCU.Cali[_MT][_MS].bHorizontal - Common.MCU.iCaliHCenter) / Common.MCU.iCaliHStep + 3;
-                            SetCaliActive(i1, b_PHC_H);
-                            i1 =
+                            SetCaliActive(iBtnIndex, b_PHC_H);
+                            iBtnIndex =
                             (Common.MCU.Cali[_MT][_MS].bVertical - Common.MCU.iCaliVCenter) / Common.MCU.iCaliVStep + 3;
-                            SetCaliActive(i1, b_PHC_V);
+                            SetCaliActive(iBtnIndex, b_PHC_V);
 
                         }
                         else
