@@ -96,21 +96,21 @@ namespace BriroNix
 
             for (int i = 0; i < stTo.Line.Length; i++)
             {
-                struct_SegLine l = stFrom.Line[Math.Min(i, stFrom.Line.Length - 1)];
+                struct_SegLine stLine = stFrom.Line[Math.Min(i, stFrom.Line.Length - 1)];
                 if (iPage == 0 && iItem == 2)
                 {
-                    stTo.Line[i].iFontHeight = l.iFontHeight;
-                    stTo.Line[i].CSFS = l.CSFS;
+                    stTo.Line[i].iFontHeight = stLine.iFontHeight;
+                    stTo.Line[i].CSFS = stLine.CSFS;
                 }
                 else if (iPage == 0 && iItem == 3)
-                    stTo.Line[i].iFontWidth = l.iFontWidth;
+                    stTo.Line[i].iFontWidth = stLine.iFontWidth;
                 else if (iPage == 0 && iItem == 6)
-                    stTo.Line[i].iCharHSpace = l.iCharHSpace;
+                    stTo.Line[i].iCharHSpace = stLine.iCharHSpace;
                 else if (iPage == 1 && iItem == 5)
                 {
-                    stTo.Line[i].sFontName = l.sFontName;
-                    stTo.Line[i].iBold = l.iBold;
-                    stTo.Line[i].iItalic = l.iItalic;
+                    stTo.Line[i].sFontName = stLine.sFontName;
+                    stTo.Line[i].iBold = stLine.iBold;
+                    stTo.Line[i].iItalic = stLine.iItalic;
                 }
             }
         }
