@@ -14,7 +14,7 @@ namespace BriroNix
     public partial class frm_Setup : Form
     {
         public static int iSetupPage = 0;
-        public static struct_SetupPage[] stS = new struct_SetupPage[3];
+        public static struct_SetupPage[] stS = new struct_SetupPage[MAX_SETUP_PAGE];
 
         private static int slaveAddr = 1;
 
@@ -322,7 +322,7 @@ namespace BriroNix
             button_SelectFile.Enabled = false;
 
             // The loop bound 3 matches the three entries of stS and b_Setup.
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < MAX_SETUP_PANEL; i++)
                 b_Setup[i].Enabled = false;
 
             for (int i = 0; i < MAX_LABEL_ITEM; i++)
@@ -341,7 +341,7 @@ namespace BriroNix
             // 選取韌體
             button_SelectFile.Enabled = true;
 
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < MAX_SETUP_PANEL; i++)
                 b_Setup[i].Enabled = true;
 
             for (int i = 0; i < MAX_LABEL_ITEM; i++)

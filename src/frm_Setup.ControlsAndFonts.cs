@@ -41,7 +41,7 @@ namespace BriroNix
                     l_lbl_item_Click(index);
                 });
             }
-            for (int i = 0; i < 3; i++)         //TP Label
+            for (int i = 0; i < MAX_ITEMMSG_PANEL; i++)         //TP Label
             {
                 p_IMSG[i] = new Panel();
                 // SuspendLayout is called on each panel but never matched by ResumeLayout in this
@@ -279,7 +279,7 @@ namespace BriroNix
 
             #region 線號機資訊
 
-            for (ushort i = 0; i < 8; i++)
+            for (ushort i = 0; i < n_TubePrinterInfo; i++)
             {
                 l_TubePrinterInfo[i] = new Label();
                 l_TubePrinterInfo[i].Name = "l_TubePrinterInfo_" + i.ToString();
@@ -355,7 +355,7 @@ namespace BriroNix
             #endregion
             #region 切換線號用Button CreateBtnAndLabel(i_Segmentation 右邊 "選取"欄 所有的Button)
 
-            for (ushort i = 0; i < 10; i++)
+            for (ushort i = 0; i < MAX_SELECT_ITEM; i++)
             {
                 // The per-iteration copy gives each select label its own index in the click
                 // closure.

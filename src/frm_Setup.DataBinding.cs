@@ -303,7 +303,7 @@ namespace BriroNix
             // This pass does two things: it fills sVal for each item, and it tracks the longest
             // sItems list so it can be checked against MAX_SELECT_ITEM. GetUpperBound(0) on an
             // empty array is -1, so items with no list never raise iTestOK.
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < MAX_SETUP_PAGE; i++)
             {
                 for (int j = 0; j < stS[i].stIT.Length; j++)
                 {

@@ -50,11 +50,11 @@ namespace BriroNix
 
                 // All ten option labels are cleared before the list is refilled, so no highlight
                 // is left over from the previous item.
-                for (int i = 0; i <= 9; i++) SetLabelSelectItemDeActive(i);
+                for (int i = 0; i <= MAX_SELECT_ITEM - 1; i++) SetLabelSelectItemDeActive(i);
 
                 Reselectitem();
 
-                for (int i = 0; i <= 9; i++)
+                for (int i = 0; i <= MAX_SELECT_ITEM - 1; i++)
                 {
                     // The item may have fewer than ten options. Slots past the last option are
                     // blanked.
@@ -80,14 +80,14 @@ namespace BriroNix
                             Set_selectitemEnableDisableColor();
                         else
                         {
-                            for (int i = 0; i <= 9; i++)
+                            for (int i = 0; i <= MAX_SELECT_ITEM - 1; i++)
                                 l_lbl_selectitem[i].ForeColor = Color.Black;
                         }
                         SetLabelSelectItemActive(stS[iSetupPage].stIT[index].iSelectedIndex);
 
                         // iType0MSG picks which of the three message panels goes with a
                         // single-choice item.
-                        for (int i = 0; i <= 2; i++)
+                        for (int i = 0; i <= MAX_ITEMMSG_PANEL - 1; i++)
                         {
                             if (stS[iSetupPage].stIT[index].iType0MSG == i)
                                 p_IMSG[i].Visible = true;

@@ -27,7 +27,7 @@ namespace BriroNix
       // refreshed and no controls are laid out.
       if (l_lbl_item[0] == null)
         return;
-      for (int index = 0; index < 3; ++index)
+      for (int index = 0; index < MAX_SETUP_PANEL; ++index)
       {
         this.b_Setup[index].Location = this.Point_Calc(100 + index * 180, 0);
         this.b_Setup[index].Size = this.Size_Calc(170, LBL_HEIGHT);
@@ -237,7 +237,7 @@ namespace BriroNix
       this.b_RestoreSetUp_FW.Location = this.Point_Calc(30, 260);
       this.b_RestoreSetUp_FW.Size = this.Size_Calc(400, LBL_HEIGHT);
       this.b_RestoreSetUp_FW.Font = fFontNormal;
-      for (ushort index = 0; index < 8; ++index)
+      for (ushort index = 0; index < n_TubePrinterInfo; ++index)
       {
         this.l_TubePrinterInfo[index].Location = this.Point_Calc(30, 20 + index * LBL_HEIGHT);
         this.l_TubePrinterInfo[index].Size = this.Size_Calc(510, LBL_HEIGHT);
@@ -289,7 +289,7 @@ namespace BriroNix
           this.SetLineActive(!this.b_LineDataSame(iSetupPage, stS[iSetupPage].iSelectIndex) ? 1 : 0, this.iMax_LineBTN);
           break;
       }
-      for (ushort index = 0; index < 10; ++index)
+      for (ushort index = 0; index < MAX_SELECT_ITEM; ++index)
       {
         this.l_lbl_selectitem[index].Font = fFontNormal;
         this.l_lbl_selectitem[index].Location = this.Point_Calc(26, this.iH_Pitch * index);

@@ -454,7 +454,7 @@ namespace BriroNix
             iMAXFontHeightSelectedIndex = frm_Main.iGetstSetupItemSelectedIndex(frm_Main.stFontHeight, stSegbuff.Line[0].iCalc_FontHeight);
 
             // Only the first 10 select-item labels are recoloured.
-            for (int i = 0; i < 10; i++)
+            for (int i = 0; i < MAX_SELECT_ITEM; i++)
             {
                 // On the font-height item with all lines selected, disabled entries are drawn in
                 // white.
