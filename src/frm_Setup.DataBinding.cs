@@ -19,7 +19,7 @@ namespace BriroNix
         private void SetupDataBinding()
         {
             //排版設定
-            stS[0].stIT[0].sName = frm_Main.stPrintSize[(int)frm_Main.stSet.iPrintType].sName;
+            stS[0].stIT[0].sName = frm_Main.stPrintSize[frm_Main.stSet.iPrintType].sName;
             // INI keys are prefixed with the print type number, so each print type keeps its own
             // saved value under the same field name.
             stS[0].stIT[0].sINIFieldName = frm_Main.stSet.iPrintType + "_MS";
