@@ -27,7 +27,7 @@ namespace BriroNix
         /// <summary>
         /// Fixed at 21 entries, so valid indices run from 0 to 20.
         /// </summary>
-        public static ushort[] iSegLength = new ushort[21];
+        public static ushort[] iSegLength = new ushort[MAX_SEG_LENGTH];
         public static short iPRSkipSeg = 0;
 
         /// <summary>
